@@ -1,0 +1,87 @@
+using UnityEngine;
+
+using DarkTonic;
+using DarkTonic.MasterAudio;
+
+/// <summary>
+/// Script for asset DunsBumper.
+/// </summary>
+public class DunsBumper : MonoBehaviour
+{
+    [Header("For upwards direction or smth")]
+    public Vector3 AdditiveVelocity;
+
+    private ParticleSystem ps;
+    private ParticleSystem.EmissionModule ems;
+    public ParticleSystem.EmitParams pparams;
+
+    [SoundGroup]
+    public string CollisionSound = string.Empty;
+
+    [Header("Particle System things")]
+    public int ParticleCount = 10;
+    public float Velocity = 5f;
+
+    void Awake() 
+	{
+        ps = gameObject.GetComponentInChildren<ParticleSystem>();
+        if (ps )
+        {
+            ems = ps.emission;
+        }
+    }
+
+    /// <summary>
+    /// Cuts the hitting body's forward (z) speed by the impulse magnitude and leaves x and y
+    /// unchanged.
+    /// </summary>
+    private void OnCollisionEnter(Collision collision)
+    {
+        if (collision == null) return;
+
+        Rigidbody rb = collision.gameObject.GetComponent<Rigidbody>();
+        if(rb)
+        {
+            // Ratio (vz - impulse) / vz, so vz 10 with impulse 4 scales z by 0.6. A zero vz
+            // divides by zero, and an impulse larger than vz reverses the z direction.
+            rb.velocity = Vector3.Scale(rb.velocity, new Vector3(1f, 1f, (rb.velocity.z - collision.impulse.magnitude) / rb.velocity.z));
+        }
+
+        MasterAudio.PlaySound(CollisionSound);
+        emitParticles(collision);
+    }
+
+    /// <summary>
+    /// Runs every physics step while contact lasts, so the slowdown, sound and sparks repeat for as
+    /// long as the contact continues.
+    /// </summary>
+    private void OnCollisionStay(Collision collision)
+    {
+        if (collision == null) return;
+
+        Rigidbody rb = collision.gameObject.GetComponent<Rigidbody>();
+        if (rb)
+        {
+            rb.velocity = Vector3.Scale(rb.velocity, new Vector3(1f, 1f, (rb.velocity.z - collision.impulse.magnitude) / rb.velocity.z));
+        }
+
+        MasterAudio.PlaySound(CollisionSound);
+        emitParticles(collision);
+    }
+
+    private void emitParticles(Collision collision)
+    {
+        if (!ps) return;
+        // Uses only the first contact point.
+        Vector3 point = collision.contacts[0].point;
+        Vector3 normal = collision.contacts[0].normal;
+
+        pparams = new ParticleSystem.EmitParams();
+
+        pparams.position = point;
+        // Sparks fly against the contact normal at Velocity, with AdditiveVelocity added on top.
+        pparams.velocity = normal * -Velocity + AdditiveVelocity;
+        pparams.axisOfRotation = normal;
+        ps.Emit(pparams, ParticleCount);
+    }
+}
