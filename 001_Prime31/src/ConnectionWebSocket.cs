@@ -6,10 +6,11 @@ public class ConnectionWebSocket : MonoBehaviour, WebSocketUnityDelegate {
 	WebSocketUnity webSocket;
 
 	public float CheckAliveTimer = 5.0f;
+	public string ServerUrl = "ws://game-server.example:8080/RT-ws";
 	void Start () {
 		if (webSocket == null || !webSocket.IsOpened())
 		{
-			webSocket = new WebSocketUnity("ws://game-server.example:8080/RT-ws", this);
+			webSocket = new WebSocketUnity(ServerUrl, this);
 			webSocket.Open();
 			StartCoroutine(checkAlive());
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using commonData;
 
 /// <summary>
 /// Pairs an index with a scene object reference.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;
-using Stores;
 
 /// <summary>
 /// Race scene: counts down, feeds cube picks to the car, measures time and distance, and scores
@@ -322,7 +321,7 @@ public class DunsfoldScene : SceneBase, IVelocity, IDistance, ITimer, IGameOverT
 
 		// Timer and distance update every frame until the game state reaches LEVEL_ENDED; the
 		// countdown time is not counted.
-		while (Game.I.state < GAMESTATE.LEVEL_ENDED)
+		while (Game.I.state < GameStates.GameOver)
 		{
 			duration += Time.deltaTime;
 			// Signed distance along RaceDirection of the car minus that of the scene origin.

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Snowbound.Tags;
 using UnityEngine;
 
 public class Game : MonoBehaviour

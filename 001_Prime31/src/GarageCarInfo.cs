@@ -1,4 +1,3 @@
-using LanbeRo.DataMaster;
 using System;
 using DarkTonic.MasterAudio;
 using UnityEngine;

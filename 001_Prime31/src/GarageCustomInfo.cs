@@ -1,4 +1,3 @@
-using LanbeRo.DataMaster;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using CodeControl;
 
 /// <summary>
 /// Shared info panel that remembers the last selected id and reselects it when enabled again.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeControl;
 
 /// <summary>
 /// Tab that shows a wrench badge while any of its items is upgrading.

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine.UI;
 using UnityEngine;
-using Helpers;
 
 public class HighscoreBase : IJSONSubClass
 {

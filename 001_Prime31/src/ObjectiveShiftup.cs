@@ -55,7 +55,7 @@ public class ObjectiveShiftup : ObjectiveBase
 	public override bool IsGameModeValid()
 	{
 		// Valid only for START level types in standard game mode.
-		return DataMaster.I.CurrentLevelType == TYPE.START && Game.I.GameMode == GAMEMODE.STANDARD;
+		return DataMaster.I.CurrentLevelType == LevelScenes.RaceLevel && Game.I.GameMode == GAMEMODE.STANDARD;
 	}
 
 	public override OBJECTIVE_TYPE GetObjectiveType()

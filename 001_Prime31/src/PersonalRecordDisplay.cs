@@ -7,7 +7,7 @@ public class PersonalRecordDisplay : MonoBehaviour
     void Start()
     {
         // Only the normal campaign has a per-level record to show.
-        if (Game.I.GameMode == GameModes.NormalCampaign)
+        if (Game.I.GameMode == GAMEMODE.STANDARD)
         {
             var txt = GetComponent<Text>();
             if (txt != null)

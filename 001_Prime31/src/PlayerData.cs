@@ -764,6 +764,15 @@ public partial class PlayerData : BaseData, IChecksum, ISaveTimeStamp, IUploadab
         {
             return CURRENCY_TYPE.COINS;
         }
+        // A trick has no upgrade steps (MaxUpgrades is 0); buying it adds one to its stack.
+        public override int GetInitialPrice() { return GetUnitPrice(); }
+        public override CURRENCY_TYPE GetInitialCurrencyType() { return CURRENCY_TYPE.COINS; }
+        public override bool BuyUpgradable() { return TryToBuy(); }
+        public override int GetUpgradeCost() { return 0; }
+        public override bool UpgradeCurrencyCheck() { return false; }
+        public override int GetRushCost() { return 0; }
+        public override bool RushCurrencyCheck() { return false; }
+        public override void UpgradeDone() { }
 
         public static implicit operator OwnedTrick(CheapTrick trickdata)
         {
@@ -1198,6 +1207,9 @@ public partial class PlayerData : BaseData, IChecksum, ISaveTimeStamp, IUploadab
         {
             return CURRENCY_TYPE.GEARS;
         }
+        public override int GetInitialPrice() { return 0; }
+        public override CURRENCY_TYPE GetInitialCurrencyType() { return CURRENCY_TYPE.GEARS; }
+        public override bool BuyUpgradable() { if (!CanAffordAndBought(GetInitialCurrencyType(), GetInitialPrice())) return false; AddState(OC_STATE_FLAGS.BOUGHT); return true; }
 
         public bool IsUnlocked()
         {
@@ -1469,6 +1481,7 @@ public partial class PlayerData : BaseData, IChecksum, ISaveTimeStamp, IUploadab
         {
             return CURRENCY_TYPE.GEARS;
         }
+        public override bool BuyUpgradable() { if (!CanAffordAndBought(GetInitialCurrencyType(), GetInitialPrice())) return false; AddState(OC_STATE_FLAGS.BOUGHT); return true; }
 
         public bool IsUnlocked()
         {
@@ -1524,7 +1537,7 @@ public partial class PlayerData : BaseData, IChecksum, ISaveTimeStamp, IUploadab
         public bool FirstTime;
         public int FirstStars;
 
-        public LevelUnlock(string id, int level, bool lastUnlock, bool firstTime, int firstStars)
+        public LevelUnlock(string id, int level, bool lastUnlock = false, bool firstTime = false, int firstStars = 0)
         {
             CampaignID = id;
             LevelNumber = level;

@@ -1,4 +1,3 @@
-using P31.ShopSystem;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -102,7 +102,7 @@ public class CarRaceVisuals : MonoBehaviour
         float z;
         float no;
         float on;
-        if (isRaceOn && (int)g.state >= (int)Game.State.MENU)
+        if (isRaceOn && (int)g.state >= (int)GameStates.MainMenu)
         {
             var visuals = rivalVisual;
             for (int i = 0; i < visuals.Count; i++)
@@ -236,7 +236,7 @@ public class CarRaceVisuals : MonoBehaviour
         waitingforCleanUp++;
         // Cleanup waits until the game state drops below MENU, so rivals stay visible while the
         // end-of-race screens show.
-        while ((int)g.state >= (int)Game.State.MENU)
+        while ((int)g.state >= (int)GameStates.MainMenu)
             yield return null;
         if (waitingforCleanUp > 1)
             yield break;

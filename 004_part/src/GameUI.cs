@@ -190,7 +190,7 @@ public class GameUI : MonoBehaviour {
 			case GameStates.START:
 				StartCoroutine(hu.setPanelForLoading(LoadingTime, false));
 				setInfo(true);
-				if (DataMaster.I.CurrentCampaign.CurrentNode!=null && DataMaster.I.CurrentCampaign.CurrentNode.MapType==LevelScenes.GAME) {
+				if (DataMaster.I.CurrentCampaign.CurrentNode!=null && DataMaster.I.CurrentCampaign.CurrentNode.MapType==LevelScenes.RaceLevel) {
 					RacePanel.SetActive(true);
 					if (RaceStartPanel!=null) {
 						RaceStartPanel.SetActive(true);
@@ -199,7 +199,7 @@ public class GameUI : MonoBehaviour {
 				} else SpecialStagePanel.SetActive(true);
 				break;
 			case GameStates.RACING:
-				if (DataMaster.I.CurrentCampaign.CurrentNode!=null && DataMaster.I.CurrentCampaign.CurrentNode.MapType==LevelScenes.GAME) hu.setPanel(RacePanel);
+				if (DataMaster.I.CurrentCampaign.CurrentNode!=null && DataMaster.I.CurrentCampaign.CurrentNode.MapType==LevelScenes.RaceLevel) hu.setPanel(RacePanel);
 				else hu.setPanel(SpecialStagePanel);
 				setInfo(false);
 				break;

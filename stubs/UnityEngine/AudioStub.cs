@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.Audio mixer: holds the exposed parameters that are set.
+using System.Collections.Generic;
+
+namespace UnityEngine.Audio
+{
+	public class AudioMixer : Object
+	{
+		readonly Dictionary<string, float> values = new Dictionary<string, float>();
+
+		public bool SetFloat(string name, float value) { values[name] = value; return true; }
+		public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
+	}
+}
