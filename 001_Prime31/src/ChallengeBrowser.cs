@@ -252,11 +252,13 @@ public class ChallengeBrowser : MonoBehaviour {
 	void giveReward(Challenge challengeToCheck) {
 		isRewarding = true;
 		DataMaster.I.SelectedChallenge = challengeToCheck;
-		challengeToCheck.TryGetHighscoresMultiplayer(RewardPlayer);
+		// A single player challenge keeps its scores itself, as HighscorePanel reads them.
+		if (challengeToCheck.IsMultiplayer) challengeToCheck.TryGetHighscoresMultiplayer(RewardPlayer);
+		else RewardPlayer(challengeToCheck);
 	}
 
 	void RewardPlayer(Challenge finishedChallenge) {
-		Highscore.LocalPlayerID = Connection.I.GetServerUserID;
+		if (finishedChallenge.IsMultiplayer) Highscore.LocalPlayerID = Connection.I.GetServerUserID;
 		var reward = finishedChallenge.GetRewardByID(Highscore.LocalPlayerID);
 		if (reward) {
 			PlayerRewarder.I.RewardPlayer(reward);

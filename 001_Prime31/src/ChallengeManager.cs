@@ -477,7 +477,7 @@ public class ChallengeManager : ScriptableObject
 					FinishedChallengeIndexers.Add(idx);
 					if (idx.IsActive() && idx.IsUnlocked())
 					{
-						DataMaster.I.SetChallengeActivity(isActive: true);
+						DataMaster.I.SetChallengeActivity(true);
 					}
 				}
 			}
@@ -556,7 +556,7 @@ public class ChallengeManager : ScriptableObject
 			ChallengeIndexers.Add(aci);
 			if (aci.IsUnlocked() && aci.IsActive())
 			{
-				DataMaster.I.SetChallengeActivity(isActive: true);
+				DataMaster.I.SetChallengeActivity(true);
 			}
 		}
 		return aci;
@@ -576,7 +576,7 @@ public class ChallengeManager : ScriptableObject
 				if (idx.PlayerHasParticipated)
 				{
 					FinishedChallengeIndexers.Add(idx);
-					DataMaster.I.SetChallengeActivity(isActive: true);
+					DataMaster.I.SetChallengeActivity(true);
 				}
 				ChallengeIndexers.RemoveAt(num);
 				DataMaster.I.CurrentPlayer.ActiveChallenges.Remove(idx);

@@ -304,6 +304,7 @@ public partial class ChallengesHighscoreCreator : ScriptableObject
         // Scores rise with each past attempt; e.g. a tier range of 100 to 200, 10 per attempt and
         // 3 attempts gives 130 to 230.
         score += challenge.CumulativeScorePerAttempt * challenge.Names[random].AIAttempts;
+        if (challenger.Score < score) challenger.Score = score; // an attempt counts when it beats the opponent's best
         return true;
     }
 

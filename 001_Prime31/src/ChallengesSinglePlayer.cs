@@ -51,6 +51,8 @@ public class ChallengesSinglePlayer : ChallengeManager
         base.UpdateResult(challenge, resData, delegate (Challenge chal) { });
 
         ChallengeManager.ActiveChallengeIndexer challengeIndexer = ChallengeIndexers.Find(o => o.GetChallenge == challenge);
+        Highscore mine = challenge.Names.Find(o => o.PlayerID == Highscore.LocalPlayerID);
+        if (mine != null && mine.Score < resData.Score) mine.Score = resData.Score; // the list keeps the player's best
         HighscoreNames.SimulateChallengeNotifications(challengeIndexer);
 
         DataMaster.I.SavePlayer();

@@ -101,6 +101,8 @@ public class Connection : MonoBehaviour
 
 	void onSignedIn(string player)
 	{
+		if (I != this)
+			return;
 		signed = true;
 		UserName = player;
 		accountID = player;
@@ -110,6 +112,8 @@ public class Connection : MonoBehaviour
 
 	void onSignInFailed(string error)
 	{
+		if (I != this)
+			return;
 		Debug.Log("Sign-in failed: " + error);
 		if (signInInteractive)
 			PlayerPrefs.SetInt("FailedSignIns", PlayerPrefs.GetInt("FailedSignIns") + 1);
@@ -381,23 +385,17 @@ public class Connection : MonoBehaviour
 	/// <summary>Posts as the authenticated user, authenticating first when needed.</summary>
 	void Send(string path, WWWForm form, Action<bool, string> onDone)
 	{
-		RunOrFail(() =>
+		if (!PlayerIsAuthenticated())
 		{
-			form.AddField("UserID", GetServerUserID);
-			Post(path, form, onDone);
-		}, onDone);
-	}
-
-	void RunOrFail(Action action, Action<bool, string> onFail)
-	{
-		if (PlayerIsAuthenticated())
-			action();
-		else
 			authenticate((ok, reply) =>
 			{
-				if (ok) action();
-				else if (onFail != null) onFail(false, reply);
+				if (ok) Send(path, form, onDone);
+				else if (onDone != null) onDone(false, reply);
 			});
+			return;
+		}
+		form.AddField("UserID", GetServerUserID);
+		Post(path, form, onDone);
 	}
 
 	void Post(string path, WWWForm form, Action<bool, string> onDone)

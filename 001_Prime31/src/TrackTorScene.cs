@@ -93,11 +93,11 @@ public class TrackTorScene : SceneBase, ITimer {
 
     private void Update() {
 
-        if(Game.I.gogo && Game.I.state < GameState.RESULTS) duration += Time.deltaTime;
+        if(Game.I.gogo && Game.I.state < GameStates.GameOver) duration += Time.deltaTime;
 
         // Once duration passes maxTime the level ends with no stars; the state check stops
         // GameOver from running again every frame.
-        if (duration > maxTime && Game.I.state < GameState.RESULTS) GameOver(0);
+        if (duration > maxTime && Game.I.state < GameStates.GameOver) GameOver(0);
 
         if (TrackTorMovementTarget) {
             var toTarget = TrackTorMovementTarget.position - tracktor.transform.position;
@@ -190,7 +190,7 @@ public class TrackTorScene : SceneBase, ITimer {
     public float GetElapsedTime() {
         // While playing this returns the time left, counting down; after results it returns the
         // time taken, clamped to 0..maxTime.
-        if(Game.I.state < GameState.RESULTS) return maxTime - duration;
+        if(Game.I.state < GameStates.GameOver) return maxTime - duration;
 
         return Mathf.Clamp(duration,0,maxTime);
     }

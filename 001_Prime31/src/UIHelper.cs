@@ -17,9 +17,10 @@ public class UIHelper : MonoBehaviour
 	public static event Action<bool> OnFullScreenUIChanged;
 
 	/// <summary>
-	/// The panels of one kind of challenge. ChallengeType names the challenge class or a class it
-	/// derives from ("ChalBoatDistance", "Challenge+Boat"); the most derived match is used.
-	/// Element is a prefab, copied for each card; the others are panels in the UI.
+	/// The panels for the class that a challenge's attributes name: ChallengeElement, HowTo and
+	/// PreScreen name the challenge class ("ChalBoatDistance"), HighScoreList its family
+	/// ("Challenge+Boat" or "Boat"). Element is a prefab, copied for each card; the others are
+	/// panels in the UI.
 	/// </summary>
 	[Serializable]
 	public class ChallengePanels
@@ -131,24 +132,24 @@ public class UIHelper : MonoBehaviour
 
 	public static ChallengeElement LoadChallengeElement(Challenge challenge)
 	{
-		return Instantiate(panelsFor(challenge).Element);
+		return Instantiate(panelsFor<ChallengeElementAttribute>(challenge, a => a.Type).Element);
 	}
 
 	public static HowToPopup LoadChallengeHowTo(Challenge challenge)
 	{
-		HowToPopup howTo = panelsFor(challenge).HowTo;
+		HowToPopup howTo = panelsFor<HowToAttribute>(challenge, a => a.Type).HowTo;
 		howTo.Setup(challenge);
 		return howTo;
 	}
 
 	public static void LoadChallengePreScreen(Challenge challenge)
 	{
-		panelsFor(challenge).PreScreen.Setup(challenge);
+		panelsFor<PreScreenAttribute>(challenge, a => a.Type).PreScreen.Setup(challenge);
 	}
 
 	public static void LoadChallengeRivalList(Challenge challenge)
 	{
-		panelsFor(challenge).RivalList.Setup(challenge);
+		rivalList(challenge).Setup(challenge);
 	}
 
 	/// <summary>
@@ -164,7 +165,7 @@ public class UIHelper : MonoBehaviour
 	{
 		yield return new WaitForSecondsRealtime(seconds);
 
-		if (challenge != null && !panelsFor(challenge).RivalList.gameObject.activeSelf)
+		if (challenge != null && !rivalList(challenge).gameObject.activeSelf)
 			LoadChallengeRivalList(challenge);
 	}
 
@@ -183,14 +184,22 @@ public class UIHelper : MonoBehaviour
 			tip.SetTip(info, ref onDisable);
 	}
 
-	static ChallengePanels panelsFor(Challenge challenge)
+	static HighscorePanel rivalList(Challenge challenge)
 	{
-		for (Type type = challenge.GetType(); type != null; type = type.BaseType)
-		{
-			ChallengePanels panels = Array.Find(I.Challenges, p => p.ChallengeType == type.Name || p.ChallengeType == type.FullName);
-			if (panels != null)
-				return panels;
-		}
-		throw new ArgumentException("No challenge panels for " + challenge.GetType());
+		return panelsFor<HighScoreListAttribute>(challenge, a => a.Type).RivalList;
+	}
+
+	/// <summary>
+	/// The entry for the class that the challenge's attribute names, or for its own class when it
+	/// has no such attribute.
+	/// </summary>
+	static ChallengePanels panelsFor<T>(Challenge challenge, Func<T, Type> named) where T : Attribute
+	{
+		var attribute = (T)Attribute.GetCustomAttribute(challenge.GetType(), typeof(T), true);
+		Type type = attribute != null ? named(attribute) : challenge.GetType();
+		ChallengePanels panels = I.Challenges == null ? null : Array.Find(I.Challenges, p => p.ChallengeType == type.Name || p.ChallengeType == type.FullName);
+		if (panels == null)
+			throw new ArgumentException("No challenge panels for " + type);
+		return panels;
 	}
 }

@@ -309,7 +309,7 @@ public class UnlockManager : MonoBehaviour
 	/// <param name="unlock">If set to <c>true</c> It is an unlock....likely.<br>
 	/// Def an Unlock. Positive message and all that. Else, it's just a message to show something.</param>
 	/// <param name="priority">Priority. 0 is the default so if you need a higher priority give it. <br>If somr unlock has a precise priority. IT IS FORCED.</param>
-	public void NewUnlock(object data, bool unlock, int priority = 0)
+	public void NewUnlock(object data, bool unlock = true, int priority = 0)
 	{
 
 		// Duplicate check is by reference on the data object, so the same object may be queued

@@ -1,25 +1,20 @@
 // Stand-in for the Facebook SDK for the engine (Facebook.Unity): nobody is logged in unless a test sets
-// AccessToken.CurrentAccessToken; logins then return that token, otherwise they come back cancelled; graph calls fail.
+// AccessToken.CurrentAccessToken; logins then succeed, otherwise they come back cancelled; graph calls fail.
 using System.Collections.Generic;
 
 namespace Facebook.Unity
 {
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public delegate void InitDelegate();
 	public enum HttpMethod { GET, POST }
 
 	public interface IResult
 	{
 		string Error { get; }
 		bool Cancelled { get; }
-		string RawResult { get; }
 		IDictionary<string, object> ResultDictionary { get; }
 	}
 
-	public interface ILoginResult : IResult
-	{
-		AccessToken AccessToken { get; }
-	}
+	public interface ILoginResult : IResult { }
 
 	public interface IGraphResult : IResult { }
 
@@ -36,27 +31,15 @@ namespace Facebook.Unity
 	{
 		public string Error { get; set; }
 		public bool Cancelled { get; set; }
-		public string RawResult { get; set; } = "";
 		public IDictionary<string, object> ResultDictionary { get; } = new Dictionary<string, object>();
-		public AccessToken AccessToken { get; set; }
 	}
 
 	public static class FB
 	{
-		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-		public static void Init(InitDelegate onInitComplete = null)
-		{
-			IsInitialized = true;
-			onInitComplete?.Invoke();
-		}
-
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
-		{
-			var token = AccessToken.CurrentAccessToken;
-			callback?.Invoke(new Result { AccessToken = token, Cancelled = token == null });
-		}
+			=> callback?.Invoke(new Result { Cancelled = !IsLoggedIn });
 
 		public static void LogOut() => AccessToken.CurrentAccessToken = null;
 

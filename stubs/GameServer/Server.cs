@@ -50,7 +50,16 @@ namespace GameServer
 			return s;
 		}
 
-		public void Stop() { try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { } }
+		readonly List<WebSocket> sockets = new List<WebSocket>();
+
+		/// <summary>Closes the open sockets, then stops listening.</summary>
+		public void Stop()
+		{
+			lock (gate)
+				foreach (var ws in sockets)
+					try { ws.CloseOutputAsync(WebSocketCloseStatus.EndpointUnavailable, "server stopped", CancellationToken.None).Wait(1000); } catch (Exception) { }
+			try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { }
+		}
 
 		/// <summary>Publishes a challenge as the game's JSON (an object with its "_id").</summary>
 		public void AddChallenge(string json)
@@ -173,9 +182,10 @@ namespace GameServer
 		}
 
 		/// <summary>The realtime socket: sends back every message it receives.</summary>
-		static async Task Echo(HttpListenerContext ctx)
+		async Task Echo(HttpListenerContext ctx)
 		{
 			var ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket;
+			lock (gate) sockets.Add(ws);
 			var buf = new byte[8192];
 			try
 			{
@@ -188,6 +198,8 @@ namespace GameServer
 			}
 			catch (WebSocketException) { }
 			catch (HttpListenerException) { }
+			catch (ObjectDisposedException) { }
+			lock (gate) sockets.Remove(ws);
 		}
 	}
 }

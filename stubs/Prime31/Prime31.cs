@@ -1,5 +1,5 @@
-// Stand-in for the Prime31 Play Games Services and Game Center plugins: nobody is signed in unless a test names a
-// player (PlayGameServices.TestPlayer / GameCenterBinding.TestPlayer); authentication then succeeds, else it fails.
+// Stand-in for the Prime31 Play Games Services plugin (and the GUI base of its Game Center one): nobody is signed in
+// unless a test names a player in PlayGameServices.TestPlayer; authentication then succeeds, else it fails.
 using System;
 using UnityEngine;
 
@@ -24,45 +24,10 @@ namespace Prime31
 	{
 		/// <summary>The player the device would sign in; null (the default) means sign-in fails.</summary>
 		public static string TestPlayer;
-		static bool signedIn;
 
-		public static void authenticate()
-		{
-			signedIn = TestPlayer != null;
-			GPGManager.Authenticated(TestPlayer);
-		}
+		public static void authenticate() => GPGManager.Authenticated(TestPlayer);
 
-		public static bool isSignedIn() => signedIn;
-
-		public static void signOut() => signedIn = false;
-	}
-
-	public static class GameCenterManager
-	{
-		public static event Action playerAuthenticatedEvent;
-		public static event Action<string> playerFailedToAuthenticateEvent;
-
-		internal static void Authenticated(bool ok)
-		{
-			if (ok) playerAuthenticatedEvent?.Invoke();
-			else playerFailedToAuthenticateEvent?.Invoke("Not signed in");
-		}
-	}
-
-	public static class GameCenterBinding
-	{
-		/// <summary>The player the device would sign in; null (the default) means sign-in fails.</summary>
-		public static string TestPlayer;
-		static bool authenticated;
-
-		public static void authenticateLocalPlayer()
-		{
-			authenticated = TestPlayer != null;
-			GameCenterManager.Authenticated(authenticated);
-		}
-
-		public static bool isPlayerAuthenticated() => authenticated;
-
-		public static string playerAlias() => authenticated ? TestPlayer : null;
+		/// <summary>Keeps no session, so there is nothing to end.</summary>
+		public static void signOut() { }
 	}
 }

@@ -77,7 +77,7 @@ namespace UnityEngine
 		public static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string name)
 		{
 			if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
-			if (Object.IsNull(owner) || owner.m_GameObject == null || !owner.m_GameObject.activeInHierarchy)
+			if (Object.IsNull(owner) || owner.m_Messages == null || !owner.m_GameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner?.name + "' is inactive!");
 				return null;

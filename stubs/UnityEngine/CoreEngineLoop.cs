@@ -160,7 +160,7 @@ namespace UnityEngine
 		internal static void ComponentAdded(Component c)
 		{
 			Track(c);
-			if (c is MonoBehaviour mb && c.m_GameObject.activeInHierarchy) Activate(mb);
+			if (c is MonoBehaviour mb && mb.m_Messages != null && c.m_GameObject.activeInHierarchy) Activate(mb);
 		}
 
 		/// <summary>A ScriptableObject comes alive: Awake, OnEnable.</summary>

@@ -37,6 +37,8 @@ namespace UnityEngine
 
 		public Transform transform { get { return m_Transform; } }
 		public GameObject gameObject { get { return this; } }
+		/// <summary>For converted UnityScript that casts an object to Component (MapScroller): its Transform.</summary>
+		public static explicit operator Component(GameObject go) { return go?.m_Transform; }
 		public int layer { get; set; }
 		public string tag { get { return m_Tag; } set { m_Tag = value ?? "Untagged"; } }
 		public bool CompareTag(string tag) { return m_Tag == tag; }
@@ -46,7 +48,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_ActiveSelf || m_IsAsset || m_Destroyed) return false;
+				if (!m_ActiveSelf || m_Destroyed) return false;
 				Transform p = m_Transform.m_Parent;
 				return p == null || p.m_GameObject.activeInHierarchy;
 			}

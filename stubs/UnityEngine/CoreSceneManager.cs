@@ -72,8 +72,6 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode, null); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Queue(NameAt(sceneBuildIndex), mode, null); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { var op = new AsyncOperation(); return Queue(sceneName, mode, op) ? op : null; }
 
@@ -102,8 +100,6 @@ namespace UnityEngine.SceneManagement
 			if (s_Loaded.Count <= 1) { Debug.LogWarning("Unloading the last loaded scene " + scene.name + " is not supported"); return false; }
 			return true;
 		}
-
-		static string NameAt(int index) { return index >= 0 && index < s_BuildOrder.Count ? s_BuildOrder[index] : "#" + index; }
 
 		static bool Queue(string name, LoadSceneMode mode, AsyncOperation op)
 		{

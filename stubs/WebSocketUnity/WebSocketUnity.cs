@@ -21,10 +21,6 @@ public interface WebSocketUnityDelegate
 
 public class WebSocketUnity
 {
-	/// <summary>Server address setting ("ws://host:port"): when set it replaces the scheme, host and port of the URL
-	/// the game names, keeping its path. The start and the tests point it at the server stand-in.</summary>
-	public static string ServerAddress;
-
 	static readonly ConcurrentQueue<Action> mainThread = new ConcurrentQueue<Action>();
 	static Pump pump;
 
@@ -37,7 +33,7 @@ public class WebSocketUnity
 
 	public WebSocketUnity(string url, WebSocketUnityDelegate listener)
 	{
-		uri = ServerAddress == null ? new Uri(url) : new Uri(new Uri(ServerAddress), new Uri(url).PathAndQuery);
+		uri = new Uri(url);
 		this.listener = listener;
 	}
 

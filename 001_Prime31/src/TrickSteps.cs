@@ -1,0 +1,26 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// One step of a cheap trick's effect (TrickVisual.Steps). RaceScene runs the steps in order:
+/// an IYield step is waited for, an IAction step acts at once.
+/// </summary>
+public abstract class SO_TrickBase : ScriptableObject
+{
+}
+
+/// <summary>
+/// A trick step that the race waits for before the next one.
+/// </summary>
+public interface IYield
+{
+	IEnumerator Enumerator();
+}
+
+/// <summary>
+/// A trick step that acts on the race and the targeted rival (its index in rivalPosition).
+/// </summary>
+public interface IAction
+{
+	void Action(RaceScene scene, int opponent, CheapTrick trick);
+}
