@@ -389,7 +389,7 @@ public class Connection : MonoBehaviour
 		{
 			authenticate((ok, reply) =>
 			{
-				if (ok) Send(path, form, onDone);
+				if (ok && PlayerIsAuthenticated()) Send(path, form, onDone);
 				else if (onDone != null) onDone(false, reply);
 			});
 			return;

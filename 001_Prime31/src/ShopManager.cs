@@ -730,7 +730,7 @@ public class ShopManager : MonoBehaviour {
 
             aParticleController.TargetAmount = aRewardObject.number;
             UICounterHandler.I.StartScaling(aCounter);
-            aParticleController.StartEmiter(speed: 10, persist: true);
+            aParticleController.StartEmiter(aLifeTime: 10, aDestroy: true);
 
             return true;
         }

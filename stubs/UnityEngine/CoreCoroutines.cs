@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Wait;
-		internal int m_WaitPhase;
+		internal int m_WaitPhase, m_WaitFrame;
 		internal float m_Until;
 		internal bool m_Done;
 		internal Coroutine() { }
@@ -59,7 +59,7 @@ namespace UnityEngine
 		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
-		internal void Complete() { isDone = true; progress = 1f; completed?.Invoke(this); }
+		internal void Complete() { isDone = true; progress = 1f; if (completed != null) Messages.Guard(() => completed(this)); }
 	}
 
 	/// <summary>Runs the coroutines and Invoke timers of all scripts.</summary>
@@ -105,6 +105,7 @@ namespace UnityEngine
 				if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
 				co.m_Wait = y;
 				co.m_WaitPhase = s_Phase;
+				co.m_WaitFrame = Time.frameCount;
 				co.m_Until = y is WaitForSeconds w ? Time.time + w.m_Seconds : 0f;
 				return;
 			}
@@ -124,7 +125,7 @@ namespace UnityEngine
 			object y = co.m_Wait;
 			if (phase == EndOfFramePhase) return y is WaitForEndOfFrame;
 			if (phase == FixedPhase) return y is WaitForFixedUpdate;
-			if (y is WaitForEndOfFrame || y is WaitForFixedUpdate) return false;
+			if (y is WaitForEndOfFrame || y is WaitForFixedUpdate || co.m_WaitFrame >= Time.frameCount) return false; // the others wait for a later frame's Update
 			if (y is WaitForSeconds) return Time.time >= co.m_Until;
 			if (y is Coroutine c) return c.m_Done;
 			if (y is AsyncOperation op) return op.isDone;
@@ -151,7 +152,8 @@ namespace UnityEngine
 
 		public static void AddInvoke(MonoBehaviour owner, string name, float time, float rate)
 		{
-			if (Messages.FindMethod(owner.GetType(), name) == null)
+			System.Reflection.MethodInfo m = Messages.FindMethod(owner.GetType(), name);
+			if (m == null || m.GetParameters().Length != 0)
 			{
 				Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
 				return;
@@ -174,7 +176,7 @@ namespace UnityEngine
 				if (Object.IsNull(t.Owner)) { t.Dead = true; continue; }
 				if (Time.time < t.Due) continue;
 				if (t.Rate > 0f) t.Due += t.Rate; else t.Dead = true;
-				Messages.Call(t.Owner, Messages.FindMethod(t.Owner.GetType(), t.Name));
+				Messages.CallOrStart(t.Owner, Messages.FindMethod(t.Owner.GetType(), t.Name));
 			}
 			s_Invokes.RemoveAll(t => t.Dead);
 		}

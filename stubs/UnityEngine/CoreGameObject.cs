@@ -81,6 +81,7 @@ namespace UnityEngine
 				if (GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
+			SerialRules.Fill(c);
 			m_Components.Add(c);
 			EngineLoop.ComponentAdded(c);
 			return c;
@@ -166,7 +167,7 @@ namespace UnityEngine
 				if (m == null) continue;
 				any = true;
 				ParameterInfo[] ps = m.GetParameters();
-				Messages.Call(mb, m, ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) });
+				Messages.CallOrStart(mb, m, ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) });
 			}
 			return any;
 		}

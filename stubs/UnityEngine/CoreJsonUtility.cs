@@ -104,6 +104,51 @@ namespace UnityEngine
 			return typeof(Object).IsAssignableFrom(t);
 		}
 
+		static readonly Dictionary<Type, List<FieldInfo>> s_FillFields = new Dictionary<Type, List<FieldInfo>>();
+		const int FillDepth = 10;
+
+		/// <summary>As Unity's loading of a scene or asset: every serialized field gets a value (null strings "", arrays and
+		/// lists empty, serializable classes and UnityEvents new, recursively to Unity's depth limit); object references stay null.</summary>
+		public static void Fill(object obj) { Fill(obj, 0); }
+		static void Fill(object obj, int depth)
+		{
+			Type type = obj.GetType();
+			if (!s_FillFields.TryGetValue(type, out List<FieldInfo> fields))
+			{
+				fields = Fields(type).FindAll(f => !IsEngineType(f.DeclaringType) && !typeof(Object).IsAssignableFrom(f.FieldType)
+					&& (f.FieldType == typeof(string) || f.FieldType.IsArray || f.FieldType.IsGenericType || Fillable(f.FieldType)));
+				s_FillFields[type] = fields;
+			}
+			foreach (FieldInfo f in fields)
+			{
+				object v = f.GetValue(obj), n = FillValue(f.FieldType, v, depth);
+				if (n != v || f.FieldType.IsValueType) f.SetValue(obj, n);
+			}
+		}
+		static object FillValue(Type t, object v, int depth)
+		{
+			if (t == typeof(string)) return v ?? "";
+			bool list = t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+			if (t.IsArray || list)
+			{
+				Type e = list ? t.GetGenericArguments()[0] : t.GetElementType();
+				var l = (System.Collections.IList)(v ?? (list ? Activator.CreateInstance(t) : Array.CreateInstance(e, 0)));
+				if (e == typeof(string) || Fillable(e)) for (int i = 0; i < l.Count; i++) l[i] = FillValue(e, l[i], depth + 1);
+				return l;
+			}
+			if (!Fillable(t) || depth >= FillDepth) return v;
+			if (v == null) v = Create(t);
+			if (!IsEngineType(t)) Fill(v, depth + 1);
+			return v;
+		}
+		/// <summary>Script [Serializable] classes and structs; of the engine's classes those Unity serializes.</summary>
+		static bool Fillable(Type t)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsArray || typeof(Object).IsAssignableFrom(t)) return false;
+			if (IsEngineType(t)) return !t.IsAbstract && (typeof(Events.UnityEventBase).IsAssignableFrom(t) || t == typeof(AnimationCurve) || t == typeof(RectOffset));
+			return IsSerializableType(t, false);
+		}
+
 		/// <summary>A new instance: by its parameterless constructor (field initializers run), else blank.</summary>
 		public static object Create(Type t)
 		{

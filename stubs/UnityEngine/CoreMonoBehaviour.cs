@@ -83,9 +83,21 @@ namespace UnityEngine
 		{
 			if (m == null) return null;
 			try { return m.Invoke(target, args); }
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-			catch (ArgumentException e) { Debug.LogException(e); }
+			catch (Exception e) { Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e); }
 			return null;
+		}
+
+		/// <summary>SendMessage and Invoke: a method that returns IEnumerator runs as a coroutine of that script, as in Unity.</summary>
+		public static void CallOrStart(MonoBehaviour mb, MethodInfo m, object[] args = null)
+		{
+			if (Call(mb, m, args) is IEnumerator routine) Coroutines.Start(mb, routine, m.Name);
+		}
+
+		/// <summary>An engine callback to script delegates (sceneLoaded, AsyncOperation.completed): an exception is logged.</summary>
+		public static void Guard(Action a)
+		{
+			try { a(); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 	}
 }

@@ -85,6 +85,7 @@ namespace UnityEngine
 		{
 			if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			SerialRules.Fill(so);
 			EngineLoop.Enliven(so);
 			return so;
 		}

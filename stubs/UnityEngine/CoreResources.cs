@@ -121,6 +121,7 @@ namespace UnityEngine
 				if (concrete == null || concrete.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(concrete) || !type.IsAssignableFrom(concrete)) return null;
 				var so = (ScriptableObject)SerialRules.Create(concrete);
 				JsonUtility.FromJsonOverwrite(text, so);
+				SerialRules.Fill(so);
 				so.name = assetName;
 				EngineLoop.Enliven(so);
 				return so;
@@ -144,7 +145,7 @@ namespace UnityEngine
 					Type t = FindType((string)c["type"]);
 					if (t == null) { Debug.LogError("Resources: unknown component type " + c["type"]); continue; }
 					Component comp = go.GetComponent(t) ?? go.AddComponent(t);
-					if (c["fields"] != null) JsonUtility.FromJsonOverwrite(c["fields"].ToString(), comp);
+					if (c["fields"] != null) { JsonUtility.FromJsonOverwrite(c["fields"].ToString(), comp); SerialRules.Fill(comp); }
 				}
 			if (json["children"] is JArray children)
 				foreach (JObject child in children) BuildGameObject(child, "GameObject", go.transform);

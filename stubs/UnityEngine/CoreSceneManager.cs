@@ -146,8 +146,8 @@ namespace UnityEngine.SceneManagement
 			finally { s_Building = outer; }
 			sd.Loaded = true;
 			EngineLoop.EndDefer();
-			if (s_Active != before) activeSceneChanged?.Invoke(new Scene(before), new Scene(s_Active));
-			sceneLoaded?.Invoke(new Scene(sd), mode);
+			if (s_Active != before && activeSceneChanged != null) Messages.Guard(() => activeSceneChanged(new Scene(before), new Scene(s_Active)));
+			if (sceneLoaded != null) Messages.Guard(() => sceneLoaded(new Scene(sd), mode));
 		}
 
 		static void UnloadNow(SceneData sd)
@@ -156,7 +156,7 @@ namespace UnityEngine.SceneManagement
 			sd.Loaded = false;
 			s_Loaded.Remove(sd);
 			if (s_Active == sd) SetActive(s_Loaded.Count > 0 ? s_Loaded[0] : null);
-			sceneUnloaded?.Invoke(new Scene(sd));
+			if (sceneUnloaded != null) Messages.Guard(() => sceneUnloaded(new Scene(sd)));
 		}
 
 		static void SetActive(SceneData sd)
@@ -164,7 +164,7 @@ namespace UnityEngine.SceneManagement
 			if (s_Active == sd) return;
 			SceneData before = s_Active;
 			s_Active = sd;
-			activeSceneChanged?.Invoke(new Scene(before), new Scene(sd));
+			if (activeSceneChanged != null) Messages.Guard(() => activeSceneChanged(new Scene(before), new Scene(sd)));
 		}
 
 		/// <summary>The scene a new GameObject belongs to: the one being built, else the active one (an empty one is made if none).</summary>

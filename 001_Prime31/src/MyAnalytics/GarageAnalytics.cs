@@ -22,7 +22,7 @@ namespace MyAnalytics
 			dataIsSended = false;
 			if(AnalyticsDataIsNotEmpty())
 			{
-				Campaign current = DataMaster.I.CurrentCampaign;
+				CampaignData current = DataMaster.I.CurrentCampaign;
 
 				// The event is named after the current campaign, so garage data is grouped per
 				// campaign.
