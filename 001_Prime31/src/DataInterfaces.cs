@@ -96,9 +96,19 @@ public interface INextUnlock
 	Sprite NextUnlockSprite();
 }
 
+/// <summary>A quest the player works on: QuestMessages advances it, MissionRewardHelper pays it out.</summary>
 [Serializable]
 public class OpenQuest
 {
+	public string QuestID;
+	/// <summary>Name of the QuestMessages call that advances it, e.g. "CompletedLevel".</summary>
+	public string Message;
+	/// <summary>Argument that call must carry (level, trick id, colour index, position); empty for any.</summary>
+	public string Param;
+	public int Target;
+	public int Progress;
+	public MissionRewardUI.Reward Reward;
+	public int Amount;
 }
 
 public enum CURRENCY_TYPE

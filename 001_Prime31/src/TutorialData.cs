@@ -146,7 +146,7 @@ public class TutorialData : MonoBehaviour
 				// A pending Any-step bubble is closed and input released when a new run starts.
 				if (eventType == TutorialEventTypes.Before_Start && level().currentStep.TutorialEvent == TutorialEventTypes.Any)
 				{
-					TutorialManager.I.CloseTutorialBubble(dontBlockInput: false, onlyWhenSkipable: false);
+					TutorialManager.I.CloseTutorialBubble(false, false);
 					TutorialManager.I.ReleaseEverything();
 				}
                 ret = level().FindTutorialMessage(eventType, out step, stepIndex, picks);

@@ -54,7 +54,7 @@ public class TutorialPanel : MonoBehaviour
         if (MovablePanel != null)
         {
             MovablePanel.gameObject.SetActive(true);
-            if (m.TutorialMessageType == TutorialMessage.eMessageType.Message)
+            if (m.TutorialMessageType == TutorialMessageTypes.Message)
             {
                 // A Message-type bubble becomes clickable: a Button is added when missing and the
                 // panel Image must accept raycasts, otherwise the click never reaches OnClick.
