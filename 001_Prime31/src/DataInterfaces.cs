@@ -89,7 +89,7 @@ public interface IButtonInfo
 	Sprite GetLockedSprite();
 }
 
-public interface INextUnlock
+public interface INextUnlock : IComparable<INextUnlock>
 {
 	string GetObjectID();
 	int RequiredTrophiesToUnlock();

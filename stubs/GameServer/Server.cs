@@ -119,18 +119,24 @@ namespace GameServer
 				{
 					string ids;
 					var list = !f.TryGetValue("IDs", out ids) ? challenges : challenges.Where(c => ids.Split(',').Contains(c.Key)).ToList();
-					return "[" + string.Join(",", list.Select(c => c.Value)) + "]";
+					return Items(list.Select(c => c.Value));
 				}
 				case "/highscores":
 				{
 					Dictionary<string, Entry> board;
-					if (!scores.TryGetValue(Field(f, "ChallengeID"), out board)) return "[]";
+					if (!scores.TryGetValue(Field(f, "ChallengeID"), out board)) return Items(new string[0]);
 					int count = int.Parse(Get(f, "Count") ?? "100", CultureInfo.InvariantCulture);
-					return JsonSerializer.Serialize(board.Values.OrderByDescending(e => e.Score).Take(count).Select(e => new Dictionary<string, object> {
-						{ "PlayerID", e.UserID }, { "PlayerName", e.Name }, { "Score", e.Score }, { "CarID", e.CarID }, { "Performance", e.Performance } }));
+					return Items(board.Values.OrderByDescending(e => e.Score).Take(count).Select(e => JsonSerializer.Serialize(new Dictionary<string, object> {
+						{ "PlayerID", e.UserID }, { "PlayerName", e.Name }, { "Score", e.Score }, { "CarID", e.CarID }, { "Performance", e.Performance } })));
 				}
 			}
 			return null;
+		}
+
+		/// <summary>A list as the game reads it (Helpers.JSONToArray): each element's JSON as a string in "Items".</summary>
+		static string Items(IEnumerable<string> elements)
+		{
+			return JsonSerializer.Serialize(new Dictionary<string, string[]> { { "Items", elements.ToArray() } });
 		}
 
 		string Auth(Dictionary<string, string> f)

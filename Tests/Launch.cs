@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>Each test's own save folder; the game launches through the start's composition (GameHost).</summary>
+public static class Launch
+{
+	public static string NewSaveFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+		return dir;
+	}
+
+	/// <summary>What the scripts logged since the last launch.</summary>
+	public static readonly System.Collections.Generic.List<string> Log = new System.Collections.Generic.List<string>();
+
+	/// <summary>The game server stand-in on this machine, which every launch talks to.</summary>
+	public static readonly GameServer.Server Server = GameServer.Server.Start();
+
+	static Launch()
+	{
+		GameHost.ServerUrl = Server.Url;
+		Debug.ToConsole = false;
+		Debug.OnLog += (type, text) => Log.Add(type + ": " + text);
+	}
+
+	/// <summary>Runs n frames.</summary>
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+			EngineLoop.Frame();
+	}
+
+	/// <summary>Launches the game and runs it to the map.</summary>
+	public static void ToMainMenu()
+	{
+		Log.Clear();
+		if (!GameHost.BootToMainMenu())
+			throw new InvalidOperationException("the game did not reach the main menu:\n" + string.Join("\n", Log));
+	}
+}
