@@ -94,10 +94,24 @@ public static partial class GameHost
 		SceneManager.RegisterScene(LevelScenes.MainScene.ToString(), BuildMainScene);
 		SceneManager.RegisterScene("CarContainerScene", BuildCarContainerScene);
 		SceneManager.RegisterScene(LevelScenes.MapScene.ToString(), BuildMapScene);
-		RegisterLevelScenes();
+		RegisterRaceScenes();
+		RegisterChallengeScenes();
+		RegisterGarageScenes();
 	}
 
-	static partial void RegisterLevelScenes();
+	// Each part of the game adds what its scenes hold in its own file (GameHost.[Part].cs).
+	static partial void RegisterRaceScenes();
+	static partial void RegisterChallengeScenes();
+	static partial void RegisterGarageScenes();
+	static partial void AddRaceParts(GameObject ui);
+	static partial void AddChallengeParts(GameObject ui);
+	static partial void AddGarageParts(GameObject ui);
+	static partial void AddShopParts(GameObject ui);
+	static partial void AddRewardParts(GameObject ui);
+	static partial void AddOptionParts(GameObject ui);
+	static partial void AddOnlineParts(GameObject ui);
+	static partial void AddToolParts(GameObject ui);
+	static partial void AddMapParts(GameObject map);
 
 	/// <summary>A new object with its inspector values read from Resources/Scenes/[name].json, if there.</summary>
 	public static GameObject Make(string name, Transform parent = null)
@@ -165,6 +179,15 @@ public static partial class GameHost
 		Add<ShopManager>(Make("ShopManager"), "ShopManager");
 		Add<PlayerRewarder>(Make("PlayerRewarder", ui.transform));
 		Add<PushNotificationsHandler>(Make("PushNotificationsHandler"), "PushNotificationsHandler");
+
+		AddRaceParts(ui);
+		AddChallengeParts(ui);
+		AddGarageParts(ui);
+		AddShopParts(ui);
+		AddRewardParts(ui);
+		AddOptionParts(ui);
+		AddOnlineParts(ui);
+		AddToolParts(ui);
 	}
 
 	static void BuildGameUI(GameObject ui)
@@ -201,6 +224,8 @@ public static partial class GameHost
 
 	static void BuildMapScene()
 	{
-		Add<LevelNodeHandler>(Make("LevelNodeHandler"), "LevelNodeHandler");
+		var map = Make("Map");
+		Add<LevelNodeHandler>(map, "LevelNodeHandler");
+		AddMapParts(map);
 	}
 }
