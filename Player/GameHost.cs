@@ -112,6 +112,7 @@ public static partial class GameHost
 	static partial void AddOnlineParts(GameObject ui);
 	static partial void AddToolParts(GameObject ui);
 	static partial void AddMapParts(GameObject map);
+	static partial void AddMapRewardParts(GameObject map);
 
 	/// <summary>A new object with its inspector values read from Resources/Scenes/[name].json, if there.</summary>
 	public static GameObject Make(string name, Transform parent = null)
@@ -227,5 +228,6 @@ public static partial class GameHost
 		var map = Make("Map");
 		Add<LevelNodeHandler>(map, "LevelNodeHandler");
 		AddMapParts(map);
+		AddMapRewardParts(map);
 	}
 }
