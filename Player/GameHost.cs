@@ -20,6 +20,9 @@ public static partial class GameHost
 	{
 		EngineLoop.Reset();
 		ResetStatics();
+		// The last launch's objects are finalised now, while no script's statics point anywhere.
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
 		RegisterScenes();
 		SceneManager.LoadScene(LevelScenes.MainScene.ToString());
 	}

@@ -160,6 +160,17 @@ public class BackController : MonoBehaviour
 		return true;
 	}
 
+	/// <summary>
+	/// Overriders that take back while inactive, such as the pause menu, never enable to register themselves.
+	/// </summary>
+	void Start()
+	{
+		foreach (GameObject root in gameObject.scene.GetRootGameObjects())
+			foreach (BackOverrider o in root.GetComponentsInChildren<BackOverrider>(true))
+				if (o is IBackOverriderDisabled)
+					Controller = o;
+	}
+
 	void Update()
 	{
 		if (Input.GetKeyDown("escape"))

@@ -356,8 +356,8 @@ public class BoatScene : SceneTimedBase {
     /// </summary>
     /// <returns></returns>
     public IEnumerator BoatSceneUpdate() {
-        // The loop runs until the game state's value reaches 5.
-        while (boat && (int)Game.I.state < 5) {
+        // The loop runs until the game is over.
+        while (boat && Game.I.state < GameStates.GameOver) {
             // The fill-rate curve is sampled on mission progress from 0 to 1 and scaled by
             // deltaTime, so it gives a per-second rate; e.g. 30 s into a 60 s mission reads the
             // curve at 0.5.
@@ -501,7 +501,7 @@ public class BoatScene : SceneTimedBase {
     /// </summary>
     /// <returns></returns>
     public IEnumerator DistanceTracker() {
-        while ((int)Game.I.state < 5) {
+        while (Game.I.state < GameStates.GameOver) {
 
             updateDistanceUI();
             yield return new WaitForSeconds(HeightIndicatorUpdateInterval);

@@ -107,13 +107,18 @@ public class ChallengesSinglePlayer : ChallengeManager
 
     public override void OnPlayerDataLoaded()
     {
-        if (!initialized) return;
+        // The asset is awake too; only the copy that DataMaster runs (the last awoken) loads.
+        if (I != this) return;
 
-        if (ChallengeIndexers == null) {
-            ChallengeIndexers = new List<ChallengeManager.ActiveChallengeIndexer>();
-        } else {
-            ChallengeIndexers.Clear();
+        // A challenge is offered once the level after the one it unlocks after is unlocked, as the indexer reckons.
+        foreach (var block in ChallengeBlocks) {
+            foreach (var c in block.Challenges) {
+                c.IsUnlocked = c.UnlocksAfterLevel == 0 || DataMaster.I.IsLevelUnlocked(c.UnlocksAfterLevel + 1);
+            }
         }
+
+        // A new list: after a save the player data holds this very list, which the loop below reads.
+        ChallengeIndexers = new List<ChallengeManager.ActiveChallengeIndexer>();
 
         for (int i = 0; i < DataMaster.I.CurrentPlayer.ActiveChallenges.Count; i++) {
             ChallengeManager.ActiveChallengeIndexer idx = DataMaster.I.CurrentPlayer.ActiveChallenges[i];
@@ -387,8 +392,8 @@ public class ChallengesSinglePlayer : ChallengeManager
             fixNullChallenge(idxr);
         }
 
-        // Saved names are read back as HighscoreBase and cast; SetScoreNames then rebuilds the
-        // list with the challenge's score type and random names.
+        // Saved names are read back as the score types they were saved as (their OBJECT_TYPE),
+        // with their names and scores.
         if (!string.IsNullOrEmpty(idxr.NamesJSON) && idxr.GetChallenge.Names == null) {
             HighscoreBase[] hscores = Helpers.JSONToArray<HighscoreBase>(idxr.NamesJSON);
 
@@ -397,7 +402,6 @@ public class ChallengesSinglePlayer : ChallengeManager
                 idxr.GetChallenge.Names.Add((Highscore)hscores[i]); // Type conversion
             }
 
-            HighscoreNames.SetScoreNames(idxr.GetChallenge); // Deserailize type
             setJSON(idxr); // Serialize type
         } else if (idxr.GetChallenge.Names == null) {
             SetHighscoreNames(idxr.GetChallenge);

@@ -48,9 +48,6 @@ public class Connection : MonoBehaviour
 	bool signed, authenticating, authAgain, firstFacebookAuth;
 	bool dataAsked, serverCopyGiven;
 	readonly List<Action<bool, string>> afterAuth = new List<Action<bool, string>>();
-	/// <summary>The latest data given per upload id; the ids whose upload failed are sent again after the next authentication.</summary>
-	readonly Dictionary<string, string> latestUploads = new Dictionary<string, string>();
-	readonly HashSet<string> failedUploads = new HashSet<string>();
 	ConnectionWebSocket socket;
 
 	void Awake()
@@ -195,11 +192,6 @@ public class Connection : MonoBehaviour
 		firstFacebookAuth = false;
 		if (dataAsked && (firstFB || (previous != null && previous != auth.UserID && !serverCopyGiven)))
 			askServerData(firstFB);
-		foreach (string id in new List<string>(failedUploads))
-		{
-			failedUploads.Remove(id);
-			UploadData(id, latestUploads[id]);
-		}
 		openSocket();
 	}
 
@@ -270,16 +262,16 @@ public class Connection : MonoBehaviour
 		});
 	}
 
-	/// <summary>Sends saved data (e.g. the player data) to the server under its upload id.</summary>
+	/// <summary>
+	/// Sends saved data (e.g. the player data) to the server under its upload id. A failed upload is not kept here:
+	/// the data stays in its local save, and DataMaster's next upload sends it whole.
+	/// </summary>
 	public void UploadData(string uploadID, string json)
 	{
-		latestUploads[uploadID] = json;
 		Send(PATH_DATA_SAVE, Form("ID", uploadID, "Data", json), (ok, reply) =>
 		{
 			if (!ok)
-				failedUploads.Add(uploadID);
-			else if (latestUploads[uploadID] == json)
-				failedUploads.Remove(uploadID);
+				Debug.LogWarning("Upload of " + uploadID + " failed: " + reply);
 		});
 	}
 	#endregion

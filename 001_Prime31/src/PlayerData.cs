@@ -351,8 +351,8 @@ public partial class PlayerData : BaseData, IChecksum, ISaveTimeStamp, IUploadab
                 return;
             if (DataMaster.I)
                 DataMaster.I.UnregisterUpgrade(this);
-            // Delegator.I is not null-checked here, unlike DataMaster.I above.
-            Delegator.I.UpdateUpgrades -= CheckProgress;
+            if (Delegator.I)
+                Delegator.I.UpdateUpgrades -= CheckProgress;
         }
 
         private IEnumerator registerSelf()
@@ -987,8 +987,8 @@ public partial class PlayerData : BaseData, IChecksum, ISaveTimeStamp, IUploadab
 
         ~OwnedCar()
         {
-            // Delegator.I is used without a null check from the finalizer thread.
-            Delegator.I.UpdateUpgrades -= CheckProgress;
+            if (Delegator.I)
+                Delegator.I.UpdateUpgrades -= CheckProgress;
         }
 
     }

@@ -4,8 +4,8 @@ using UnityEngine;
 
 //  Description:
 //  One rotary on the map. Registers with RotaryHandler once the save is read, shows its vehicles on the
-//  vehicle points and takes the vehicles that arrive with time. A tapped vehicle leaves; when the last one
-//  has left, the rotary holds a pick-up reward (RotaryRewards).
+//  vehicle points and takes the vehicles that arrive with time. An emptied rotary holds a pick-up reward
+//  (RotaryRewards), placed when the rotary registers.
 //
 
 public class TrafficRotary : RotaryBase {
@@ -66,22 +66,6 @@ public class TrafficRotary : RotaryBase {
 
 		RotaryHandler.SpawnedVehicleCount += tPlaced;
 		return tPlaced > 0;
-	}
-
-	//  A tapped vehicle leaves the rotary; the last one leaves the rotary's pick-up reward behind
-	public bool TryRemoveVehicle(GameObject argVehicle) {
-		if (vehicles.Contains(argVehicle) == false) return false;
-		if (TutorialManager.I != null && TutorialManager.I.IsTouchAllowed(argVehicle) == false) return false;
-		if (RotaryHandler.I.TryRemoveVehicle(rotaryId) == false) return false;
-
-		bool tTutorialTap = TutorialManager.I != null && TutorialManager.I.AllowedObject == argVehicle;
-		vehicles.Remove(argVehicle);
-		RotaryHandler.SpawnedVehicleCount--;
-		Destroy(argVehicle);
-		if (RotaryHandler.I.TrySetRotaryReward(rotaryId)) RotaryRewards.I.TryPlacePickUpReward(this);
-		//  The tutorial pointed at this vehicle: its step is done
-		if (tTutorialTap) TutorialManager.I.CloseTutorialBubble(true, true);
-		return true;
 	}
 
 	public bool TryRemoveAllVehicles() {

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Rewards and the tutorial: the rotaries on the map and their pick-up crates, the mission reward popup, the
+/// particles that rewards fly with, the tutorial's data prefab (Resources/Tutorial.json) with its bubbles, and
+/// the story panels.
+/// </summary>
+public static partial class GameHost
+{
+	static GameObject missionPopup;
+
+	static partial void AddRewardParts(GameObject ui)
+	{
+		// The scene's scripts wake once it is built, so their singletons are not set yet.
+		var particles = ui.GetComponent<UIParticleHandler>();
+		foreach (string kind in new[] { "COIN", "GEAR", "FUEL" })
+		{
+			RewardShuriken(particles, kind + "_SPINNER_REWARD");
+			RewardShuriken(particles, kind + "_MISSION_REWARD");
+		}
+		var info = ui.GetComponentInChildren<GameUIInformationDisplay>();
+		if (!info.coinTarget)
+			info.coinTarget = Make("CoinIcon", info.transform);
+		if (!info.gearTarget)
+			info.gearTarget = Make("GearIcon", info.transform);
+		if (!info.fuelTarget)
+			info.fuelTarget = Make("FuelIcon", info.transform);
+
+		// The rotaries' state lives with the player, so their handler stays with the first scene.
+		Add<RotaryHandler>(Make("RotaryHandler"), "RotaryHandler");
+		Resources.Register("Rewards/Vehicle", () => new GameObject("Vehicle"));
+		Resources.Register("Rewards/PickUpReward", () =>
+		{
+			var holder = new GameObject("PickUpReward");
+			Make("Crate", holder.transform).AddComponent<PickUpReward>();
+			return holder;
+		});
+		Add<RotaryRewards>(Make("RotaryRewards"), "RotaryRewards").pickUpRewardPrefab = Resources.Load<GameObject>("Rewards/PickUpReward");
+
+		missionPopup = MissionPopup(ui);
+
+		Resources.Register("Tutorial/TutorialData", BuildTutorialData);
+		UnityEngine.Object.FindObjectOfType<TutorialManager>().TutorialDataPrefab = Resources.Load<GameObject>("Tutorial/TutorialData");
+		Resources.Register("Tutorial/Story", () => new GameObject("Story"));
+		var stories = Add<StoryLauncher>(Make("StoryLauncher", ui.transform), "StoryLauncher");
+		foreach (StoryLauncher.Story story in stories.Stories)
+			story.Prefab = Resources.Load<GameObject>("Tutorial/Story");
+	}
+
+	/// <summary>The map's rotaries, each with its vehicle points, and the helper that pays out finished quests
+	/// when the map is back.</summary>
+	static partial void AddMapRewardParts(GameObject map)
+	{
+		for (int i = 0; i < RotaryHandler.I.numberOfRotarys; i++)
+		{
+			var rotary = Make("Rotary" + i, map.transform).AddComponent<TrafficRotary>();
+			rotary.rotaryId = i;
+			rotary.vehiclePrefab = Resources.Load<GameObject>("Rewards/Vehicle");
+			rotary.vehiclePoints = Make("VehiclePoints", rotary.transform);
+			for (int p = 0; p < RotaryHandler.I.numberOfVehicles; p++)
+				Make("Point" + p, rotary.vehiclePoints.transform);
+		}
+		Add<MissionRewardHelper>(Make("MissionRewardHelper", map.transform)).popup = missionPopup;
+	}
+
+	/// <summary>A reward particle effect for UIParticleHandler, unless another part has given one with this id.</summary>
+	static void RewardShuriken(UIParticleHandler handler, string id)
+	{
+		if (handler.FindShuriken(id))
+			return;
+		Resources.Register("Particles/" + id, () =>
+		{
+			var go = new GameObject(id);
+			go.AddComponent<ParticleSystem>();
+			go.AddComponent<ParticleController>();
+			return go;
+		});
+		var shuriken = new UIParticleHandler.Shuriken { ID = id, Prefab = Resources.Load<ParticleController>("Particles/" + id) };
+		int n = handler.Shurikens == null ? 0 : handler.Shurikens.Length;
+		Array.Resize(ref handler.Shurikens, n + 1);
+		handler.Shurikens[n] = shuriken;
+	}
+
+	/// <summary>The mission reward popup: three target slots and, for each reward, its box (on) and its
+	/// opened box (off), whose tap gives the reward.</summary>
+	static GameObject MissionPopup(GameObject ui)
+	{
+		var popup = Panel("MissionRewardPopup", ui);
+		var rewardUI = Add<MissionRewardUI>(popup, "MissionRewardUI");
+		rewardUI.targets = Make("Targets", popup.transform);
+		for (int i = 1; i <= 3; i++)
+			Make("Target" + i, rewardUI.targets.transform);
+		rewardUI.buttons = new List<MissionRewardUI.RewardButton>();
+		var give = new Dictionary<MissionRewardUI.Reward, UnityEngine.Events.UnityAction>
+		{
+			{ MissionRewardUI.Reward.Coin, rewardUI.GiveCoin },
+			{ MissionRewardUI.Reward.Fuel, rewardUI.GiveFuel },
+			{ MissionRewardUI.Reward.Gear, rewardUI.GiveGear },
+			{ MissionRewardUI.Reward.Potato, rewardUI.GivePotato },
+		};
+		foreach (var kv in give)
+		{
+			var box = Panel(kv.Key + "Box", popup);
+			var on = Make("On", box.transform);
+			on.AddComponent<Button>().onClick.AddListener(kv.Value);
+			rewardUI.buttons.Add(new MissionRewardUI.RewardButton { reward = kv.Key, buttonOn = on, buttonOff = Make("Off", box.transform) });
+		}
+		return popup;
+	}
+
+	[Serializable]
+	class TutorialFile
+	{
+		public TutorialLevelFile[] Levels;
+		public TutorialMessage[] SpecialMessages;
+	}
+
+	[Serializable]
+	class TutorialLevelFile
+	{
+		public TutorialStep[] TutorialSteps;
+	}
+
+	/// <summary>The tutorial's data prefab: one TutorialLevelData per level (level 1 first) with the steps of
+	/// Resources/Tutorial.json, and the bubbles that show them.</summary>
+	static GameObject BuildTutorialData()
+	{
+		var file = JsonUtility.FromJson<TutorialFile>(Resources.Load<TextAsset>("Tutorial").text);
+		var data = new GameObject("TutorialData").AddComponent<TutorialData>();
+		data.TextBubblePrefab = TutorialBubble("TextBubble");
+		data.PromptBubblePrefab = TutorialBubble("PromptBubble");
+		data.DummyObjectPrefab = new GameObject("DummyBubble");
+		data.UITappingHand = new GameObject("UITappingHand");
+		data.MapTappingHand = new GameObject("MapTappingHand");
+		data.SpecialMessages = file.SpecialMessages;
+		data.TutorialLevels = new TutorialLevelData[file.Levels.Length];
+		for (int i = 0; i < file.Levels.Length; i++)
+		{
+			data.TutorialLevels[i] = Make("Level" + (i + 1), data.transform).AddComponent<TutorialLevelData>();
+			data.TutorialLevels[i].TutorialSteps = file.Levels[i].TutorialSteps;
+		}
+		return data.gameObject;
+	}
+
+	static GameObject TutorialBubble(string name)
+	{
+		var panel = new GameObject(name).AddComponent<TutorialPanel>();
+		panel.HeaderText = Make("Header", panel.transform).AddComponent<Text>();
+		panel.BubbleText = Make("Text", panel.transform).AddComponent<Text>();
+		var movable = Make("MovablePanel", panel.transform);
+		movable.AddComponent<Image>();
+		panel.MovablePanel = movable.AddComponent<RectTransform>();
+		return panel.gameObject;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+// The level tools: the cube editor's cell that the first scene's CubeIndexer keeps for the level editors.
+public static partial class GameHost
+{
+	static partial void AddToolParts(GameObject ui)
+	{
+		Resources.Register("Tools/CubeEater", () => new GameObject("CubeEater", typeof(CubeEater)));
+		if (CubeIndexer.Get)
+			CubeIndexer.Get.CubeEater = Resources.Load<GameObject>("Tools/CubeEater");
+	}
+}

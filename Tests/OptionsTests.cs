@@ -1,0 +1,121 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Parts = GameHost.OptionParts;
+using N = PushNotificationsHandler.Notifications;
+
+/// <summary>The options' jobs: volumes, language, notifications and the back key, each from the map or a level.</summary>
+public class OptionsJobTests
+{
+	internal static void Press(Button b)
+	{
+		Assert.True(b.gameObject.activeInHierarchy, b.name + " is not shown");
+		b.onClick.Invoke();
+		Launch.Frames(2);
+	}
+
+	/// <summary>The map's options button opens the panel.</summary>
+	internal static OptionsPanelUI OpenOptions()
+	{
+		Press(Parts.Options);
+		return UnityEngine.Object.FindObjectOfType<OptionsPanelUI>();
+	}
+
+	static PushNotifictionCheckbox Checkbox(OptionsPanelUI options, string groupID)
+	{
+		return Array.Find(options.CheckBoxPlacementObject.GetComponentsInChildren<PushNotifictionCheckbox>(),
+			c => c.LabelText.text == Translation.Translate(groupID));
+	}
+
+	static PushNotificationsManager.ScheduledNotification Scheduled(N n)
+	{
+		return PushNotificationsManager.I.Scheduled.Find(s => s.ID == (int)n);
+	}
+
+	[Fact]
+	public void VolumeChangeSurvivesARestart()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		var options = OpenOptions();
+		options.VolumeMusicSlider.value = 0.25f;
+		options.VolumeSFXSlider.value = 0.5f;
+		// The panel's close button hides it, which saves the settings.
+		options.gameObject.SetActive(false);
+
+		Launch.ToMainMenu();
+		Assert.Equal(0.25f, DataMaster.I.Settings.MusicVolume);
+		Assert.Equal(0.5f, DataMaster.I.Settings.SFXVolume);
+		float db;
+		Assert.True(DataMaster.I.MUSIC_MIXER.GetFloat("musicVol", out db));
+		Assert.Equal(DataMaster.I.MusicVolumeCurviture.Evaluate(0.25f), db);
+		Assert.Equal(0.25f, OpenOptions().VolumeMusicSlider.value);
+	}
+
+	[Fact]
+	public void LanguageSwitchTranslatesTheOpenTexts()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		var options = OpenOptions();
+		Text label = Checkbox(options, "ID_PUSH_GROUP_FUEL").LabelText;
+		Assert.Equal("Fuel tank full", label.text);
+
+		options.OpenLanguageSelection();
+		Press(Parts.Flags[1]);
+		Press(Parts.LanguageConfirm);
+		Assert.Equal("Tank voll", label.text);
+		Assert.Same(Parts.Language.LanguageFlagSprites[1], options.CurrentLanguageImage.sprite);
+		Assert.False(Parts.Language.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void NotificationsOffCancelsTheScheduledOnesAndStaysOff()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		// Spending fuel schedules the notice of the full tank for when the refill is done.
+		PlayerData p = DataMaster.I.CurrentPlayer;
+		Delegator.I.SetFuel(-3, true);
+		Launch.Frames(2);
+		var fuel = Scheduled(N.FuelTankFull);
+		Assert.Equal("Tank full", fuel.Title);
+		Assert.Equal(DataMaster.I.SinceLastFuelOverTime.AddSeconds(3 * (int)p.FillrateFuel), fuel.FireTime, TimeSpan.FromSeconds(2));
+
+		var options = OpenOptions();
+		Checkbox(options, "ID_PUSH_GROUP_FUEL").GetComponent<Toggle>().isOn = false;
+		Assert.Null(Scheduled(N.FuelTankFull));
+		Delegator.I.SetFuel(-1, true);
+		Launch.Frames(2);
+		Assert.Null(Scheduled(N.FuelTankFull));
+
+		Launch.ToMainMenu();
+		Assert.False(Checkbox(OpenOptions(), "ID_PUSH_GROUP_FUEL").GetComponent<Toggle>().isOn);
+	}
+
+	internal static void PressBack()
+	{
+		Input.SetKey("escape", true);
+		Launch.Frames(1);
+		Input.SetKey("escape", false);
+		Launch.Frames(1);
+	}
+
+	[Fact]
+	public void BackKeyClosesTheOpenPopup()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		// The first start asks for the language, then shows the purchases notice.
+		Assert.True(Parts.Language.gameObject.activeSelf);
+		Press(Parts.Flags[0]);
+		Press(Parts.LanguageConfirm);
+		Assert.True(Parts.Notice.gameObject.activeSelf);
+		Launch.Frames(10);
+
+		PressBack();
+		Assert.False(Parts.Notice.gameObject.activeSelf);
+		Assert.Equal(1, PlayerPrefs.GetInt("Consent", 0));
+	}
+}
