@@ -3,8 +3,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The options: the map's options button with the options panel prefab (volume sliders, language flag,
-// notification checkboxes), the language popup, the pause menu's volumes and the back key's pause menu, and the
-// notice popup that the first start shows after the language choice.
+// notification checkboxes), the language popup, the pause menu's volumes and the back key's pause menu, the
+// notice popup that the first start shows after the language choice and the confirm popup the reset asks through.
 public static partial class GameHost
 {
 	/// <summary>The options' buttons and popups, as the player finds them.</summary>
@@ -66,14 +66,24 @@ public static partial class GameHost
 		backPause.OnInactiveEvent.AddListener(() => gameUI.SetPause(true));
 		backPause.OnActiveEvent.AddListener(() => gameUI.SetPause(false));
 
-		// Popups start active: their Start subscribes and hides them.
+		// Popups start active: their Start subscribes and hides them. The back key closes them as their own
+		// answer would: the notice as read, the question (the reset's, and the online part's) as no.
 		var notice = Make("IAPNoticePopup", ui.transform);
 		OptionParts.Notice = Add<GenericPopupUI>(notice);
 		OptionParts.Notice.MyID = "POPUP_IAP_TOS_INFO";
 		OptionParts.Notice.ourUIText = Make("Text", notice.transform).AddComponent<OurUIText>();
 		OptionButton("OkButton", notice.transform, OptionParts.Notice.TryClosePopup);
-		notice.AddComponent<FullScreenUI>();
-		Add<BackUIElement>(notice, "BackUIElement").OnGoBackEvent.AddListener(OptionParts.Notice.TryClosePopup);
+		BackPopup(notice, OptionParts.Notice.TryClosePopup);
+		var confirm = Add<ConfirmPopupUI>(Make("ConfirmPopup", ui.transform));
+		confirm.MyID = "CONFIRM_DEFAULT";
+		confirm.ourUIText = Make("Text", confirm.transform).AddComponent<OurUIText>();
+		BackPopup(confirm.gameObject, confirm.No);
+	}
+
+	static void BackPopup(GameObject popup, UnityAction onBack)
+	{
+		popup.AddComponent<FullScreenUI>();
+		Add<BackUIElement>(popup, "BackUIElement").OnGoBackEvent.AddListener(onBack);
 	}
 
 	static Button OptionButton(string name, Transform parent, UnityAction onClick)

@@ -54,3 +54,26 @@ public class AnalyticsJobTests
 		}
 	}
 }
+
+/// <summary>The rules the events rest on.</summary>
+public class AnalyticsRuleTests
+{
+	[Fact]
+	public void ASentEventLeavesNoFileAndHandsNoDataToTheNext()
+	{
+		string dir = Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		Analytics.SentEvents.Clear();
+		AnalyticsHandler.I.CarBought("CAR_VAN");
+		AnalyticsHandler.I.AdResult(true, "RUSH_SHAVE", 5);
+
+		var car = Analytics.SentEvents[0];
+		Assert.Equal("Garage:BoughtCar:CAR_VAN", car.Key);
+		Assert.Equal(new[] { "value", "level", "installedDaysAgo", "gameTimeMinutes" }, car.Value.Keys);
+		var ad = Analytics.SentEvents[1];
+		Assert.Equal("Ads:Watched:RUSH_SHAVE", ad.Key);
+		Assert.Equal(new[] { "value" }, ad.Value.Keys);
+		Assert.Equal(5.0, ad.Value["value"]);
+		Assert.False(File.Exists(Path.Combine(dir, "Analytics_GameEvents.json")));
+	}
+}

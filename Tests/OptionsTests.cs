@@ -94,6 +94,27 @@ public class OptionsJobTests
 		Assert.False(Checkbox(OpenOptions(), "ID_PUSH_GROUP_FUEL").GetComponent<Toggle>().isOn);
 	}
 
+	[Fact]
+	public void ResetProgressStartsOverOnceConfirmed()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		int coins = DataMaster.I.CurrentPlayer.Coins;
+		Delegator.I.SetCoins(25, true);
+		// The reset button asks first; the back key answers no.
+		DataMaster.I.PlayerProgressResetConfirm();
+		Launch.Frames(10);
+		PressBack();
+		Assert.False(GameHost.OnlineParts.Confirm.gameObject.activeSelf);
+		Assert.Equal(coins + 25, DataMaster.I.CurrentPlayer.Coins);
+
+		DataMaster.I.PlayerProgressResetConfirm();
+		Launch.Frames(10);
+		Press(GameHost.OnlineParts.ConfirmYes);
+		Launch.ToMainMenu();
+		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
+	}
+
 	internal static void PressBack()
 	{
 		Input.SetKey("escape", true);
@@ -117,5 +138,65 @@ public class OptionsJobTests
 		PressBack();
 		Assert.False(Parts.Notice.gameObject.activeSelf);
 		Assert.Equal(1, PlayerPrefs.GetInt("Consent", 0));
+	}
+}
+
+/// <summary>The rules the options rest on.</summary>
+public class OptionsRuleTests
+{
+	[Fact]
+	public void VolumeAtTheSlidersLowEndMutes()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		var options = OptionsJobTests.OpenOptions();
+		options.VolumeSFXSlider.value = 0.01f;
+		float db;
+		Assert.True(DataMaster.I.SFX_MIXER.GetFloat("sfxVolume", out db));
+		Assert.Equal(-80f, db);
+	}
+
+	[Fact]
+	public void LanguageChoiceIsKeptOnTheNextStart()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		OptionsJobTests.Press(Parts.Flags[1]);
+		OptionsJobTests.Press(Parts.LanguageConfirm);
+
+		Launch.ToMainMenu();
+		Assert.Equal(2, Translation.I.CurrentLanguage);
+		Assert.Equal("Kaufen", Translation.Translate("ID_BUY"));
+	}
+
+	[Fact]
+	public void FuelNoticeIsScheduledOnlyOnceTheGameStartedAndWhileTheTankFills()
+	{
+		Launch.NewSaveFolder();
+		GameHost.Boot();
+		Assert.True(GameHost.RunUntil(() => DataMaster.I && DataMaster.I.PlayerDataFinalized && GameHost.StartButton.gameObject.activeInHierarchy && Time.time > 1f));
+		Delegator.I.SetFuel(-3, true);
+		Launch.Frames(2);
+		Assert.Empty(PushNotificationsManager.I.Scheduled);
+
+		GameHost.StartButton.onClick.Invoke();
+		Delegator.I.SetFuel(0, true);
+		Launch.Frames(2);
+		Assert.Contains(PushNotificationsManager.I.Scheduled, s => s.ID == (int)N.FuelTankFull);
+
+		Delegator.I.SetFuel(3, true);
+		Launch.Frames(2);
+		Assert.DoesNotContain(PushNotificationsManager.I.Scheduled, s => s.ID == (int)N.FuelTankFull);
+	}
+
+	[Fact]
+	public void BackKeyOnTheMapNeitherPausesNorLeaves()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		OptionsJobTests.PressBack();
+		Assert.False(Game.I.paused);
+		Assert.False(GameUI.inst.GamePausedPanel.activeSelf);
+		Assert.Equal(GameStates.MainMenu, Game.I.state);
 	}
 }

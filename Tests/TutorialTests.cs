@@ -37,6 +37,8 @@ public class TutorialTests
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
+		// The map settles: its rotaries take their first vehicles, which the caravan step waits for.
+		Launch.Frames(10);
 		for (int i = 0; i < orbs.Length; i++)
 			orbs[i] = new GameObject("Orb" + i);
 		Delegator.I.OnSettingAllowedOrb = i => TutorialManager.I.SetAllowedOrb(orbs[i]);

@@ -1,0 +1,259 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using Facebook.Unity;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class OnlineTests : IDisposable
+{
+	public void Dispose()
+	{
+		PlayGameServices.TestPlayer = null;
+		AccessToken.CurrentAccessToken = null;
+		GameHost.ServerUrl = Launch.Server.Url;
+	}
+
+	static void Until(Func<bool> done) { Assert.True(GameHost.RunUntil(done, 5000)); }
+
+	static string NewAccount() { return "player-" + Guid.NewGuid().ToString("N"); }
+
+	/// <summary>An address where nothing listens, as when the server is down.</summary>
+	static string ClosedPort()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return "http://127.0.0.1:" + port;
+	}
+
+	static string ServerUser { get { return Connection.I.GetServerUserID; } }
+
+	/// <summary>Boots on a new machine and waits for the server save's question (the confirm popup).</summary>
+	static void BootUntilAsked()
+	{
+		Launch.NewSaveFolder();
+		GameHost.Boot();
+		Until(() => GameHost.OnlineParts.Confirm.gameObject.activeSelf);
+		Launch.Frames(5);
+	}
+
+	/// <summary>Taps start on the title screen and runs to the map.</summary>
+	static void TapStart()
+	{
+		Until(() => GameHost.StartButton.gameObject.activeInHierarchy && Time.time > 1f);
+		GameHost.StartButton.onClick.Invoke();
+		Until(() => Game.I.state == GameStates.MainMenu && DataMaster.I.PlayerDataFinalized && !DataMaster.I.IsLoading);
+	}
+
+	/// <summary>Unlocks campaign levels up to last and leaves the app, which saves and uploads.</summary>
+	static void UnlockAndUpload(int last)
+	{
+		for (int level = 2; level <= last; level++)
+			DataMaster.I.UnlockLevel(level);
+		EngineLoop.SendApplicationPause(true);
+		Launch.Frames(1);
+	}
+
+	static string ServerSave { get { return Launch.Server.GetData(ServerUser, "PLAYERDATA"); } }
+
+	[Fact]
+	public void SignInButtonLinksTheAccountToTheServerUserOnEveryMachine()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		Until(() => Connection.I.PlayerIsAuthenticated());
+		string user = ServerUser;
+		Assert.False(Connection.I.IsSigned());
+
+		string account = PlayGameServices.TestPlayer = NewAccount();
+		bool linked = false;
+		Connection.I.GAuthed += reply => linked = true;
+		GameHost.OnlineParts.SignIn.onClick.Invoke();
+		Assert.True(Connection.I.IsSigned());
+		Assert.Equal(account, Connection.I.UserName);
+		Until(() => linked);
+
+		// Signed in, the button asks before signing out.
+		GameHost.OnlineParts.SignIn.onClick.Invoke();
+		Launch.Frames(5);
+		GameHost.OnlineParts.ConfirmYes.onClick.Invoke();
+		Assert.False(Connection.I.IsSigned());
+
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		Until(() => Connection.I.PlayerIsAuthenticated());
+		Assert.Equal(user, ServerUser);
+	}
+
+	[Fact]
+	public void LoginPopupSignsInAndCloses()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		MultiplayerServiceLoginPopup popup = GameHost.OnlineParts.LoginPopup;
+		popup.gameObject.SetActive(true);
+		Assert.Equal("Log in", popup.buttonText.text);
+		Launch.Frames(5);
+
+		PlayGameServices.TestPlayer = NewAccount();
+		GameHost.OnlineParts.PopupLogin.onClick.Invoke();
+		Assert.True(Connection.I.IsSigned());
+		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TestPanelShowsTheServersAuthenticationReply()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		WebTestUI panel = GameHost.OnlineParts.TestPanel;
+		panel.gameObject.SetActive(true);
+
+		panel.SendAuth();
+		Assert.StartsWith("Sending", panel.ResponseText.text);
+		Until(() => panel.ResponseText.text.Contains("\"UserID\""));
+		Assert.Contains("\"UserID\":\"" + ServerUser + "\"", panel.ResponseText.text);
+
+		panel.TrySignIn();
+		Assert.Equal("Failed to sign in: Not signed in", panel.ResponseText.text);
+	}
+
+	[Fact]
+	public void ConnectingPopupWaitsForTheServerAndCancelCloses()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		ConnectionPopup popup = GameHost.OnlineParts.Connecting;
+		UIHelper.OpenChallengeBrowser(true);
+		Assert.True(popup.gameObject.activeSelf);
+		Until(() => !popup.gameObject.activeSelf);
+		Assert.True(GameHost.ChallengeParts.Browser.gameObject.activeSelf);
+
+		GameHost.ServerUrl = ClosedPort();
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		UIHelper.OpenChallengeBrowser(true);
+		Launch.Frames(30);
+		popup = GameHost.OnlineParts.Connecting;
+		Assert.True(popup.gameObject.activeSelf);
+		GameHost.OnlineParts.ConnectingCancel.onClick.Invoke();
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.False(GameHost.ChallengeParts.Browser.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ChallengeResultComesBackInTheServersHighscores()
+	{
+		string id = "MP_" + Guid.NewGuid().ToString("N");
+		long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		Launch.Server.AddChallenge("{\"OBJECT_TYPE\":\"ChalBoatDistance\",\"_id\":\"" + id + "\",\"Name\":\"Server boat\",\"StartTime\":" + (now - 3600000) + ",\"EndTime\":" + (now + 3600000) + "}");
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		Challenge challenge = null;
+		Until(() => (challenge = System.Linq.Enumerable.FirstOrDefault(DataMaster.I.Challenges, c => c._id == id)) != null);
+		Assert.True(challenge.IsMultiplayer);
+
+		bool posted = false, listed = false;
+		challenge.UpdateResult(new ChallengeResultData(123f), c => posted = true);
+		Until(() => posted);
+		challenge.TryGetHighscoresMultiplayer(c => listed = true);
+		Until(() => listed);
+
+		Highscore mine = Assert.Single(challenge.Names);
+		Assert.Equal(ServerUser, mine.PlayerID);
+		Assert.Equal(123f, mine.Score);
+	}
+
+	[Fact]
+	public void SaveUploadsAndANewMachineTakesTheServerCopyWhenAccepted()
+	{
+		PlayGameServices.TestPlayer = NewAccount();
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		UnlockAndUpload(3);
+		int levels = DataMaster.I.CurrentPlayer.UnlockedLevels.Count;
+		Until(() => ServerSave != null);
+		Assert.Contains("\"LevelNumber\":3", ServerSave);
+
+		BootUntilAsked();
+		GameHost.OnlineParts.ConfirmYes.onClick.Invoke();
+		TapStart();
+		Assert.Equal(levels, DataMaster.I.CurrentPlayer.UnlockedLevels.Count);
+	}
+
+	// TryShowServerDataLoaded offers the server copy when it has more unlocked levels; declined, the local save
+	// stays, and no save with fewer levels than the server copy is uploaded over it.
+	[Fact]
+	public void DeclinedServerCopyKeepsTheLocalSaveAndIsNeverOverwrittenByLess()
+	{
+		PlayGameServices.TestPlayer = NewAccount();
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		UnlockAndUpload(4);
+		Until(() => ServerSave != null);
+		string best = ServerSave;
+
+		BootUntilAsked();
+		GameHost.OnlineParts.ConfirmNo.onClick.Invoke();
+		TapStart();
+		Assert.DoesNotContain(DataMaster.I.CurrentPlayer.UnlockedLevels, l => l.LevelNumber == 4);
+		UnlockAndUpload(3);
+		GameHost.RunUntil(() => false, 200);
+		Assert.Equal(best, ServerSave);
+	}
+
+	[Fact]
+	public void WithTheServerDownTheGameStartsOfflineAndSaysSo()
+	{
+		GameHost.ServerUrl = ClosedPort();
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		Assert.True(Connection.I.IsOffline);
+		Assert.False(Connection.I.PlayerIsAuthenticated());
+		Assert.Contains(Launch.Log, l => l.Contains("server unreachable") && l.Contains("playing offline on local data"));
+	}
+
+	// The code keeps a failed upload in the local save and sends it whole with the next upload.
+	[Fact]
+	public void FailedUploadStaysLocalAndTheNextUploadSendsIt()
+	{
+		PlayGameServices.TestPlayer = NewAccount();
+		string dir = Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		string server = Connection.I.ServerUrl;
+		Connection.I.ServerUrl = ClosedPort();
+		UnlockAndUpload(3);
+		Until(() => Connection.I.IsOffline);
+		Assert.Null(ServerSave);
+		Assert.Contains("\"LevelNumber\":3", System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "PLAYER.json")));
+
+		Connection.I.ServerUrl = server;
+		EngineLoop.SendApplicationPause(true);
+		Until(() => ServerSave != null);
+		Assert.Contains("\"LevelNumber\":3", ServerSave);
+	}
+
+	// Facebook's graph API is a stand-in that fails every call, so the post itself can't be made here.
+	[Fact]
+	public void ShareWorthyMomentIsOfferedOnceConsentedAndTheShareGoesToFacebook()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		ShareMessages.ShareCarEvent(ShareMessages.CarEvent.Purchase, "CAR_MINI");
+		Assert.False(WebShare.I.ShowFbShare(true));
+
+		Connection.I.ContinueWithConsent();
+		ShareMessages.ShareCarEvent(ShareMessages.CarEvent.Purchase, "CAR_MINI");
+		Assert.True(WebShare.I.ShowFbShare(true));
+		Assert.Equal("I bought the CAR_MINI!", FbPopupUI.I.MessageText.text);
+
+		AccessToken.CurrentAccessToken = new AccessToken("token", "fb-user");
+		FbPopupUI.I.Share();
+		Launch.Frames(1);
+		Assert.Null(FbPopupUI.I);
+		Assert.Contains("Log: Share failed: Graph API unavailable", Launch.Log);
+	}
+}
