@@ -10,8 +10,6 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class GameHost
 {
-	static GameObject missionPopup;
-
 	static partial void AddRewardParts(GameObject ui)
 	{
 		// The scene's scripts wake once it is built, so their singletons are not set yet.
@@ -40,7 +38,8 @@ public static partial class GameHost
 		});
 		Add<RotaryRewards>(Make("RotaryRewards"), "RotaryRewards").pickUpRewardPrefab = Resources.Load<GameObject>("Rewards/PickUpReward");
 
-		missionPopup = MissionPopup(ui);
+		// Quests finished in a race are paid out at its end, those finished before the launch once the game is up.
+		Add<MissionRewardHelper>(Make("MissionRewardHelper", ui.transform)).popup = MissionPopup(ui);
 
 		Resources.Register("Tutorial/TutorialData", BuildTutorialData);
 		UnityEngine.Object.FindObjectOfType<TutorialManager>().TutorialDataPrefab = Resources.Load<GameObject>("Tutorial/TutorialData");
@@ -50,8 +49,7 @@ public static partial class GameHost
 			story.Prefab = Resources.Load<GameObject>("Tutorial/Story");
 	}
 
-	/// <summary>The map's rotaries, each with its vehicle points, and the helper that pays out finished quests
-	/// when the map is back.</summary>
+	/// <summary>The map's rotaries, each with its vehicle points.</summary>
 	static partial void AddMapRewardParts(GameObject map)
 	{
 		for (int i = 0; i < RotaryHandler.I.numberOfRotarys; i++)
@@ -63,7 +61,6 @@ public static partial class GameHost
 			for (int p = 0; p < RotaryHandler.I.numberOfVehicles; p++)
 				Make("Point" + p, rotary.vehiclePoints.transform);
 		}
-		Add<MissionRewardHelper>(Make("MissionRewardHelper", map.transform)).popup = missionPopup;
 	}
 
 	/// <summary>A reward particle effect for UIParticleHandler, unless another part has given one with this id.</summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The level tools: the cube editor's cell that the first scene's CubeIndexer keeps for the level editors.
+// The level tools: the cube editor's cell, kept by the first scene's CubeIndexer (added with the race parts).
 public static partial class GameHost
 {
 	static partial void AddToolParts(GameObject ui)

@@ -47,14 +47,10 @@ public static partial class GameHost
 	/// <summary>The title screen's start button.</summary>
 	public static Button StartButton;
 
-	/// <summary>Boots and, as the player would, taps start on the title screen; true once the map is up.</summary>
-	public static bool BootToMainMenu()
+	/// <summary>True once the title screen shows its start button and the player's data is in.</summary>
+	public static bool TitleReady()
 	{
-		Boot();
-		if (!RunUntil(() => StartButton && StartButton.gameObject.activeInHierarchy && Time.time > 1f))
-			return false;
-		StartButton.onClick.Invoke();
-		return RunUntil(() => Game.I.state == GameStates.MainMenu && DataMaster.I.PlayerDataFinalized && !DataMaster.I.IsLoading);
+		return StartButton && StartButton.gameObject.activeInHierarchy && Time.time > 1f && DataMaster.I && DataMaster.I.PlayerDataFinalized;
 	}
 
 	/// <summary>

@@ -25,7 +25,7 @@ public static class Program
 			EngineLoop.Frame();
 			ran++;
 			// The player taps start once the title screen shows.
-			if (GameHost.StartButton && GameHost.StartButton.gameObject.activeInHierarchy && Time.time > 1f && Game.I.state == GameStates.Init)
+			if (Game.I && Game.I.state == GameStates.Init && GameHost.TitleReady())
 				GameHost.StartButton.onClick.Invoke();
 			if (Game.I && Game.I.state != last)
 			{

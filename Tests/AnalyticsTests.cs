@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
+using UnityEngine.UI;
 using Xunit;
 using GarageParts = GameHost.GarageParts;
 
@@ -28,30 +29,54 @@ public class AnalyticsJobTests
 		GarageJobTests.Press(GarageParts.CarPopup.BuyButton);
 	}
 
+	/// <summary>From the map's first level node, the player picks the longest chains, closing the tutorial's
+	/// bubbles, until the race is over.</summary>
+	static void RaceLevelOne()
+	{
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
+		RaceJobTests.StartRace(Object.FindObjectOfType<PreScreenRace>());
+		while (Delegator.I.CurrentScene.IsAllowedToPickOrbs)
+		{
+			RaceJobTests.Drag(RaceJobTests.FindChain(7));
+			GameHost.RunUntil(() =>
+			{
+				TutorialPanel bubble = Object.FindObjectOfType<TutorialPanel>();
+				if (TutorialManager.I.TutorialIsBlocking && bubble)
+					bubble.CloseTutorialPanel();
+				return !Delegator.I.CurrentScene.IsAllowedToPickOrbs || (Game.I.playerCanPick && RaceJobTests.Board().Count == 35);
+			}, 1000);
+			Launch.Frames(5);
+		}
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 3000));
+	}
+
 	[Fact]
 	public void EventsWaitInTheirFileAcrossARestartUntilSent()
 	{
 		string dir = Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		Analytics.SentEvents.Clear();
+		// The service takes no events: the car's waits in the file, across a restart.
 		Analytics.enabled = false;
 		try
 		{
 			BuyTheVan();
 			Assert.Equal(new[] { "Garage:BoughtCar:CAR_VAN" }, Waiting(dir));
-
 			Launch.ToMainMenu();
 			Assert.Equal(new[] { "Garage:BoughtCar:CAR_VAN" }, Waiting(dir));
-
-			Analytics.enabled = true;
-			AnalyticsHandler.I.TutorialCompleted();
-			Assert.Equal(new[] { "Garage:BoughtCar:CAR_VAN", "Progress:TutorialCompleted" }, Analytics.SentEvents.Select(e => e.Key));
-			Assert.False(File.Exists(Path.Combine(dir, "Analytics_GameEvents.json")));
 		}
 		finally
 		{
 			Analytics.enabled = true;
 		}
+
+		// With the service back, the level's first event takes the waiting one with it.
+		Analytics.SentEvents.Clear();
+		RaceLevelOne();
+		string[] sent = Analytics.SentEvents.Select(e => e.Key).Where(k => !k.StartsWith("LevelStart")).ToArray();
+		Assert.Equal("Garage:BoughtCar:CAR_VAN", sent[0]);
+		Assert.Contains("LevelEnd:ENGLAND:PlayTime:1", sent);
+		Assert.False(File.Exists(Path.Combine(dir, "Analytics_GameEvents.json")));
 	}
 }
 

@@ -33,11 +33,18 @@ public static class Launch
 			EngineLoop.Frame();
 	}
 
-	/// <summary>Launches the game and runs it to the map.</summary>
+	/// <summary>Launches the game, taps start on the title screen and runs it to the map.</summary>
 	public static void ToMainMenu()
 	{
 		Log.Clear();
-		if (!GameHost.BootToMainMenu())
+		GameHost.Boot();
+		bool ready = GameHost.RunUntil(GameHost.TitleReady);
+		// A player with only the first level open is sent straight into it: this player has won it.
+		if (ready && DataMaster.I.CurrentPlayer.UnlockedLevels.Count == 1)
+			DataMaster.I.UnlockLevel(2);
+		if (ready)
+			GameHost.StartButton.onClick.Invoke();
+		if (!ready || !GameHost.RunUntil(() => Game.I.state == GameStates.MainMenu && !DataMaster.I.IsLoading))
 			throw new InvalidOperationException("the game did not reach the main menu:\n" + string.Join("\n", Log));
 	}
 }

@@ -111,7 +111,9 @@ public class OptionsJobTests
 		DataMaster.I.PlayerProgressResetConfirm();
 		Launch.Frames(10);
 		Press(GameHost.OnlineParts.ConfirmYes);
-		Launch.ToMainMenu();
+		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
+		GameHost.Boot();
+		Assert.True(GameHost.RunUntil(() => DataMaster.I && DataMaster.I.PlayerDataFinalized));
 		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
 	}
 
@@ -124,13 +126,11 @@ public class OptionsJobTests
 	}
 
 	[Fact]
-	public void BackKeyClosesTheOpenPopup()
+	public void BackKeyInARaceClosesThePopupThenPausesAndResumes()
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		// The first start asks for the language, then shows the purchases notice.
-		Assert.True(Parts.Language.gameObject.activeSelf);
-		Press(Parts.Flags[0]);
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
+		GameObject paused = GameUI.inst.GamePausedPanel;
+		// The first start's language choice, confirmed, shows the purchases notice.
 		Press(Parts.LanguageConfirm);
 		Assert.True(Parts.Notice.gameObject.activeSelf);
 		Launch.Frames(10);
@@ -138,6 +138,14 @@ public class OptionsJobTests
 		PressBack();
 		Assert.False(Parts.Notice.gameObject.activeSelf);
 		Assert.Equal(1, PlayerPrefs.GetInt("Consent", 0));
+		Assert.False(Game.I.paused);
+
+		PressBack();
+		Assert.True(Game.I.paused);
+		Assert.True(paused.activeSelf);
+		PressBack();
+		Assert.False(Game.I.paused);
+		Assert.False(paused.activeSelf);
 	}
 }
 

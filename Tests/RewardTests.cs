@@ -138,16 +138,15 @@ public class RewardMissionTests
 	[Fact]
 	public void FinishingLevelOnePaysItsQuestInTheMissionPopup()
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		int coins = DataMaster.I.CurrentPlayer.Coins;
+		PreScreenRace pre = RaceJobTests.OpenLevel(1);
 		Assert.Contains(DataMaster.I.CurrentPlayer.openQuests, q => q.QuestID == "QUEST_LEVEL_1");
-
-		// The race's end reports level 1 finished with one medal.
-		QuestMessages.I.CompletedLevel(1, 1);
 		GameObject popup = MissionRewardHelper.I.popup;
+		Assert.False(popup.activeSelf);
+
+		TutorialTests.PlayToResult(pre);
 		Assert.True(popup.activeSelf);
 		Assert.Empty(DataMaster.I.CurrentPlayer.openQuests);
+		int coins = DataMaster.I.CurrentPlayer.Coins;
 
 		MissionRewardUI ui = popup.GetComponent<MissionRewardUI>();
 		ui.buttons.Single(b => b.reward == MissionRewardUI.Reward.Coin).buttonOn.GetComponent<Button>().onClick.Invoke();

@@ -1,115 +1,148 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// The first level's tutorial, driven by the events that the map, the race and its orb field send
-/// (Game.LoadLevel, GameUILoadingPanel, CubeHandler).
-/// </summary>
+/// <summary>The first level's tutorial, from the map's level node through the race's start and first pick.</summary>
 public class TutorialTests
 {
-	static readonly GameObject[] orbs = new GameObject[2];
-
 	// What the bubble on screen says; null when none is up.
-	static string Shown()
+	internal static string Shown()
 	{
 		TutorialPanel bubble = Object.FindObjectsOfType<TutorialPanel>().SingleOrDefault();
 		return bubble ? bubble.BubbleText.text : null;
 	}
 
-	static string Send(TutorialEventTypes e, int picks = 0)
-	{
-		TutorialManager.I.ShowInGameTutorialMessage(e, picks);
-		Launch.Frames(3);
-		return Shown();
-	}
-
 	// The player taps the bubble's close button, if one is up.
-	static void CloseBubble()
+	internal static void CloseBubble()
 	{
 		Object.FindObjectOfType<TutorialPanel>()?.CloseTutorialPanel();
 		Launch.Frames(1);
 	}
 
-	// A new player on the map; the race's orb field hands the tutorial the orb it asks for, as CubeHandler does.
-	static void NewPlayer()
+	// The player presses the level's start and closes what holds the race; runs until it goes and the board
+	// has settled.
+	static void StartRace(PreScreenRace pre, List<string> shown)
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		// The map settles: its rotaries take their first vehicles, which the caravan step waits for.
-		Launch.Frames(10);
-		for (int i = 0; i < orbs.Length; i++)
-			orbs[i] = new GameObject("Orb" + i);
-		Delegator.I.OnSettingAllowedOrb = i => TutorialManager.I.SetAllowedOrb(orbs[i]);
+		pre.TryStartRace();
+		Launch.Frames(3);
+		shown.Add(Shown());
+		Go(shown);
 	}
 
-	// Level 1 chosen on the map: Game.LoadLevel sets the level and tells the tutorial.
-	static string LoadLevel1()
+	internal static void Go(List<string> shown)
 	{
-		DataMaster.I.CurrentLevel = 1;
-		TutorialManager.I.NewLevelLoaded(1);
+		CloseBubble();
+		Assert.True(GameHost.RunUntil(() => Game.I.gogo && Game.I.playerCanPick && Settled(), 2000));
+		shown.Add(Shown());
+	}
+
+	static bool Settled()
+	{
+		List<Vector3> before = RaceJobTests.Board().Select(o => o.transform.position).ToList();
+		Launch.Frames(5);
+		return before.Count == 35 && before.SequenceEqual(RaceJobTests.Board().Select(o => o.transform.position));
+	}
+
+	// The first pick: the longest chain from the orb the tutorial points at.
+	internal static string Pick()
+	{
+		RaceJobTests.Drag(RaceJobTests.FindChain(7));
 		Launch.Frames(3);
 		return Shown();
 	}
 
-	// A finished pick of the allowed orb, as CubeHandler reports it.
-	static string Pick()
+	// Plays the level to its result, closing the tutorial's bubbles as they hold the race.
+	internal static void PlayToResult(PreScreenRace pre)
 	{
-		TutorialManager.I.CloseTutorialBubble(false, false);
-		return Send(TutorialEventTypes.Pick, 1);
+		StartRace(pre, new List<string>());
+		while (Delegator.I.CurrentScene.IsAllowedToPickOrbs)
+		{
+			RaceJobTests.Drag(RaceJobTests.FindChain(7));
+			GameHost.RunUntil(() => (!TutorialManager.I.TutorialIsBlocking || Closed()) && (!Delegator.I.CurrentScene.IsAllowedToPickOrbs || Settled()), 1000);
+		}
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 3000));
 	}
 
-	static List<string> PlayLevel1()
+	static bool Closed()
 	{
-		var shown = new List<string> { LoadLevel1() };
-		shown.Add(Send(TutorialEventTypes.Before_Start));
 		CloseBubble();
-		shown.Add(Send(TutorialEventTypes.After_Start));
+		return true;
+	}
+
+	static List<string> PlayToFirstPick(PreScreenRace pre)
+	{
+		var shown = new List<string> { Shown() };
+		StartRace(pre, shown);
 		shown.Add(Pick());
-		shown.Add(Send(TutorialEventTypes.Post_Race));
 		return shown;
 	}
 
 	[Fact]
 	public void FirstLevelShowsItsStepsInOrderOnceAndNoneOnTheNextPlay()
 	{
-		NewPlayer();
-		Assert.Equal(new[] { "ID_TUTORIAL_1_WELCOME", "ID_TUTORIAL_1_GOAL", "ID_TUTORIAL_1_PICK", "ID_TUTORIAL_1_WELL_DONE", null }, PlayLevel1());
-		Assert.Equal("15", DataMaster.I.CurrentPlayer.TutorialProgress.Split(',')[0]);
+		Assert.Equal(new[] { "ID_TUTORIAL_1_WELCOME", "ID_TUTORIAL_1_GOAL", "ID_TUTORIAL_1_PICK", "ID_TUTORIAL_1_WELL_DONE" }, PlayToFirstPick(RaceJobTests.OpenLevel(1)));
 		Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Story(Clone)");
 
-		Assert.All(PlayLevel1(), Assert.Null);
-		Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Story(Clone)");
+		DataMaster.I.SavePlayer();
+		Launch.Frames(1);
+		Launch.ToMainMenu();
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
+		Assert.All(PlayToFirstPick(Object.FindObjectOfType<PreScreenRace>()), Assert.Null);
+		Assert.Empty(Object.FindObjectsOfType<Transform>().Where(t => t.name == "Story(Clone)"));
+	}
+}
+
+public class TutorialRuleTests
+{
+	static string Send(TutorialEventTypes e, int picks = 0)
+	{
+		TutorialManager.I.ShowInGameTutorialMessage(e, picks);
+		Launch.Frames(3);
+		return TutorialTests.Shown();
 	}
 
 	[Fact]
 	public void AnEventOtherThanTheNextStepsShowsNothingAndKeepsItsPlace()
 	{
-		NewPlayer();
-		LoadLevel1();
-		CloseBubble();
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		// The map settles: its rotaries take their first vehicles, which the caravan step waits for.
+		Launch.Frames(10);
+		// Level 1 chosen on the map, as Game.LoadLevel tells the tutorial.
+		DataMaster.I.CurrentLevel = 1;
+		TutorialManager.I.NewLevelLoaded(1);
+		Launch.Frames(3);
+		TutorialTests.CloseBubble();
+
 		Assert.Null(Send(TutorialEventTypes.After_Start));
 		Assert.Null(Send(TutorialEventTypes.Pick, 1));
 		Assert.Equal("ID_TUTORIAL_1_GOAL", Send(TutorialEventTypes.Before_Start));
 	}
 
 	[Fact]
-	public void TextBubbleHoldsTheRaceAndThePickStepLetsOnlyItsOrbThrough()
+	public void TextBubbleHoldsTheRaceAndThePickStepTakesOnlyItsOrb()
 	{
-		NewPlayer();
-		LoadLevel1();
-		CloseBubble();
-		Send(TutorialEventTypes.Before_Start);
+		PreScreenRace pre = RaceJobTests.OpenLevel(1);
+		pre.TryStartRace();
+		Launch.Frames(90);
 		Assert.True(TutorialManager.I.TutorialIsBlocking);
-		CloseBubble();
-		Assert.False(TutorialManager.I.TutorialIsBlocking);
+		Assert.False(Game.I.gogo);
 
-		Send(TutorialEventTypes.After_Start);
-		Assert.False(TutorialManager.I.TutorialIsBlocking);
-		Assert.False(TutorialManager.I.IsTouchAllowed(orbs[1]));
-		Assert.True(TutorialManager.I.IsTouchAllowed(orbs[0]));
-		Pick();
-		Assert.True(TutorialManager.I.IsTouchAllowed(orbs[1]));
+		TutorialTests.Go(new List<string>());
+		GameObject allowed = TutorialManager.I.AllowedObject;
+		Assert.NotNull(allowed);
+		List<GameObject> chain = RaceJobTests.FindChain(7);
+		Assert.Same(allowed, chain[0]);
+		// The same chain from its other end: the first orb is not the allowed one, so nothing is picked.
+		RaceJobTests.Drag(Enumerable.Reverse(chain).ToList());
+		Assert.Equal("20", RaceJobTests.MovesLeft());
+		Assert.False(TutorialManager.I.IsTouchAllowed(chain[1]));
+
+		RaceJobTests.Drag(chain);
+		Assert.Equal("19", RaceJobTests.MovesLeft());
+		Assert.Null(TutorialManager.I.AllowedObject);
 	}
 }

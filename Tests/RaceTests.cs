@@ -1,0 +1,221 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>A campaign race, from the map's level node through the orb board to the result.</summary>
+public class RaceJobTests
+{
+	/// <summary>Boots to the map and presses the level's node; returns its pre-screen once it is up.</summary>
+	internal static PreScreenRace OpenLevel(int level)
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == level).button.GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
+		return Object.FindObjectOfType<PreScreenRace>();
+	}
+
+	/// <summary>Presses the pre-screen's start and waits until the orbs can be picked.</summary>
+	internal static void StartRace(PreScreenRace pre)
+	{
+		pre.TryStartRace();
+		Assert.True(GameHost.RunUntil(() => CloseTutorialBubbles() && Game.I.gogo && Game.I.playerCanPick && Settled(), 2000));
+	}
+
+	/// <summary>Level 1 teaches the game: the player closes its bubbles as they come.</summary>
+	static bool CloseTutorialBubbles()
+	{
+		TutorialPanel bubble = Object.FindObjectOfType<TutorialPanel>();
+		if (TutorialManager.I.TutorialIsBlocking && bubble)
+			bubble.CloseTutorialPanel();
+		return true;
+	}
+
+	/// <summary>The orbs resting on the board (not popping, not off it).</summary>
+	internal static List<GameObject> Board()
+	{
+		return CubeHandler.inst.GetComponentsInChildren<CubeDestroyer>().Select(c => c.gameObject)
+			.Where(o => o.transform.localScale.x > 0.99f && Mathf.Abs(o.transform.position.x) < 4f && o.transform.position.y < 3f).ToList();
+	}
+
+	/// <summary>True once the board is full and nothing moves on it.</summary>
+	static bool Settled()
+	{
+		List<Vector3> before = Board().Select(o => o.transform.position).ToList();
+		Launch.Frames(5);
+		return before.Count == 35 && before.SequenceEqual(Board().Select(o => o.transform.position));
+	}
+
+	/// <summary>The moves left that the race's meters show.</summary>
+	internal static string MovesLeft()
+	{
+		return MetersHandler.I.DistanceText.text;
+	}
+
+	/// <summary>The longest chain of one colour (up to max orbs, coins going with any colour), one with a coin
+	/// first; from the orb the tutorial points at, if it does.</summary>
+	internal static List<GameObject> FindChain(int max)
+	{
+		List<GameObject> board = Board();
+		var best = new List<GameObject>();
+		foreach (GameObject start in board.Where(o => !TutorialManager.I.AllowedObject || o == TutorialManager.I.AllowedObject))
+			Extend(new List<GameObject> { start }, board, max, ref best);
+		return best;
+	}
+
+	static int Score(List<GameObject> chain)
+	{
+		if (chain.Count < 3 || chain.All(o => o.tag == "Coin"))
+			return 0;
+		return chain.Count + (chain.Any(o => o.tag == "Coin") ? 100 : 0);
+	}
+
+	static void Extend(List<GameObject> chain, List<GameObject> board, int max, ref List<GameObject> best)
+	{
+		if (Score(chain) > Score(best))
+			best = new List<GameObject>(chain);
+		if (chain.Count == max)
+			return;
+		string colour = chain.Select(o => o.tag).FirstOrDefault(t => t != "Coin");
+		foreach (GameObject o in board)
+		{
+			if (chain.Contains(o) || !Near(o, chain[chain.Count - 1]) || (o.tag != "Coin" && colour != null && o.tag != colour))
+				continue;
+			chain.Add(o);
+			Extend(chain, board, max, ref best);
+			chain.RemoveAt(chain.Count - 1);
+		}
+	}
+
+	internal static bool Near(GameObject a, GameObject b)
+	{
+		return Vector3.Distance(a.transform.position, b.transform.position) < 1.5f;
+	}
+
+	/// <summary>The finger goes down on the first orb, drags over the others and lifts.</summary>
+	internal static void Drag(List<GameObject> orbs)
+	{
+		foreach (GameObject o in orbs)
+		{
+			Input.SetPointer(Camera.main.WorldToScreenPoint(o.transform.position), true);
+			Launch.Frames(1);
+		}
+		Input.SetPointer(Input.mousePosition, false);
+		Launch.Frames(1);
+	}
+
+	[Fact]
+	public void PlayLevelOneFromTheMapToItsResult()
+	{
+		PreScreenRace pre = OpenLevel(1);
+		PlayerData p = DataMaster.I.CurrentPlayer;
+		int coins = p.Coins, gears = p.Gears, fuel = p.Fuel;
+		Assert.False(DataMaster.I.IsLevelUnlocked(2));
+		StartRace(pre);
+
+		int coinsPicked = 0;
+		while (Delegator.I.CurrentScene.IsAllowedToPickOrbs)
+		{
+			List<GameObject> chain = FindChain(7);
+			coinsPicked += chain.Count(o => o.tag == "Coin");
+			Drag(chain);
+			GameHost.RunUntil(() => CloseTutorialBubbles() && (!Delegator.I.CurrentScene.IsAllowedToPickOrbs || Settled()), 1000);
+		}
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && Object.FindObjectOfType<ResultHandlerRace>(), 3000));
+
+		Assert.Equal("1/4", MetersHandler.I.PositionText.text);
+		Assert.Equal(3, DataMaster.I.GetStars(1));
+		Assert.True(DataMaster.I.IsLevelUnlocked(2));
+		Assert.True(coinsPicked > 0);
+		Assert.Equal(coins + coinsPicked, p.Coins);
+		Assert.Equal(gears + 30, p.Gears);
+		Assert.Equal(fuel - DataMaster.I.GetDifficulty(1).FuelCost, p.Fuel);
+	}
+}
+
+/// <summary>The rules a race rests on: chains, the deadlocked board, pausing, the fuel a start needs.</summary>
+public class RaceRuleTests
+{
+	[Fact]
+	public void AChainOfOneColourMovesTheCarAndTheBoardRefills()
+	{
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
+		List<GameObject> chain = RaceJobTests.FindChain(3);
+		Assert.Equal("20", RaceJobTests.MovesLeft());
+
+		RaceJobTests.Drag(chain);
+		Assert.Equal("19", RaceJobTests.MovesLeft());
+		Assert.True(GameHost.RunUntil(() => RaceJobTests.Board().Count == 35 && !RaceJobTests.Board().Intersect(chain).Any(), 1000));
+	}
+
+	[Fact]
+	public void AChainBrokenByAnotherColourOrTooShortPicksNothing()
+	{
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
+		List<GameObject> board = RaceJobTests.Board();
+		List<GameObject> two = RaceJobTests.FindChain(3).Where(o => o.tag != "Coin").Take(2).ToList();
+		GameObject other = board.First(o => o.tag != two[0].tag && o.tag != "Coin" && RaceJobTests.Near(o, two[1]));
+
+		RaceJobTests.Drag(new List<GameObject> { two[0], two[1], other });
+		RaceJobTests.Drag(two);
+		Launch.Frames(60);
+		Assert.Equal(board, RaceJobTests.Board());
+		Assert.Equal("20", RaceJobTests.MovesLeft());
+	}
+
+	[Fact]
+	public void ADeadlockedBoardIsReshuffled()
+	{
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
+		var shown = new List<string>();
+		MessageSystem.OnMessageStop += shown.Add;
+		// In 2 x 2 tiles of the four colours no two neighbours share one: no chain is left.
+		List<GameObject> board = RaceJobTests.Board();
+		foreach (GameObject o in board)
+		{
+			Vector3 cell = o.transform.position + new Vector3(3f, 1.5f);
+			o.tag = GameHost.OrbColours[Mathf.RoundToInt(cell.x) % 2 + 2 * (Mathf.RoundToInt(cell.y) % 2)];
+		}
+		Assert.Empty(RaceJobTests.FindChain(3));
+
+		// As after a pick, the board settles and is checked.
+		Delegator.I.TryCreateMoreCubes();
+		Assert.True(GameHost.RunUntil(() => board.All(o => !o) && RaceJobTests.Board().Count == 35, 2000));
+		Assert.Contains("MSG_DEADLOCK", shown);
+		Assert.NotEmpty(RaceJobTests.FindChain(3));
+		Assert.Equal("20", RaceJobTests.MovesLeft());
+	}
+
+	[Fact]
+	public void APausedRaceTakesNoPicksUntilResumed()
+	{
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
+		List<GameObject> chain = RaceJobTests.FindChain(3);
+		GameUI.inst.RacePanel.GetComponentInChildren<GameUIPauseButton>().SetPause(true);
+		Assert.True(GameUI.inst.GamePausedPanel.activeSelf);
+
+		RaceJobTests.Drag(chain);
+		Assert.Equal("20", RaceJobTests.MovesLeft());
+
+		GameUI.inst.GamePausedPanel.GetComponentInChildren<GameUIPauseButton>().SetPause(false);
+		Assert.False(GameUI.inst.GamePausedPanel.activeSelf);
+		RaceJobTests.Drag(chain);
+		Assert.Equal("19", RaceJobTests.MovesLeft());
+	}
+
+	[Fact]
+	public void WithTooLittleFuelTheRaceDoesNotStartAndTheFuelPopupShows()
+	{
+		PreScreenRace pre = RaceJobTests.OpenLevel(1);
+		DataMaster.I.CurrentPlayer.Fuel = 1;
+
+		pre.TryStartRace();
+		Launch.Frames(120);
+		Assert.True(ShopManager.I.FuelShopPanel.GetComponent<GameUIOutOfFuelPanel>().gameObject.activeInHierarchy);
+		Assert.False(Game.I.gogo);
+		Assert.Equal(GameStates.GameLoad, Game.I.state);
+		Assert.Equal(1, DataMaster.I.CurrentPlayer.Fuel);
+	}
+}
