@@ -46,7 +46,7 @@ public class TutorialTests
 	}
 
 	// The first pick: the longest chain from the orb the tutorial points at.
-	internal static string Pick()
+	static string Pick()
 	{
 		RaceJobTests.Drag(RaceJobTests.FindChain(7));
 		Launch.Frames(3);
@@ -60,15 +60,14 @@ public class TutorialTests
 		while (Delegator.I.CurrentScene.IsAllowedToPickOrbs)
 		{
 			RaceJobTests.Drag(RaceJobTests.FindChain(7));
-			GameHost.RunUntil(() => (!TutorialManager.I.TutorialIsBlocking || Closed()) && (!Delegator.I.CurrentScene.IsAllowedToPickOrbs || Settled()), 1000);
+			GameHost.RunUntil(() =>
+			{
+				if (TutorialManager.I.TutorialIsBlocking)
+					CloseBubble();
+				return !Delegator.I.CurrentScene.IsAllowedToPickOrbs || Settled();
+			}, 1000);
 		}
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 3000));
-	}
-
-	static bool Closed()
-	{
-		CloseBubble();
-		return true;
 	}
 
 	static List<string> PlayToFirstPick(PreScreenRace pre)
@@ -91,7 +90,7 @@ public class TutorialTests
 		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
 		Assert.All(PlayToFirstPick(Object.FindObjectOfType<PreScreenRace>()), Assert.Null);
-		Assert.Empty(Object.FindObjectsOfType<Transform>().Where(t => t.name == "Story(Clone)"));
+		Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "Story(Clone)");
 	}
 }
 
@@ -107,15 +106,9 @@ public class TutorialRuleTests
 	[Fact]
 	public void AnEventOtherThanTheNextStepsShowsNothingAndKeepsItsPlace()
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		// The map settles: its rotaries take their first vehicles, which the caravan step waits for.
-		Launch.Frames(10);
-		// Level 1 chosen on the map, as Game.LoadLevel tells the tutorial.
-		DataMaster.I.CurrentLevel = 1;
-		TutorialManager.I.NewLevelLoaded(1);
-		Launch.Frames(3);
+		RaceJobTests.OpenLevel(1);
 		TutorialTests.CloseBubble();
+		// Events as the race and its orb field send them, out of the steps' order.
 
 		Assert.Null(Send(TutorialEventTypes.After_Start));
 		Assert.Null(Send(TutorialEventTypes.Pick, 1));
