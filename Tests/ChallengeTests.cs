@@ -57,23 +57,31 @@ public class ChallengeModeTests
 
 	static UIHelper.ChallengePanels Panels(string type) => Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == type);
 
+	/// <summary>From the map: the browser's card of the first challenge of type T, its rival list's race button; the
+	/// pre-screen that this opens.</summary>
+	internal static ChallengePreScreenBase OpenPreScreen<T>(out Challenge challenge) where T : Challenge
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
+		ChallengeElement card = GameHost.ChallengeParts.Browser.activeElements.Select(e => e.Element).First(e => e._Challenge is T);
+		challenge = card._Challenge;
+		card.OnChallengeClicked();
+		HighscorePanel rivals = Panels(typeof(T).BaseType.Name).RivalList;
+		Assert.True(GameHost.RunUntil(() => Delegator.I.CurrentScene != null && !DataMaster.I.IsLoading && rivals.gameObject.activeSelf, 300));
+		rivals.LoadRace();
+		return Panels(typeof(T).Name).PreScreen;
+	}
+
 	/// <summary>
 	/// Opens the challenge from the browser, starts it, plays it, continues after its end, then moves its week
 	/// into the past, launches again and opens the browser, which pays its rewards.
 	/// </summary>
 	static void PlayWeekAndClaim<T>(Action<SceneBase> play, Action<float> checkScore, int coins, int gears) where T : Challenge
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		GameHost.ChallengeParts.MapButton.onClick.Invoke();
-		ChallengeElement card = GameHost.ChallengeParts.Browser.activeElements.Select(e => e.Element).First(e => e._Challenge is T);
-		Challenge challenge = card._Challenge;
-		card.OnChallengeClicked();
+		Challenge challenge;
+		ChallengePreScreenBase preScreen = OpenPreScreen<T>(out challenge);
 		HighscorePanel rivals = Panels(typeof(T).BaseType.Name).RivalList;
-		Assert.True(GameHost.RunUntil(() => Delegator.I.CurrentScene != null && !DataMaster.I.IsLoading && rivals.gameObject.activeSelf, 300));
-
-		rivals.LoadRace();
-		ChallengePreScreenBase preScreen = Panels(typeof(T).Name).PreScreen;
 		int fuel = DataMaster.I.CurrentPlayer.Fuel;
 		preScreen.TryStartRace();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 200));
@@ -164,15 +172,8 @@ public class ChallengeRuleTests
 	[Fact]
 	public void AStartIsRefusedWithTooLittleFuelOrTooLittleTimeLeft()
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		GameHost.ChallengeParts.MapButton.onClick.Invoke();
-		ChallengeElement card = GameHost.ChallengeParts.Browser.activeElements.Select(e => e.Element).First(e => e._Challenge is ChalBoatDistance);
-		Challenge challenge = card._Challenge;
-		card.OnChallengeClicked();
-		Assert.True(GameHost.RunUntil(() => Delegator.I.CurrentScene != null && !DataMaster.I.IsLoading, 300));
-		Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "Boat").RivalList.LoadRace();
-		var preScreen = Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "ChalBoatDistance").PreScreen;
+		Challenge challenge;
+		ChallengePreScreenBase preScreen = ChallengeModeTests.OpenPreScreen<ChalBoatDistance>(out challenge);
 
 		Delegator.I.SetFuel(challenge.FuelCost - 1 - DataMaster.I.CurrentPlayer.Fuel);
 		preScreen.TryStartRace();

@@ -57,16 +57,8 @@ public class ToolTests
 	[Fact]
 	public void DebugEndChallengeEndsTheRunningChallengeWithItsResult()
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		GameHost.ChallengeParts.MapButton.onClick.Invoke();
-		ChallengeElement card = GameHost.ChallengeParts.Browser.activeElements.Select(e => e.Element).First(e => e._Challenge is ChalTrackTorTimed);
-		card.OnChallengeClicked();
-		UIHelper.ChallengePanels panels = System.Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "ChalTrackTorTimed");
-		HighscorePanel rivals = System.Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "TrackTor").RivalList;
-		Assert.True(GameHost.RunUntil(() => Delegator.I.CurrentScene != null && !DataMaster.I.IsLoading && rivals.gameObject.activeSelf, 300));
-		rivals.LoadRace();
-		panels.PreScreen.TryStartRace();
+		Challenge challenge;
+		ChallengeModeTests.OpenPreScreen<ChalTrackTorTimed>(out challenge).TryStartRace();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 200));
 
 		new GameObject("Debug").AddComponent<DebugEndChallenge>().EndCurrentChallenge();
