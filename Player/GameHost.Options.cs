@@ -10,7 +10,7 @@ public static partial class GameHost
 	/// <summary>The options' buttons and popups, as the player finds them.</summary>
 	public static class OptionParts
 	{
-		public static Button Options, LanguageConfirm, LanguageCancel;
+		public static Button Options, LanguageConfirm;
 		public static Button[] Flags;
 		public static LanguageSelectionPopup Language;
 		public static GenericPopupUI Notice;
@@ -52,8 +52,7 @@ public static partial class GameHost
 			OptionParts.Flags[i] = OptionButton("Flag" + number, language.transform, () => language.SelectLanguage(number));
 		}
 		OptionParts.LanguageConfirm = OptionButton("ConfirmButton", language.transform, language.Confirm);
-		OptionParts.LanguageCancel = OptionButton("CancelButton", language.transform, language.Cancel);
-		language.CancelButton = OptionParts.LanguageCancel.gameObject;
+		language.CancelButton = OptionButton("CancelButton", language.transform, language.Cancel).gameObject;
 		language.ConsentAgeRoot = Make("ConsentAge", language.transform);
 		ui.GetComponent<UIHelper>().LanguageSelectionPopup = OptionParts.Language = language;
 

@@ -15,6 +15,15 @@ public class OptionsJobTests
 		Launch.Frames(2);
 	}
 
+	/// <summary>The device's back key (Escape), pressed and let go.</summary>
+	internal static void PressBack()
+	{
+		Input.SetKey("escape", true);
+		Launch.Frames(1);
+		Input.SetKey("escape", false);
+		Launch.Frames(1);
+	}
+
 	/// <summary>The map's options button opens the panel.</summary>
 	internal static OptionsPanelUI OpenOptions()
 	{
@@ -115,14 +124,6 @@ public class OptionsJobTests
 		GameHost.Boot();
 		Assert.True(GameHost.RunUntil(() => DataMaster.I && DataMaster.I.PlayerDataFinalized));
 		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
-	}
-
-	internal static void PressBack()
-	{
-		Input.SetKey("escape", true);
-		Launch.Frames(1);
-		Input.SetKey("escape", false);
-		Launch.Frames(1);
 	}
 
 	[Fact]
