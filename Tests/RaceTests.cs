@@ -155,8 +155,12 @@ public class RaceRuleTests
 	{
 		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
 		List<GameObject> board = RaceJobTests.Board();
-		List<GameObject> two = RaceJobTests.FindChain(3).Where(o => o.tag != "Coin").Take(2).ToList();
-		GameObject other = board.First(o => o.tag != two[0].tag && o.tag != "Coin" && RaceJobTests.Near(o, two[1]));
+		// From the orb a chain may start at: a second of its colour, then one of another colour beside that.
+		GameObject first = RaceJobTests.FindChain(3).First(o => o.tag != "Coin");
+		GameObject other = null;
+		GameObject second = board.First(x => x != first && x.tag == first.tag && RaceJobTests.Near(x, first)
+			&& (other = board.FirstOrDefault(o => o.tag != first.tag && o.tag != "Coin" && RaceJobTests.Near(o, x))) != null);
+		var two = new List<GameObject> { first, second };
 
 		RaceJobTests.Drag(new List<GameObject> { two[0], two[1], other });
 		RaceJobTests.Drag(two);

@@ -78,6 +78,7 @@ namespace UnityEngine
 			SceneManager.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reload();
+			Random.InitState(1); // each launch draws the same sequence, so runs repeat
 			OpenedUrls.Clear();
 			QuitRequested = false;
 			s_QuitSent = false;
