@@ -38,6 +38,12 @@ public static class Launch
 	{
 		Log.Clear();
 		GameHost.Boot();
+		TapStart();
+	}
+
+	/// <summary>Taps start once the title screen is ready and runs to the map.</summary>
+	public static void TapStart()
+	{
 		bool ready = GameHost.RunUntil(GameHost.TitleReady);
 		// A player with only the first level open is sent straight into it: this player has won it.
 		if (ready && DataMaster.I.CurrentPlayer.UnlockedLevels.Count == 1)

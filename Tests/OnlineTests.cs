@@ -40,14 +40,6 @@ public class OnlineTests : IDisposable
 		Launch.Frames(5);
 	}
 
-	/// <summary>Taps start on the title screen and runs to the map.</summary>
-	static void TapStart()
-	{
-		Until(() => GameHost.StartButton.gameObject.activeInHierarchy && Time.time > 1f);
-		GameHost.StartButton.onClick.Invoke();
-		Until(() => Game.I.state == GameStates.MainMenu && DataMaster.I.PlayerDataFinalized && !DataMaster.I.IsLoading);
-	}
-
 	/// <summary>Unlocks campaign levels up to last and leaves the app, which saves and uploads.</summary>
 	static void UnlockAndUpload(int last)
 	{
@@ -180,7 +172,7 @@ public class OnlineTests : IDisposable
 
 		BootUntilAsked();
 		GameHost.OnlineParts.ConfirmYes.onClick.Invoke();
-		TapStart();
+		Launch.TapStart();
 		Assert.Equal(levels, DataMaster.I.CurrentPlayer.UnlockedLevels.Count);
 	}
 
@@ -198,7 +190,7 @@ public class OnlineTests : IDisposable
 
 		BootUntilAsked();
 		GameHost.OnlineParts.ConfirmNo.onClick.Invoke();
-		TapStart();
+		Launch.TapStart();
 		Assert.DoesNotContain(DataMaster.I.CurrentPlayer.UnlockedLevels, l => l.LevelNumber == 4);
 		UnlockAndUpload(3);
 		GameHost.RunUntil(() => false, 200);

@@ -109,11 +109,15 @@ public class RaceJobTests
 	[Fact]
 	public void PlayLevelOneFromTheMapToItsResult()
 	{
-		PreScreenRace pre = OpenLevel(1);
+		// A new player taps start on the title screen; with only the first level open, the map sends them into it.
+		Launch.NewSaveFolder();
+		GameHost.Boot();
+		Assert.True(GameHost.RunUntil(GameHost.TitleReady));
 		PlayerData p = DataMaster.I.CurrentPlayer;
 		int coins = p.Coins, gears = p.Gears, fuel = p.Fuel;
-		Assert.False(DataMaster.I.IsLevelUnlocked(2));
-		StartRace(pre);
+		Assert.Single(p.UnlockedLevels);
+		GameHost.StartButton.onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => CloseTutorialBubbles() && Game.I.gogo && Game.I.playerCanPick && Settled(), 2000));
 
 		int coinsPicked = 0;
 		while (Delegator.I.CurrentScene.IsAllowedToPickOrbs)

@@ -60,12 +60,15 @@ public class LevelNodeHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Re-reads every node's unlock state and flag from the player data.
+	/// Re-reads every node's unlock state and flag from the player data, in which a start node is unlocked as
+	/// LevelNode.Start does (the data loaded since may lack it).
 	/// </summary>
 	public void RefreshNodes()
 	{
 		foreach (LevelNode node in Nodes.ToArray())
 		{
+			if (node.StartNode && !DataMaster.I.IsLevelUnlocked(node.Data.LevelNumber))
+				DataMaster.I.UnlockLevel(node.Data.LevelNumber);
 			node.LoadNode(node.Data);
 			node.UpdateFlag();
 		}
