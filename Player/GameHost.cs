@@ -103,6 +103,7 @@ public static partial class GameHost
 	static partial void RegisterChallengeScenes();
 	static partial void RegisterGarageScenes();
 	static partial void AddRaceParts(GameObject ui);
+	static partial void AddMoreMovesParts(GameObject ui);
 	static partial void AddChallengeParts(GameObject ui);
 	static partial void AddGarageParts(GameObject ui);
 	static partial void AddShopParts(GameObject ui);
@@ -181,6 +182,7 @@ public static partial class GameHost
 		Add<PushNotificationsHandler>(Make("PushNotificationsHandler"), "PushNotificationsHandler");
 
 		AddRaceParts(ui);
+		AddMoreMovesParts(ui);
 		AddChallengeParts(ui);
 		AddGarageParts(ui);
 		AddShopParts(ui);

@@ -227,3 +227,23 @@ public class RaceRuleTests
 		Assert.Equal(1, DataMaster.I.CurrentPlayer.Fuel);
 	}
 }
+
+/// <summary>A race that runs out of moves while behind offers more moves for coins.</summary>
+public class RaceMovesTests
+{
+	[Fact]
+	public void ProbeBuy()
+	{
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
+		var race = (RaceScene)Delegator.I.CurrentScene;
+		race.raceData.RaceMoves = 1;
+		RaceJobTests.Drag(RaceJobTests.FindChain(3));
+		BuyMoreMovesDialog dialog = UIHelper.I.BuyMoreMovesDialog;
+		System.Console.WriteLine("PROBE active " + dialog.gameObject.activeSelf + " pos " + MetersHandler.I.PositionText.text + " moves " + RaceJobTests.MovesLeft() + " coins " + DataMaster.I.CurrentPlayer.Coins);
+		DataMaster.I.CurrentPlayer.Coins = 100;
+		dialog.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
+		System.Console.WriteLine("PROBE after active " + dialog.gameObject.activeSelf + " coins " + DataMaster.I.CurrentPlayer.Coins + " pick " + race.IsAllowedToPickOrbs + " moves " + RaceJobTests.MovesLeft());
+		Launch.Frames(300);
+		System.Console.WriteLine("PROBE later state " + Game.I.state + " pick " + race.IsAllowedToPickOrbs + " t " + Time.time);
+	}
+}
