@@ -19,6 +19,6 @@ public static partial class GameHost
 		dialog.ToggleOrbsGroup = orbs.AddComponent<UIGroupFader>();
 		Make("BuyButton", go.transform).AddComponent<Button>().onClick.AddListener(dialog.BuyMoreMoves);
 		Make("GiveUpButton", go.transform).AddComponent<Button>().onClick.AddListener(dialog.IGiveUp);
-		UIHelper.I.BuyMoreMovesDialog = dialog;
+		ui.GetComponent<UIHelper>().BuyMoreMovesDialog = dialog;
 	}
 }

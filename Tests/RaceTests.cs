@@ -25,7 +25,7 @@ public class RaceJobTests
 	}
 
 	/// <summary>Level 1 teaches the game: the player closes its bubbles as they come.</summary>
-	static bool CloseTutorialBubbles()
+	internal static bool CloseTutorialBubbles()
 	{
 		TutorialPanel bubble = Object.FindObjectOfType<TutorialPanel>();
 		if (TutorialManager.I.TutorialIsBlocking && bubble)
@@ -231,19 +231,46 @@ public class RaceRuleTests
 /// <summary>A race that runs out of moves while behind offers more moves for coins.</summary>
 public class RaceMovesTests
 {
-	[Fact]
-	public void ProbeBuy()
+	/// <summary>Level 1 with one move left and every rival a race length ahead: the last pick leaves the car 4th
+	/// and the dialog comes up.</summary>
+	static RaceScene LastMoveBehind()
 	{
 		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
 		var race = (RaceScene)Delegator.I.CurrentScene;
 		race.raceData.RaceMoves = 1;
+		for (int i = 0; i < race.rivalPosition.Count; i++)
+			race.rivalPosition[i] += new Vector2(race.raceData.RaceLength, 0f);
 		RaceJobTests.Drag(RaceJobTests.FindChain(3));
-		BuyMoreMovesDialog dialog = UIHelper.I.BuyMoreMovesDialog;
-		System.Console.WriteLine("PROBE active " + dialog.gameObject.activeSelf + " pos " + MetersHandler.I.PositionText.text + " moves " + RaceJobTests.MovesLeft() + " coins " + DataMaster.I.CurrentPlayer.Coins);
+		Assert.Equal("4/4", MetersHandler.I.PositionText.text);
+		Assert.True(UIHelper.I.BuyMoreMovesDialog.gameObject.activeSelf);
+		return race;
+	}
+
+	[Fact]
+	public void DecliningMoreMovesEndsTheRaceUnqualified()
+	{
+		LastMoveBehind();
+		UIHelper.I.BuyMoreMovesDialog.transform.Find("GiveUpButton").GetComponent<Button>().onClick.Invoke();
+
+		Assert.False(UIHelper.I.BuyMoreMovesDialog.gameObject.activeSelf);
+		ResultHandlerRace result = null;
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && (result = Object.FindObjectOfType<ResultHandlerRace>()), 3000));
+		Assert.True(result.Reached3rdNo.activeSelf);
+		Assert.Equal(0, DataMaster.I.GetStars(1));
+	}
+
+	[Fact]
+	public void BuyingMoreMovesTakesTheCoinsAndTheRaceGoesOn()
+	{
+		RaceScene race = LastMoveBehind();
 		DataMaster.I.CurrentPlayer.Coins = 100;
-		dialog.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
-		System.Console.WriteLine("PROBE after active " + dialog.gameObject.activeSelf + " coins " + DataMaster.I.CurrentPlayer.Coins + " pick " + race.IsAllowedToPickOrbs + " moves " + RaceJobTests.MovesLeft());
+		UIHelper.I.BuyMoreMovesDialog.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
+
+		Assert.Equal(70, DataMaster.I.CurrentPlayer.Coins);
 		Launch.Frames(300);
-		System.Console.WriteLine("PROBE later state " + Game.I.state + " pick " + race.IsAllowedToPickOrbs + " t " + Time.time);
+		Assert.NotEqual(GameStates.GameOver, Game.I.state);
+		Assert.True(GameHost.RunUntil(() => RaceJobTests.CloseTutorialBubbles() && race.IsAllowedToPickOrbs && RaceJobTests.Board().Count == 35, 1000));
+		RaceJobTests.Drag(RaceJobTests.FindChain(3));
+		Assert.Equal("9", RaceJobTests.MovesLeft());
 	}
 }

@@ -396,15 +396,16 @@ public class RaceScene : SceneBase
 
     public void BuyMoreMoves(int moveCount)
     {
+        // The bought amount becomes the remaining distance, which cancels the waiting finish.
+        currentDistance = moveCount;
         if (DataMaster.I.CountMovesInsteadOrbs)
         {
             raceData.RaceMoves += moveCount;
         }
         else
         {
-            // In distance mode the bought amount becomes the remaining distance, and the race
-            // length grows by the same amount so progress fractions stay within 0..1.
-            currentDistance = moveCount;
+            // In distance mode the race length grows by the bought amount so progress fractions
+            // stay within 0..1.
             raceData.RaceLength += moveCount;
         }
 
