@@ -114,7 +114,7 @@ public static partial class GameHost
 	static partial void AddMapParts(GameObject map);
 	static partial void AddMapRewardParts(GameObject map);
 
-	/// <summary>A new object with its inspector values read from Resources/Scenes/[name].json, if there.</summary>
+	/// <summary>A new object of the scene being built, under parent if one is given.</summary>
 	public static GameObject Make(string name, Transform parent = null)
 	{
 		var go = new GameObject(name);
@@ -123,7 +123,7 @@ public static partial class GameHost
 		return go;
 	}
 
-	/// <summary>Adds T and overwrites its fields from Resources/Scenes/[data].json when that file exists.</summary>
+	/// <summary>Adds T and, when data is named, overwrites its fields from Resources/Scenes/[data].json.</summary>
 	public static T Add<T>(GameObject go, string data = null) where T : Component
 	{
 		T c = go.AddComponent<T>();
