@@ -1,71 +1,55 @@
 using System;
 
 /// <summary>
-/// Names the challenge class whose how-to popup explains this challenge.
+/// An attribute that names a class; each kind below says what the named class is for.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class)]
-public class HowToAttribute : Attribute
+public abstract class NamedTypeAttribute : Attribute
 {
 	public readonly Type Type;
 
-	public HowToAttribute(Type type)
+	protected NamedTypeAttribute(Type type)
 	{
 		Type = type;
 	}
+}
+
+/// <summary>
+/// Names the challenge class whose how-to popup explains this challenge.
+/// </summary>
+public class HowToAttribute : NamedTypeAttribute
+{
+	public HowToAttribute(Type type) : base(type) { }
 }
 
 /// <summary>
 /// Names the challenge class whose pre-screen opens before this challenge.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class)]
-public class PreScreenAttribute : Attribute
+public class PreScreenAttribute : NamedTypeAttribute
 {
-	public readonly Type Type;
-
-	public PreScreenAttribute(Type type)
-	{
-		Type = type;
-	}
+	public PreScreenAttribute(Type type) : base(type) { }
 }
 
 /// <summary>
 /// Names the challenge class whose card (a ChallengeElement) shows this challenge in the browser.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class)]
-public class ChallengeElementAttribute : Attribute
+public class ChallengeElementAttribute : NamedTypeAttribute
 {
-	public readonly Type Type;
-
-	public ChallengeElementAttribute(Type type)
-	{
-		Type = type;
-	}
+	public ChallengeElementAttribute(Type type) : base(type) { }
 }
 
 /// <summary>
 /// Names the challenge family whose highscore list (rival list) shows its scores.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class)]
-public class HighScoreListAttribute : Attribute
+public class HighScoreListAttribute : NamedTypeAttribute
 {
-	public readonly Type Type;
-
-	public HighScoreListAttribute(Type type)
-	{
-		Type = type;
-	}
+	public HighScoreListAttribute(Type type) : base(type) { }
 }
 
 /// <summary>
 /// Lists a game mode asset class under its own type, for picking it in the editor.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class)]
-public class ListerAttribute : Attribute
+public class ListerAttribute : NamedTypeAttribute
 {
-	public readonly Type Type;
-
-	public ListerAttribute(Type type)
-	{
-		Type = type;
-	}
+	public ListerAttribute(Type type) : base(type) { }
 }

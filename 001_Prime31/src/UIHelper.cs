@@ -132,19 +132,19 @@ public class UIHelper : MonoBehaviour
 
 	public static ChallengeElement LoadChallengeElement(Challenge challenge)
 	{
-		return Instantiate(panelsFor<ChallengeElementAttribute>(challenge, a => a.Type).Element);
+		return Instantiate(panelsFor<ChallengeElementAttribute>(challenge).Element);
 	}
 
 	public static HowToPopup LoadChallengeHowTo(Challenge challenge)
 	{
-		HowToPopup howTo = panelsFor<HowToAttribute>(challenge, a => a.Type).HowTo;
+		HowToPopup howTo = panelsFor<HowToAttribute>(challenge).HowTo;
 		howTo.Setup(challenge);
 		return howTo;
 	}
 
 	public static void LoadChallengePreScreen(Challenge challenge)
 	{
-		panelsFor<PreScreenAttribute>(challenge, a => a.Type).PreScreen.Setup(challenge);
+		panelsFor<PreScreenAttribute>(challenge).PreScreen.Setup(challenge);
 	}
 
 	public static void LoadChallengeRivalList(Challenge challenge)
@@ -186,17 +186,17 @@ public class UIHelper : MonoBehaviour
 
 	static HighscorePanel rivalList(Challenge challenge)
 	{
-		return panelsFor<HighScoreListAttribute>(challenge, a => a.Type).RivalList;
+		return panelsFor<HighScoreListAttribute>(challenge).RivalList;
 	}
 
 	/// <summary>
 	/// The entry for the class that the challenge's attribute names, or for its own class when it
 	/// has no such attribute.
 	/// </summary>
-	static ChallengePanels panelsFor<T>(Challenge challenge, Func<T, Type> named) where T : Attribute
+	static ChallengePanels panelsFor<T>(Challenge challenge) where T : NamedTypeAttribute
 	{
 		var attribute = (T)Attribute.GetCustomAttribute(challenge.GetType(), typeof(T), true);
-		Type type = attribute != null ? named(attribute) : challenge.GetType();
+		Type type = attribute != null ? attribute.Type : challenge.GetType();
 		ChallengePanels panels = I.Challenges == null ? null : Array.Find(I.Challenges, p => p.ChallengeType == type.Name || p.ChallengeType == type.FullName);
 		if (panels == null)
 			throw new ArgumentException("No challenge panels for " + type);
