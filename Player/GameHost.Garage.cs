@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -11,13 +12,14 @@ public static partial class GameHost
 	/// <summary>The garage's buttons and popups, as the player finds them.</summary>
 	public static class GarageParts
 	{
-		public static Button Enter, TabCars, TabGenerals, TabTricks, FuelTank, FillRate, TrickBuy, Back;
+		public static Button Enter, TabCars, TabGenerals, TabTricks, TrickBuy, Back;
 		public static GarageCustomInfo Generals, Tricks;
 		public static BuyCarPopup CarPopup;
 		public static BuyGenericPopup GenericPopup;
 		public static TrickPopupUI TrickPopup;
 		public static BuyMechanicPopup MechanicPopup;
 		public static GenericPopupUI NoCoins, NoGears;
+		public static RushPopup RushPopup;
 	}
 
 	static partial void RegisterGarageScenes()
@@ -68,26 +70,38 @@ public static partial class GameHost
 		{
 			var carButton = Add<CarButton>(Make(car.Data.ID, cars.transform));
 			carButton.CarID = car.Data.ID;
-			carButton.gameObject.AddComponent<Button>().onClick.AddListener(carButton.OnClick);
+			UnityEventTools.AddVoidPersistentListener(carButton.gameObject.AddComponent<Button>().onClick, carButton.OnClick);
 		}
 
+		// Each list holds a button per item that selects it; the panel and its buy, upgrade and rush buttons follow.
 		GarageParts.Generals = GarageCustom(generals);
-		// The rush button opens the popup that the upgrade's own GiveRushPopup names.
-		GarageParts.Generals.RushButton = GarageButton("RushButton", generals.transform, () => GarageParts.Generals.Object.GiveRushPopup());
+		foreach (IGeneralUpgrade upgrade in DataMaster.I.GeneralUpgrades)
+		{
+			if (upgrade is ICustom)
+				GarageItem(upgrade.GetObjectID(), generals);
+		}
+		// The rush button opens the rush popup, whose own button rushes the selected upgrade. The popup wakes with
+		// its panel, so that its button follows the selection, and the tab closes it.
+		var rushPopup = Add<RushPopup>(Make("RushPopup", generals.transform));
+		GarageEvent<GarageEventRush>("RushButton", rushPopup.gameObject).GetComponent<GarageEventRush>().Popup = rushPopup;
+		GarageButton("CloseButton", rushPopup.transform, rushPopup.ClosePopup);
+		UnityEventTools.AddBoolPersistentListener(GarageParts.TabGenerals.onClick, rushPopup.gameObject.SetActive, false);
+		GarageParts.Generals.RushButton = GarageButton("RushButton", generals.transform, null);
+		UnityEventTools.AddBoolPersistentListener(GarageParts.Generals.RushButton.onClick, rushPopup.gameObject.SetActive, true);
+		GarageParts.RushPopup = rushPopup;
 		GaragePlaceholders(GarageParts.Generals);
-		// A general upgrade in the list shows itself in the preview and selects itself for the buttons.
-		GarageParts.FuelTank = GarageButton("FuelTank", generals.transform, () => GarageSelect(DataMaster.I.CurrentPlayer.MaxFuel));
-		GarageParts.FillRate = GarageButton("FillRate", generals.transform, () => GarageSelect(DataMaster.I.CurrentPlayer.FillrateFuel));
 
 		GarageParts.Tricks = GarageCustom(tricks);
 		GarageParts.Tricks.PreviewType = PREVIEW_TYPE.CHEAP_TRICK;
 		GaragePlaceholders(GarageParts.Tricks);
+		foreach (CheapTrick trick in Delegator.I.TryGetTrickDataContainer().TrickPriceData.Tricks)
+			GarageItem(trick.TrickID, tricks);
 	}
 
-	static void GarageSelect(IGeneralUpgrade upgrade)
+	/// <summary>A list entry that selects the item with the given id.</summary>
+	static void GarageItem(string id, GameObject panel)
 	{
-		Delegator.I.UpdateGarageCustomPreview?.Invoke(upgrade);
-		Delegator.I.ObjectSelected(upgrade.GetObjectID());
+		UnityEventTools.AddStringPersistentListener(GarageButton(id, panel.transform, null).onClick, Delegator.I.ObjectSelected, id);
 	}
 
 	static GarageCustomInfo GarageCustom(GameObject panel)
@@ -110,12 +124,10 @@ public static partial class GameHost
 	/// <summary>A tab button that shows its panel and hides the others.</summary>
 	static Button GarageTab<T>(GameObject parent, GameObject show, params GameObject[] hide) where T : GarageTabBase
 	{
-		var tab = GarageButton(typeof(T).Name, parent.transform, () =>
-		{
-			foreach (GameObject p in hide)
-				p.SetActive(false);
-			show.SetActive(true);
-		});
+		var tab = GarageButton(typeof(T).Name, parent.transform, null);
+		foreach (GameObject p in hide)
+			UnityEventTools.AddBoolPersistentListener(tab.onClick, p.SetActive, false);
+		UnityEventTools.AddBoolPersistentListener(tab.onClick, show.SetActive, true);
 		tab.gameObject.AddComponent<T>().WrenchRoot = Make("Wrench", tab.transform);
 		return tab;
 	}
@@ -134,7 +146,7 @@ public static partial class GameHost
 	{
 		var button = Make(name, parent).AddComponent<Button>();
 		if (onClick != null)
-			button.onClick.AddListener(onClick);
+			UnityEventTools.AddVoidPersistentListener(button.onClick, onClick);
 		return button;
 	}
 

@@ -1,3 +1,4 @@
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,6 +29,7 @@ public static partial class GameHost
 			d.GetText = ShopUIText("GetText", d.gameObject);
 			d.RewardText = ShopUIText("RewardText", d.gameObject);
 			d.PriceText = ShopUIText("PriceText", d.gameObject);
+			UnityEventTools.AddVoidPersistentListener(ShopUIButton("AcceptButton", d.gameObject).onClick, d.AcceptBuy);
 			return d.gameObject;
 		});
 		Resources.Register("Shop/SpecialOfferArea", () =>
@@ -50,7 +52,9 @@ public static partial class GameHost
 				var grid = Make("Grid", root.transform).AddComponent<ShopGridHelper>();
 				grid.HeaderText = ShopUIText("HeaderText", grid.gameObject);
 				shop.Tabs[i] = new UIShop.Tab { Root = root, Grid = grid, HeaderID = "ID_SHOP_" + kinds[i], TypeNameID = "ID_TYPE_NAME_" + kinds[i] };
+				UnityEventTools.AddIntPersistentListener(ShopUIButton(kinds[i] + "TabButton", shop.gameObject).onClick, shop.GoToTab, i);
 			}
+			UnityEventTools.AddBoolPersistentListener(ShopUIButton("CloseButton", shop.gameObject).onClick, shop.gameObject.SetActive, false);
 			shop.ShopButtonPrefab = Resources.Load<GameObject>("Shop/ShopButton");
 			shop.ConfirmationDialogPrefab = Resources.Load<GameObject>("Shop/ShopConfirmationDialog");
 			shop.SpecialOfferPlace = Make("SpecialOfferPlace", shop.transform).transform;
@@ -67,7 +71,7 @@ public static partial class GameHost
 		var gameUI = ui.GetComponentInChildren<GameUI>(true);
 		var open = Make("ShopButton", gameUI.MapScreenPanel.transform);
 		ShopOpenButton = open.AddComponent<Button>();
-		ShopOpenButton.onClick.AddListener(() => gameUI.OpenShop(UIShop.CoinTab));
+		UnityEventTools.AddIntPersistentListener(ShopOpenButton.onClick, gameUI.OpenShop, UIShop.CoinTab);
 		open.AddComponent<ShopMapButton>().ExclamationMark = Make("ExclamationMark", open.transform);
 
 		var info = ui.GetComponentInChildren<GameUIInformationDisplay>();
@@ -94,10 +98,12 @@ public static partial class GameHost
 		shop.amountTextColor = Color.white;
 		var popup = panel.AddComponent<UIShopFuel>();
 		var outOfFuel = panel.AddComponent<GameUIOutOfFuelPanel>();
-		outOfFuel.ButtonAddFuelWithAds = ShopUIButton("WatchAdButton", panel, outOfFuel.WatchAdForRace);
-		outOfFuel.TitleCloseButton = ShopUIButton("CloseButton", panel, () => panel.SetActive(false));
-		ShopUIButton("BuyTankButton", panel, outOfFuel.BuyFullFuelWithGears);
-		ShopUIButton("ShopButton", panel, popup.OpenShop);
+		outOfFuel.ButtonAddFuelWithAds = ShopUIButton("WatchAdButton", panel).gameObject;
+		UnityEventTools.AddVoidPersistentListener(outOfFuel.ButtonAddFuelWithAds.GetComponent<Button>().onClick, outOfFuel.WatchAdForRace);
+		outOfFuel.TitleCloseButton = ShopUIButton("CloseButton", panel).gameObject;
+		UnityEventTools.AddBoolPersistentListener(outOfFuel.TitleCloseButton.GetComponent<Button>().onClick, panel.SetActive, false);
+		UnityEventTools.AddVoidPersistentListener(ShopUIButton("BuyTankButton", panel).onClick, outOfFuel.BuyFullFuelWithGears);
+		UnityEventTools.AddVoidPersistentListener(ShopUIButton("ShopButton", panel).onClick, popup.OpenShop);
 		return panel;
 	}
 
@@ -106,10 +112,8 @@ public static partial class GameHost
 		return Make(name, parent.transform).AddComponent<Text>();
 	}
 
-	static GameObject ShopUIButton(string name, GameObject parent, UnityEngine.Events.UnityAction onClick)
+	static Button ShopUIButton(string name, GameObject parent)
 	{
-		var go = Make(name, parent.transform);
-		go.AddComponent<Button>().onClick.AddListener(onClick);
-		return go;
+		return Make(name, parent.transform).AddComponent<Button>();
 	}
 }

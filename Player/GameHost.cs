@@ -230,5 +230,11 @@ public static partial class GameHost
 		Add<LevelNodeHandler>(map, "LevelNodeHandler");
 		AddMapParts(map);
 		AddMapRewardParts(map);
+		// The scroller puts the game in its map state as the map starts; its camera looks down on the map.
+		var scroller = Add<MapScroller>(map);
+		scroller.MapCamera = Make("MapCamera").AddComponent<Camera>();
+		scroller.MapCamera.transform.position = new Vector3(0, 10, -10);
+		scroller.MapCamera.transform.rotation = Quaternion.Euler(45, 0, 0);
+		scroller.ScrolledObject = map.transform;
 	}
 }

@@ -8,12 +8,12 @@ using static GarageJobTests;
 /// <summary>The garage's jobs, each from the map's garage button through its buttons and popup.</summary>
 public class GarageJobTests
 {
-	/// <summary>Boots to the map with 3 trophies won (the van and the first trick unlock) and opens the garage.</summary>
-	internal static PlayerData OpenGarage()
+	/// <summary>Boots to the map with trophies won (3: the van and the first trick unlock) and opens the garage.</summary>
+	internal static PlayerData OpenGarage(int trophies = 3)
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		DataMaster.I.AddTrophies(3);
+		DataMaster.I.AddTrophies(trophies);
 		Press(Parts.Enter);
 		Assert.True(GameHost.RunUntil(() => Garage.I && Game.I.state == GameStates.Garage && !DataMaster.I.IsLoading, 2000));
 		Launch.Frames(3);
@@ -27,7 +27,10 @@ public class GarageJobTests
 		Launch.Frames(2);
 	}
 
-	internal static void Press(string carOrItem) { Press(Garage.I.CarInfo.transform.Find(carOrItem).GetComponent<Button>()); }
+	/// <summary>The entry of a car (in the car panel) or of an item in the given panel's list.</summary>
+	internal static void Press(string id, Component panel = null) { Press((panel ? panel : Garage.I.CarInfo).transform.Find(id).GetComponent<Button>()); }
+
+	internal static PlayerData.OwnedCar Car(PlayerData p, string id) { return p.PlayerCars.Find(c => c.ObjectID == id); }
 
 	/// <summary>The running upgrade's time passes, as if the player came back later.</summary>
 	internal static void TimePasses(PlayerData.Upgradable u)
@@ -37,34 +40,45 @@ public class GarageJobTests
 	}
 
 	[Fact]
-	public void BuyACar()
+	public void BuyAndUpgradeTwoCarsThenRaceTheFirstAgainFromTheMap()
 	{
 		var p = OpenGarage();
-		Press("CAR_VAN");
-		Press(Garage.I.CarInfo.BuyButton);
-		Press(Parts.CarPopup.BuyButton);
-
-		var van = p.PlayerCars.Find(c => c.ObjectID == "CAR_VAN");
-		Assert.True(van.ConditionCheck(PlayerData.Upgradable.OC_STATE_FLAGS.BOUGHT));
-		Assert.Equal(1000 - 200, p.Gears);
-		Assert.Equal("CAR_VAN", p.SelectedCarID);
-		Assert.False(Parts.CarPopup.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void UpgradeACarThatCompletesWhenItsTimePasses()
-	{
-		var p = OpenGarage();
-		var mini = p.PlayerCars.Find(c => c.ObjectID == "CAR_MINI");
+		PlayerData.OwnedCar mini = Car(p, "CAR_MINI"), van = Car(p, "CAR_VAN");
 		Press(Garage.I.CarInfo.UpgradeButton);
 		Press(Parts.CarPopup.BuyButton);
 		Assert.True(mini.IsUpgrading());
 		Assert.Equal(1000 - 350, p.Gears);
-
 		TimePasses(mini);
-		Assert.False(mini.IsUpgrading());
-		Assert.Equal(1, mini.UpgradeStep);
-		Assert.Equal(100 + 20, mini.CarPerformance);
+		Assert.Equal((1, 100 + 20), (mini.UpgradeStep, mini.CarPerformance));
+
+		// A car not bought yet is only shown; bought, it is the player's car.
+		Press("CAR_VAN");
+		Assert.Equal(("CAR_MINI", "Van"), (p.SelectedCarID, Garage.I.CarInfo.CarName.text));
+		Press(Garage.I.CarInfo.BuyButton);
+		Press(Parts.CarPopup.BuyButton);
+		Assert.True(van.ConditionCheck(PlayerData.Upgradable.OC_STATE_FLAGS.BOUGHT));
+		Assert.Equal("CAR_VAN", p.SelectedCarID);
+		Assert.False(Parts.CarPopup.gameObject.activeSelf);
+		int gears = p.Gears;
+		Press(Garage.I.CarInfo.UpgradeButton);
+		Press(Parts.CarPopup.BuyButton);
+		TimePasses(van);
+		Assert.Equal(1, van.UpgradeStep);
+		Assert.True(p.Gears < gears);
+
+		Press("CAR_MINI");
+		Assert.Equal("CAR_MINI", p.SelectedCarID);
+		LeaveToMap();
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 2).button.GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && UnityEngine.Object.FindObjectOfType<PreScreenRace>(), 2000));
+		Assert.Equal(mini.CarPerformance, DataMaster.I.GetCarPerformance());
+	}
+
+	/// <summary>The garage's back button, and the map's own buttons shown again.</summary>
+	internal static void LeaveToMap()
+	{
+		Press(Parts.Back);
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.MainMenu && !DataMaster.I.IsLoading && Parts.Enter.gameObject.activeInHierarchy, 2000));
 	}
 
 	[Fact]
@@ -72,14 +86,14 @@ public class GarageJobTests
 	{
 		var p = OpenGarage();
 		Press(Parts.TabGenerals);
-		Press(Parts.FuelTank);
+		Press(p.MaxFuel.ObjectID, Parts.Generals);
 		Press(Parts.Generals.UpgradeButton);
 		Press(Parts.GenericPopup.BuyButton);
 		Assert.True(p.MaxFuel.IsUpgrading());
 		Assert.Equal(1000 - 100, p.Gears);
 
 		// The one mechanic is busy: the fill rate is refused with the mechanic popup and costs nothing.
-		Press(Parts.FillRate);
+		Press(p.FillrateFuel.ObjectID, Parts.Generals);
 		Press(Parts.Generals.UpgradeButton);
 		Press(Parts.GenericPopup.BuyButton);
 		Assert.True(Parts.MechanicPopup.gameObject.activeSelf);
@@ -95,33 +109,39 @@ public class GarageJobTests
 	}
 
 	[Fact]
-	public void RushAnUpgrade()
+	public void RushAnUpgradeThroughTheRushPopup()
 	{
 		var p = OpenGarage();
 		Press(Parts.TabGenerals);
-		Press(Parts.FillRate);
+		Assert.False(Parts.RushPopup.gameObject.activeSelf);
+		Press(p.FillrateFuel.ObjectID, Parts.Generals);
 		Press(Parts.Generals.UpgradeButton);
 		Press(Parts.GenericPopup.BuyButton);
 		int cost = p.FillrateFuel.GetRushCost();
 		Assert.True(cost > 0);
 
 		Press(Parts.Generals.RushButton);
-		Press(Parts.GenericPopup.BuyButton);
+		Press(Parts.RushPopup.transform.Find("RushButton").GetComponent<Button>());
 		Assert.False(p.FillrateFuel.IsUpgrading());
 		Assert.Equal(120, p.FillrateFuel.EverySeconds);
 		Assert.Equal(50 - cost, p.Coins);
+		Assert.False(Parts.RushPopup.gameObject.activeSelf);
+		LeaveToMap();
 	}
 
 	[Fact]
-	public void BuyATrick()
+	public void BuyTwoTricksFromTheirListEntries()
 	{
-		var p = OpenGarage();
+		var p = OpenGarage(6);
 		Press(Parts.TabTricks);
-		Press(Parts.Tricks.BuyButton);
-		Press(Parts.TrickBuy);
-
-		Assert.Equal(2, p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount);
-		Assert.Equal(50 - 10, p.Coins);
+		foreach (string trick in new[] { "TRICK_POTATO", "TRICK_HEATING" })
+		{
+			Press(trick, Parts.Tricks);
+			Press(Parts.Tricks.BuyButton);
+			Press(Parts.TrickBuy);
+			Assert.Equal(2, p.OwnedTricks.Find(t => t.ObjectID == trick).Amount);
+		}
+		Assert.Equal(50 - 10 - 20, p.Coins);
 	}
 }
 
@@ -149,6 +169,18 @@ public class GarageRuleTests
 		Assert.True(Parts.CarPopup.gameObject.activeSelf);
 		Assert.False(p.PlayerCars.Find(c => c.ObjectID == "CAR_VAN").ConditionCheck(PlayerData.Upgradable.OC_STATE_FLAGS.BOUGHT));
 		Assert.Equal(150, p.Gears);
+
+		// A rush with too few coins keeps the upgrade running and its popup open.
+		Delegator.I.SetCoins(-p.Coins);
+		Press(Parts.TabGenerals);
+		Press(p.FillrateFuel.ObjectID, Parts.Generals);
+		Press(Parts.Generals.UpgradeButton);
+		Press(Parts.GenericPopup.BuyButton);
+		Press(Parts.Generals.RushButton);
+		Press(Parts.RushPopup.transform.Find("RushButton").GetComponent<Button>());
+		Assert.True(p.FillrateFuel.IsUpgrading());
+		Assert.True(Parts.RushPopup.gameObject.activeSelf);
+		Assert.Equal(0, p.Coins);
 	}
 
 	[Fact]
@@ -182,7 +214,7 @@ public class GarageRuleTests
 		var p = OpenGarage();
 		p.MaxFuel.UpgradeStep = p.MaxFuel.MaxUpgrades();
 		Press(Parts.TabGenerals);
-		Press(Parts.FuelTank);
+		Press(p.MaxFuel.ObjectID, Parts.Generals);
 		Assert.False(Parts.Generals.UpgradeButton.gameObject.activeSelf);
 		Assert.False(p.MaxFuel.StartUpgrade());
 		Assert.Equal(1000, p.Gears);

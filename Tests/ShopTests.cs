@@ -1,4 +1,5 @@
 using System;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -7,25 +8,38 @@ using Xunit;
 public class ShopTests
 {
 	[Fact]
-	public void FuelBoughtWithCoinsMovesCoinsToFuelAndShowsTheCoins()
+	public void FuelGearsAndAnOwnedTrickBoughtWithCoinsThroughTheTabs()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		PlayerData p = DataMaster.I.CurrentPlayer;
-		ShopItem fuel = ShopManager.I.fuels[0];
-		int coins = p.Coins, tank = p.Fuel;
+		ShopManager s = ShopManager.I;
+		Delegator.I.SetCoins(100);
+		DataMaster.I.AddTrophies(3);
+		Assert.True(GameHost.RunUntil(() => DataMaster.I.GetOwnedTrickData("TRICK_POTATO") != null, 100));
+		int coins = p.Coins, tank = p.Fuel, gears = p.Gears, potatoes = p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount;
 
-		UIShop shop = OpenShop(UIShop.FuelTab);
-		Item(shop, UIShop.FuelTab, 0).onClick.Invoke();
-		shop.GetComponentInChildren<ShopConfirmationDialog>().AcceptBuy();
+		UIShop shop = OpenShop();
+		foreach (int tab in new[] { UIShop.FuelTab, UIShop.GearTab })
+		{
+			PressTab(shop, tab);
+			Buy(shop, tab, 0);
+			Buy(shop, tab, 1);
+		}
+		PressTab(shop, UIShop.TrickTab);
+		Buy(shop, UIShop.TrickTab, 0);
 
-		Assert.Equal(coins - (int)fuel.price, p.Coins);
-		Assert.Equal(tank + fuel.value, p.Fuel);
+		Assert.Equal(tank + s.fuels[0].value + s.fuels[1].value, p.Fuel);
+		Assert.Equal(gears + s.gears[0].value + s.gears[1].value, p.Gears);
+		Assert.Equal(potatoes + s.tricks[0].value, p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount);
+		Assert.Equal(coins - (int)(s.fuels[0].price + s.fuels[1].price + s.gears[0].price + s.gears[1].price + s.tricks[0].price), p.Coins);
 		Assert.Equal(p.Coins.ToString(), GameUIInformationDisplay.I.CoinsText.text);
+		shop.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+		Assert.False(ShopManager.I.IsShopPanelOpen());
 	}
 
 	[Fact]
-	public void ShopRefusesFuelWithTooFewCoins()
+	public void ShopRefusesWithTooFewCoinsAndSellsNoTrickThePlayerLacks()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
@@ -33,30 +47,42 @@ public class ShopTests
 		Delegator.I.SetCoins((int)ShopManager.I.fuels[0].price - 1 - p.Coins);
 		int coins = p.Coins, tank = p.Fuel;
 
-		UIShop shop = OpenShop(UIShop.FuelTab);
+		UIShop shop = OpenShop();
+		PressTab(shop, UIShop.FuelTab);
 		Item(shop, UIShop.FuelTab, 0).onClick.Invoke();
-
 		Assert.Null(shop.GetComponentInChildren<ShopConfirmationDialog>());
 		Assert.True(shop.Tabs[UIShop.CoinTab].Root.activeSelf);
-		Assert.False(ShopManager.I.TryBuyFuel(0));
+		Assert.Equal((coins, tank), (p.Coins, p.Fuel));
+
+		// The heating trick is not the player's yet: however many coins, it is refused and nothing is taken.
+		Delegator.I.SetCoins(100);
+		coins = p.Coins;
+		PressTab(shop, UIShop.TrickTab);
+		Item(shop, UIShop.TrickTab, 1).onClick.Invoke();
+		Assert.Null(shop.GetComponentInChildren<ShopConfirmationDialog>());
 		Assert.Equal(coins, p.Coins);
-		Assert.Equal(tank, p.Fuel);
+		Assert.Null(DataMaster.I.GetOwnedTrickData("TRICK_HEATING"));
 	}
 
 	// On this platform IAPManager.ProcessPurchase rewards only inside receipt validation, which it runs for
-	// Google Play and iPhone alone (and which refuses without keys), so even a paid pack gives nothing.
+	// Google Play and iPhone alone, so a paid pack is processed but never valid and gives nothing.
 	[Fact]
-	public void CoinPackFromTheStoreGivesNoCoinsUnpaidOrPaidOnThisPlatform()
+	public void CoinPackFromTheStoreIsDeclinedUnpaidAndNotValidatedPaid()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		int coins = DataMaster.I.CurrentPlayer.Coins;
-		Button pack = Item(OpenShop(UIShop.CoinTab), UIShop.CoinTab, 0);
+		UIShop shop = OpenShop();
+		Button pack = Item(shop, UIShop.CoinTab, 0);
 
+		// Unpaid, the store reports the purchase failed, and the shop plays its refusal.
+		MasterAudio.Requests.Clear();
 		pack.onClick.Invoke();
+		Assert.Contains("PlaySound " + shop.NegativeSound, MasterAudio.Requests);
 		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
 		Assert.False(ShopManager.I.IsShopping);
 
+		MasterAudio.Requests.Clear();
 		UnityPurchasing.PurchasesPay = true;
 		try
 		{
@@ -66,6 +92,8 @@ public class ShopTests
 		{
 			UnityPurchasing.PurchasesPay = false;
 		}
+		Assert.DoesNotContain("PlaySound " + shop.NegativeSound, MasterAudio.Requests);
+		Assert.False(IAPManager.I.IsValid);
 		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
 		Assert.False(ShopManager.I.IsShopping);
 	}
@@ -118,19 +146,33 @@ public class ShopTests
 		ShowAd.NetworkFillsAd = false;
 	}
 
-	/// <summary>Taps the map's shop button and then the tab's button.</summary>
-	static UIShop OpenShop(int tab)
+	/// <summary>Taps the map's shop button (the shop opens on its coin tab).</summary>
+	static UIShop OpenShop()
 	{
 		GameHost.ShopOpenButton.onClick.Invoke();
 		Assert.True(GameHost.RunUntil(ShopManager.I.IsShopPanelOpen, 100));
 		UIShop shop = ShopManager.I.GetComponentInChildren<UIShop>();
-		shop.GoToTab(tab);
+		Assert.True(shop.Tabs[UIShop.CoinTab].Root.activeSelf);
 		return shop;
+	}
+
+	static void PressTab(UIShop shop, int tab)
+	{
+		shop.transform.Find(shop.Tabs[tab].Root.name + "Button").GetComponent<Button>().onClick.Invoke();
+		Assert.True(shop.Tabs[tab].Root.activeSelf);
 	}
 
 	static Button Item(UIShop shop, int tab, int i)
 	{
 		return shop.Tabs[tab].Grid.GetComponentsInChildren<ShopButton>()[i].GetComponent<Button>();
+	}
+
+	/// <summary>Taps the item and then the confirmation's accept button.</summary>
+	static void Buy(UIShop shop, int tab, int i)
+	{
+		Item(shop, tab, i).onClick.Invoke();
+		shop.GetComponentInChildren<ShopConfirmationDialog>().transform.Find("AcceptButton").GetComponent<Button>().onClick.Invoke();
+		Launch.Frames(1);
 	}
 
 	/// <summary>Saves the player as if its fuel clock had last ticked seconds ago, launches again and runs a few

@@ -81,7 +81,7 @@ public class TutorialTests
 	[Fact]
 	public void FirstLevelShowsItsStepsInOrderOnceAndNoneOnTheNextPlay()
 	{
-		Assert.Equal(new[] { "ID_TUTORIAL_1_WELCOME", "ID_TUTORIAL_1_GOAL", "ID_TUTORIAL_1_PICK", "ID_TUTORIAL_1_WELL_DONE" }, PlayToFirstPick(RaceJobTests.OpenLevel(1)));
+		Assert.Equal(new[] { "Welcome to your first race!", "Finish ahead of your rivals.", "Pick the orbs to drive.", "Well done!" }, PlayToFirstPick(RaceJobTests.OpenLevel(1)));
 		Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Story(Clone)");
 
 		DataMaster.I.SavePlayer();
@@ -112,7 +112,7 @@ public class TutorialRuleTests
 
 		Assert.Null(Send(TutorialEventTypes.After_Start));
 		Assert.Null(Send(TutorialEventTypes.Pick, 1));
-		Assert.Equal("ID_TUTORIAL_1_GOAL", Send(TutorialEventTypes.Before_Start));
+		Assert.Equal("Finish ahead of your rivals.", Send(TutorialEventTypes.Before_Start));
 	}
 
 	[Fact]

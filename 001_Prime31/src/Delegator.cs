@@ -341,7 +341,7 @@ public class Delegator : MonoBehaviour
 	public event Action<string> OnObjectSelected;
 	public event System.Action<int, float, float, bool> CarUpdateBarValues;
 	public Action<int> UpgradeBarValueResponder;
-	/// <summary>Nothing in the scripts raises this; GarageCustomInfo listens.</summary>
+	/// <summary>Raised by ObjectSelected for a general upgrade or trick; GarageCustomInfo listens.</summary>
 	public Action<IGeneralUpgrade> UpdateGarageCustomPreview;
 	public System.Func<CarContainer> OnGetCarContainer;
 	public System.Func<TrickContainer> OnGetTrickDataContainer;
@@ -364,6 +364,9 @@ public class Delegator : MonoBehaviour
 
 	public void ObjectSelected(string id)
 	{
+		IGeneralUpgrade upgrade = DataMaster.I ? DataMaster.I.GetGeneralUpgrade(id) : null;
+		if (upgrade != null)
+			UpdateGarageCustomPreview?.Invoke(upgrade);
 		OnObjectSelected?.Invoke(id);
 	}
 

@@ -44,6 +44,11 @@ public class UIShop : MonoBehaviour
 	[SoundGroup]
 	public string NegativeSound = "select_negative_01";
 
+	/// <summary>
+	/// The trick that each trick item gives (ShopManager.ShowTrick), which it adds only to a trick the player owns.
+	/// </summary>
+	static readonly string[] trickIDs = { "TRICK_POTATO", "TRICK_HEATING", "TRICK_PIANO" };
+
 	private bool built;
 	private GameObject specialOffer;
 	private GameObject clickedButton;
@@ -97,6 +102,14 @@ public class UIShop : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A trick the player doesn't own can't be given, so it isn't sold.
+	/// </summary>
+	private bool ownsTrick(int i)
+	{
+		return i < trickIDs.Length && DataMaster.I.GetOwnedTrickData(trickIDs[i]) != null;
+	}
+
+	/// <summary>
 	/// Coin packs are sold for real money, so their buttons show no coin icon.
 	/// </summary>
 	private void makeButtons(int tab, ShopItem[] items, System.Action<int, GameObject> onClick)
@@ -118,11 +131,16 @@ public class UIShop : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Too few coins leads to the coin tab instead.
+	/// Too few coins leads to the coin tab instead; a trick not owned is refused.
 	/// </summary>
 	private void askConfirmation(int tab, ShopItem item, int i, GameObject o, System.Action<int> buy)
 	{
 		clickedButton = o;
+		if (tab == TrickTab && !ownsTrick(i))
+		{
+			PlayNegative();
+			return;
+		}
 		if (item.price > Delegator.I.GetCoins())
 		{
 			PlayNegative();
