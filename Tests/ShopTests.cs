@@ -8,31 +8,31 @@ using Xunit;
 public class ShopTests
 {
 	[Fact]
-	public void FuelGearsAndAnOwnedTrickBoughtWithCoinsThroughTheTabs()
+	public void FuelGearsAndOwnedTricksBoughtWithCoinsThroughTheTabs()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		PlayerData p = DataMaster.I.CurrentPlayer;
 		ShopManager s = ShopManager.I;
 		Delegator.I.SetCoins(100);
-		DataMaster.I.AddTrophies(3);
-		Assert.True(GameHost.RunUntil(() => DataMaster.I.GetOwnedTrickData("TRICK_POTATO") != null, 100));
-		int coins = p.Coins, tank = p.Fuel, gears = p.Gears, potatoes = p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount;
+		DataMaster.I.AddTrophies(6);
+		Assert.True(GameHost.RunUntil(() => DataMaster.I.GetOwnedTrickData("TRICK_HEATING") != null, 100));
+		int coins = p.Coins, tank = p.Fuel, gears = p.Gears;
+		int potatoes = DataMaster.I.GetOwnedTrickData("TRICK_POTATO").Amount, heatings = DataMaster.I.GetOwnedTrickData("TRICK_HEATING").Amount;
 
 		UIShop shop = OpenShop();
-		foreach (int tab in new[] { UIShop.FuelTab, UIShop.GearTab })
+		foreach (int tab in new[] { UIShop.FuelTab, UIShop.GearTab, UIShop.TrickTab })
 		{
 			PressTab(shop, tab);
 			Buy(shop, tab, 0);
 			Buy(shop, tab, 1);
 		}
-		PressTab(shop, UIShop.TrickTab);
-		Buy(shop, UIShop.TrickTab, 0);
 
 		Assert.Equal(tank + s.fuels[0].value + s.fuels[1].value, p.Fuel);
 		Assert.Equal(gears + s.gears[0].value + s.gears[1].value, p.Gears);
-		Assert.Equal(potatoes + s.tricks[0].value, p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount);
-		Assert.Equal(coins - (int)(s.fuels[0].price + s.fuels[1].price + s.gears[0].price + s.gears[1].price + s.tricks[0].price), p.Coins);
+		Assert.Equal((potatoes + s.tricks[0].value, heatings + s.tricks[1].value),
+			(DataMaster.I.GetOwnedTrickData("TRICK_POTATO").Amount, DataMaster.I.GetOwnedTrickData("TRICK_HEATING").Amount));
+		Assert.Equal(coins - (int)(s.fuels[0].price + s.fuels[1].price + s.gears[0].price + s.gears[1].price + s.tricks[0].price + s.tricks[1].price), p.Coins);
 		Assert.Equal(p.Coins.ToString(), GameUIInformationDisplay.I.CoinsText.text);
 		shop.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
 		Assert.False(ShopManager.I.IsShopPanelOpen());
@@ -64,8 +64,9 @@ public class ShopTests
 		Assert.Null(DataMaster.I.GetOwnedTrickData("TRICK_HEATING"));
 	}
 
-	// On this platform IAPManager.ProcessPurchase rewards only inside receipt validation, which it runs for
-	// Google Play and iPhone alone, so a paid pack is processed but never valid and gives nothing.
+	// Unpaid, the store reports a failed purchase (the shop's refusal sound). Paid, it hands the purchase to
+	// IAPManager.ProcessPurchase, which completes it without that sound but rewards only inside receipt
+	// validation, run for Google Play and iPhone alone: on this platform the pack stays not valid and gives nothing.
 	[Fact]
 	public void CoinPackFromTheStoreIsDeclinedUnpaidAndNotValidatedPaid()
 	{
@@ -75,7 +76,6 @@ public class ShopTests
 		UIShop shop = OpenShop();
 		Button pack = Item(shop, UIShop.CoinTab, 0);
 
-		// Unpaid, the store reports the purchase failed, and the shop plays its refusal.
 		MasterAudio.Requests.Clear();
 		pack.onClick.Invoke();
 		Assert.Contains("PlaySound " + shop.NegativeSound, MasterAudio.Requests);
