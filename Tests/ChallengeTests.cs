@@ -26,8 +26,8 @@ public class ChallengeModeTests
 	[Fact]
 	public void BoatSinksWhenItFillsWithWaterAndComesLast()
 	{
-		// The boat needs physics to move, so it sinks where it started, at 0 m.
-		PlayWeekAndClaim<ChalBoatDistance>(scene => { }, score => Assert.Equal(0f, score), coins: 50, gears: 0);
+		// Left alone, the boat sails until it fills with water and sinks.
+		PlayWeekAndClaim<ChalBoatDistance>(scene => { }, score => Assert.True(score > 0f), coins: 50, gears: 0);
 	}
 
 	[Fact]

@@ -42,7 +42,7 @@ namespace UnityEngine
 			{
 				Time.s_FixedTime += fdt;
 				Time.s_InFixedStep = true;
-				try { CallAll(m => m.FixedUpdate); Coroutines.RunPhase(Coroutines.FixedPhase); }
+				try { CallAll(m => m.FixedUpdate); Physics.Simulate(fdt); Coroutines.RunPhase(Coroutines.FixedPhase); }
 				finally { Time.s_InFixedStep = false; }
 			}
 			CallAll(m => m.Update);
@@ -77,6 +77,7 @@ namespace UnityEngine
 			Time.Reset();
 			SceneManager.Reset();
 			Resources.Reset();
+			Physics.Reset();
 			PlayerPrefs.Reload();
 			Random.InitState(1); // each launch draws the same sequence, so runs repeat
 			OpenedUrls.Clear();
@@ -153,6 +154,7 @@ namespace UnityEngine
 
 		internal static void Track(Component c)
 		{
+			if (c is Rigidbody rb && !c.m_GameObject.m_IsAsset) Physics.s_Bodies.Add(rb);
 			if (!(c is MonoBehaviour mb) || c.m_GameObject.m_IsAsset) return;
 			mb.m_Messages = Messages.For(mb.GetType());
 			s_Behaviours.Add(mb);

@@ -39,6 +39,12 @@ namespace UnityEngine
 		public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
+		public void Expand(float amount) { size += new Vector3(amount, amount, amount); }
+		public bool Intersects(Bounds b)
+		{
+			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
+			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
+		}
 		// Slab test: distance along the ray to where it enters the box (0 when it starts inside).
 		public bool IntersectRay(Ray ray, out float distance)
 		{
