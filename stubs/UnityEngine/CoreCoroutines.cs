@@ -29,7 +29,7 @@ namespace UnityEngine
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-	/// <summary>A yield instruction that waits while keepWaiting is true (checked once per frame).</summary>
+	/// <summary>A yield instruction that waits while keepWaiting is true (checked once per frame, from the next frame's Update on).</summary>
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -102,7 +102,7 @@ namespace UnityEngine
 				if (co.m_Done) return;
 				if (!more) { co.m_Stack.Pop(); continue; }
 				object y = top.Current;
-				if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
+				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.m_Stack.Push(nested); continue; }
 				co.m_Wait = y;
 				co.m_WaitPhase = s_Phase;
 				co.m_WaitFrame = Time.frameCount;
@@ -129,6 +129,7 @@ namespace UnityEngine
 			if (y is WaitForSeconds) return Time.time >= co.m_Until;
 			if (y is Coroutine c) return c.m_Done;
 			if (y is AsyncOperation op) return op.isDone;
+			if (y is CustomYieldInstruction custom) return !custom.keepWaiting;
 			return true;
 		}
 
