@@ -201,6 +201,7 @@ public static partial class GameHost
 		spawner.ForwardDirection = Vector3.forward;
 		spawner.DefaultDesign = design;
 		spawner.BlockRoot = Make("Road", spawner.transform);
+		AddChallengeSceneTools(scene);
 	}
 
 	/// <summary>The boat between its side bounds, its obstacle manager and its distance and water meters.</summary>
@@ -212,6 +213,7 @@ public static partial class GameHost
 		scene.LeftBounds = Make("LeftBounds", scene.transform);
 		scene.RightBounds = Make("RightBounds", scene.transform);
 		scene.UI_HeightMatchingElementPrefabs = new[] { Resources.Load<GameObject>("Challenges/Distance"), Resources.Load<GameObject>("Challenges/WaterFill") };
+		AddChallengeSceneTools(scene);
 	}
 
 	/// <summary>The rocket and the height bars that follow it.</summary>
@@ -222,6 +224,7 @@ public static partial class GameHost
 		var bars = Add<RobinHeightBars>(Make("HeightBars", scene.transform));
 		bars.ObjectToTrack = scene.Rocket;
 		bars.MedalBars = new[] { Make("Bronze", bars.transform).transform, Make("Silver", bars.transform).transform, Make("Gold", bars.transform).transform };
+		AddChallengeSceneTools(scene);
 	}
 
 	/// <summary>The field's start points on both sides, the escape and end points, and the camera rig that follows the tractor.</summary>
@@ -238,6 +241,7 @@ public static partial class GameHost
 		rig.AddComponent<Animator>();
 		scene.SceneCamera = Make("SceneCamera", rig.transform).AddComponent<Camera>();
 		scene.SceneCamera.gameObject.AddComponent<LookatTarget>();
+		AddChallengeSceneTools(scene);
 	}
 
 	static Transform ChallengePoint(string name, Component scene, float x, float z)

@@ -182,5 +182,6 @@ public static partial class GameHost
 		CarContainer cars = Delegator.I.TryGetCarContainer();
 		cars.FallbackPlayerPrefab = Resources.Load<GameObject>("Race/PlayerCar");
 		cars.FallbackRivalPrefab = Resources.Load<GameObject>("Race/RivalCar");
+		AddRaceSceneTools(race);
 	}
 }

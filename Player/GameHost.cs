@@ -230,5 +230,6 @@ public static partial class GameHost
 		Add<LevelNodeHandler>(map, "LevelNodeHandler");
 		AddMapParts(map);
 		AddMapRewardParts(map);
+		AddMapTools(map);
 	}
 }

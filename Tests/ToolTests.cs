@@ -55,121 +55,58 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void DebugEndChallengeEndsTheRunningChallengeWithItsResult()
+	public void DunsfoldDebugMenuFreezesPlayPostsAScoreAndTheDebugButtonEndsTheChallenge()
 	{
 		Challenge challenge;
-		ChallengeModeTests.OpenPreScreen<ChalTrackTorTimed>(out challenge).TryStartRace();
+		ChallengeModeTests.OpenPreScreen<ChalDunsBurnout>(out challenge).TryStartRace();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 200));
 
-		new GameObject("Debug").AddComponent<DebugEndChallenge>().EndCurrentChallenge();
+		// The developer turns the menu's object on (it hides itself when the scene starts) and opens the menu.
+		GameHost.ToolParts.DunsfoldDebug.gameObject.SetActive(true);
+		GameHost.ToolParts.DunsfoldMenu.onClick.Invoke();
+		Assert.Equal(0f, Time.timeScale);
+		GameHost.ToolParts.DunsfoldMenu.onClick.Invoke();
+		Assert.Equal(1f, Time.timeScale);
+		GameHost.ToolParts.DunsfoldPost.onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => Launch.Log.Exists(l => l.Contains("Connection OK @")), 300));
+
+		GameHost.ToolParts.DebugEnd.onClick.Invoke();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 300));
 	}
 
 	[Fact]
-	public void ScreenshotKeyWritesTheShownCarsPicture()
+	public void ScreenshotKeyWritesThePictureOfTheShownCarInTheRace()
 	{
 		string dir = Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		var cam = GameHost.Make("ShotCamera").AddComponent<Camera>();
-		cam.gameObject.tag = "MainCamera";
-		var shot = GameHost.Make("Screenshot").AddComponent<Screenshot>();
-		shot.CarsToShoot = new[] { GameHost.Panel("CarA", shot.gameObject), GameHost.Panel("CarB", shot.gameObject) };
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
+		Screenshot shot = GameHost.ToolParts.Shot;
 		string was = Directory.GetCurrentDirectory();
 		Directory.SetCurrentDirectory(dir);
 		try
 		{
-			Launch.Frames(1);
 			Input.SetKey("a", true);
 			Launch.Frames(1);
 			Input.SetKey("a", false);
 		}
 		finally { Directory.SetCurrentDirectory(was); }
 
-		Assert.True(shot.CarsToShoot[0].activeSelf);
-		string file = Assert.Single(Directory.GetFiles(dir, "GUI_Car_CarA_*.png"));
+		Assert.Equal(new[] { true, false }, shot.CarsToShoot.Select(c => c.activeSelf));
+		string file = Assert.Single(Directory.GetFiles(dir, "GUI_Car_" + shot.CarsToShoot[0].name + "_*.png"));
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(file).Take(4));
 	}
 
 	[Fact]
-	public void SceneHeldScriptsRunTheirFramesWithoutException()
+	public void TheScenesPartsRunThroughARaceAndTheMenusWithoutException()
 	{
-		Launch.NewSaveFolder();
-		Launch.ToMainMenu();
-		Launch.Log.Clear();
-		Material mat = new Material((Shader)null);
-		Func<string, GameObject> shown = name =>
-		{
-			var go = GameHost.Make(name);
-			go.AddComponent<MeshRenderer>().sharedMaterials = new[] { mat, mat };
-			return go;
-		};
-		var cam = GameHost.Make("Camera").AddComponent<Camera>();
-		cam.gameObject.tag = "MainCamera";
-		var target = GameHost.Make("Target").transform;
+		PreScreenRace pre = RaceJobTests.OpenLevel(1);
+		// The title's start button clicked; the pause menu's volume shows in percent.
+		Assert.Contains(DarkTonic.MasterAudio.MasterAudio.Requests, r => r == "PlaySound select_01");
+		var pause = UIHelper.I.GetComponentInChildren<GameUIPausePanel>(true);
+		pause.VolumeSFXSlider.value = 0.5f;
+		Assert.Equal("50", pause.VolumeSFXSlider.GetComponentInChildren<DynamicTextUI>(true).text);
 
-		shown("Fader").AddComponent<AlphaFader>().MinAlpha = 0.2f;
-		shown("Clouds").AddComponent<ParticleEmitter>().gameObject.AddComponent<CloudEmitter>().CloudMinHeight = -1f;
-		var rotator = GameHost.Make("Rotator").AddComponent<ObjectRotator>();
-		rotator.RotateY = 90f;
-		shown("Scroll").AddComponent<UV_Scroll>().MaterialNumber = 1;
-		shown("Sheet").AddComponent<SpriteSheetAnimator>();
-		shown("Flicker").AddComponent<TextureAlphaFlicker>();
-		shown("Wheel").AddComponent<RotationBasedUVScroll>().TargetTransform = target;
-		var under = GameHost.Make("Ground").AddComponent<UvScrollUnderCamera>();
-		under.CameraToFollow = cam;
-		under.ScrollMaterial = mat;
-		GameHost.Make("Billboard").AddComponent<LookAtObject>();
-		GameHost.Make("Follow").AddComponent<SmoothFollow3>().target = target;
-		GameHost.Make("FollowCam").AddComponent<BasicFollowCam>().PositionTarget = target;
-		GameHost.Make("Tracker").AddComponent<X_Tracker>().ObjectToTrack = target;
-		cam.gameObject.AddComponent<CameraForcedAspect>();
-		cam.gameObject.AddComponent<MirrorCamera>();
-		GameHost.Make("Explosion").AddComponent<RigidBodyExplosion>();
-		shown("Effect").AddComponent<ShowEffect>();
-		GameHost.Make("Wreck").AddComponent<CarExplossion>();
-		GameHost.Make("Pool").AddComponent<ObjectPool>();
-		GameHost.Make("Animated").AddComponent<AnimatorDelayedStart>();
-		GameHost.Make("Offset").AddComponent<AnimationOffsetByYPos>().AnimationToControl = GameHost.Make("Anim").AddComponent<Animation>();
-		shown("Level").AddComponent<ShaderLevelMaterial>();
-
-		Func<string, GameObject> ui = name =>
-		{
-			var go = GameHost.Make(name);
-			go.AddComponent<RectTransform>().sizeDelta = new Vector2(400f, 300f);
-			return go;
-		};
-		var scroll = ui("List").AddComponent<ScrollRect>();
-		scroll.content = ui("Content").GetComponent<RectTransform>();
-		scroll.content.SetParent(scroll.transform, false);
-		ui("Row").transform.SetParent(scroll.content, false);
-		ui("Row").transform.SetParent(scroll.content, false);
-		var snap = scroll.gameObject.AddComponent<ScrollSnap>();
-		snap.CenteringCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.3f, 1f));
-		ui("Grid").AddComponent<GridLayoutScaler>().ElementsInARow = 3;
-		ui("Cells").AddComponent<ScalingGridLayout>().SetElementCount(4);
-		var stack = ui("Stack");
-		stack.AddComponent<VerticalLayoutGroup>();
-		ui("Item").AddComponent<LayoutElement>().transform.SetParent(stack.transform, false);
-		stack.AddComponent<ScaleWithLayoutGroup>();
-		ui("Label").AddComponent<Text>().gameObject.AddComponent<UI_Gradient>();
-		ui("Resize").AddComponent<OnRectTransformDimensionsChangedDelegate>();
-		ui("Click").AddComponent<Button>().gameObject.AddComponent<OnClickAudioUI>();
-		GameHost.Make("Debug").AddComponent<ObjectDebug>().gameObject.AddComponent<OnSetActiveTraceback>().gameObject.AddComponent<DrawMeshNormals>();
-		GameHost.Make("Testi").AddComponent<TestiMokkula>();
-		var dunsDebug = GameHost.Make("DunsfoldDebug").AddComponent<DunsfoldIngameDebug>();
-		dunsDebug.MenuRoot = GameHost.Panel("DebugMenu", ui("DebugCanvas"));
-
-		Launch.Frames(30);
-		scroll.velocity = new Vector2(0f, 3000f);
-		snap.OnBeginDrag();
-		snap.OnEndDrag();
-		Delegator.I.StartGameplay();
-		dunsDebug.ToggleMenu();
-		Assert.Equal(0f, Time.timeScale);
-		dunsDebug.ToggleMenu();
+		RaceJobTests.StartRace(pre);
 		Launch.Frames(120);
-
-		Assert.NotEqual(Quaternion.identity, rotator.transform.rotation);
 		string thrown = string.Join("\n", Launch.Log.Where(l => l.StartsWith("Exception")));
 		Assert.True(thrown == "", thrown);
 	}
