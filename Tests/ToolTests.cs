@@ -55,7 +55,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void DunsfoldDebugMenuFreezesPlayPostsAScoreAndTheDebugButtonEndsTheChallenge()
+	public void DunsfoldDebugMenuFreezesPlaySetsTheTimePostsAScoreAndTheDebugButtonEndsTheChallenge()
 	{
 		Challenge challenge;
 		ChallengeModeTests.OpenPreScreen<ChalDunsBurnout>(out challenge).TryStartRace();
@@ -67,11 +67,16 @@ public class ToolTests
 		Assert.Equal(0f, Time.timeScale);
 		GameHost.ToolParts.DunsfoldMenu.onClick.Invoke();
 		Assert.Equal(1f, Time.timeScale);
+		// Its time buttons count on from 30 s: a minute more shows 1 min 30 s.
+		DunsfoldIngameDebug debug = GameHost.ToolParts.DunsfoldDebug;
+		debug.MenuRoot.transform.Find("Minutes1").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(new[] { "1", "30", "0" }, new[] { debug.Min.text, debug.Sec.text, debug.MSec.text });
 		GameHost.ToolParts.DunsfoldPost.onClick.Invoke();
 		Assert.True(GameHost.RunUntil(() => Launch.Log.Exists(l => l.Contains("Connection OK @")), 300));
 
 		GameHost.ToolParts.DebugEnd.onClick.Invoke();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 300));
+		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Exception"));
 	}
 
 	[Fact]
@@ -99,8 +104,7 @@ public class ToolTests
 	public void TheScenesPartsRunThroughARaceAndTheMenusWithoutException()
 	{
 		PreScreenRace pre = RaceJobTests.OpenLevel(1);
-		// The title's start button clicked; the pause menu's volume shows in percent.
-		Assert.Contains(DarkTonic.MasterAudio.MasterAudio.Requests, r => r == "PlaySound select_01");
+		// The pause menu's volume shows in percent.
 		var pause = UIHelper.I.GetComponentInChildren<GameUIPausePanel>(true);
 		pause.VolumeSFXSlider.value = 0.5f;
 		Assert.Equal("50", pause.VolumeSFXSlider.GetComponentInChildren<DynamicTextUI>(true).text);

@@ -5,7 +5,7 @@ public class DunsfoldIngameDebug : MonoBehaviour
 {
     public GameObject MenuRoot;
 
-    private string minFormat, secFormat, msFormat;
+    private string minFormat = "{0}", secFormat = "{0}", msFormat = "{0}";
     public Text Min, Sec, MSec;
 
     public float DefaultTimeInSeconds = 30f;
