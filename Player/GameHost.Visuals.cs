@@ -96,7 +96,7 @@ public static partial class GameHost
 	}
 
 	/// <summary>An object with a renderer and its blank material.</summary>
-	static GameObject Shown(string name, Transform parent)
+	static GameObject VisualObject(string name, Transform parent)
 	{
 		var go = Make(name, parent);
 		go.AddComponent<MeshRenderer>().sharedMaterials = new[] { VisualMaterial(name) };
@@ -123,13 +123,13 @@ public static partial class GameHost
 		road.AddComponent<DrawMeshNormals>();
 		road.SetActive(true);
 
-		var ground = Shown("Ground", visuals).AddComponent<UvScrollUnderCamera>();
+		var ground = VisualObject("Ground", visuals).AddComponent<UvScrollUnderCamera>();
 		ground.CameraToFollow = camera;
 		ground.ScrollMaterial = ground.GetComponent<MeshRenderer>().sharedMaterials[0];
-		Shown("SpeedGlow", visuals).AddComponent<AlphaFader>().MinAlpha = 0.2f;
-		Shown("StreetLights", visuals).AddComponent<TextureAlphaFlicker>();
-		Shown("Exhaust", visuals).AddComponent<SpriteSheetAnimator>();
-		var wheel = Shown("Wheel", visuals);
+		VisualObject("SpeedGlow", visuals).AddComponent<AlphaFader>().MinAlpha = 0.2f;
+		VisualObject("StreetLights", visuals).AddComponent<TextureAlphaFlicker>();
+		VisualObject("Exhaust", visuals).AddComponent<SpriteSheetAnimator>();
+		var wheel = VisualObject("Wheel", visuals);
 		wheel.AddComponent<ObjectRotator>().RotateX = 360f;
 		wheel.AddComponent<RotationBasedUVScroll>();
 		Make("Billboard", visuals).AddComponent<LookAtObject>().ObjectToLook = camera.gameObject;
@@ -139,7 +139,7 @@ public static partial class GameHost
 		var mirror = Make("RearViewMirrorCamera", visuals).AddComponent<Camera>();
 		mirror.gameObject.AddComponent<MirrorCamera>();
 		var late = mirror.gameObject.AddComponent<LateRenderer>();
-		late.TargetObject = Shown("MirrorFrame", mirror.transform);
+		late.TargetObject = VisualObject("MirrorFrame", mirror.transform);
 		late.TargetMeshRenderer = late.TargetObject.GetComponent<MeshRenderer>();
 		late.TargetMesh = new Mesh();
 		late.MyMaterial = late.TargetMeshRenderer.sharedMaterials[0];
