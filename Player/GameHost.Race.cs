@@ -123,6 +123,7 @@ public static partial class GameHost
 		int onMap = 1 << (int)LevelScenes.MapScene;
 		unlocks.UnlockTypes.Add(new UnlockManager.UnlockPairPrefab(typeof(PlayerData.LevelUnlock).FullName) { Prefab = Resources.Load<GameObject>("Race/UnlockLevel"), SceneMask = onMap });
 		unlocks.UnlockTypes.Add(new UnlockManager.UnlockPairPrefab(typeof(PlayerData.StarsEarned).FullName) { Prefab = Resources.Load<GameObject>("Race/UnlockLevelComplete"), SceneMask = onMap });
+		AddUnlockWindows(unlocks);
 		// The race panel's pause button and the pause panel's resume button.
 		var gameUI = ui.GetComponentInChildren<GameUI>();
 		Make("PauseButton", gameUI.RacePanel.transform).AddComponent<GameUIPauseButton>().gameObject.AddComponent<Button>();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,11 +30,13 @@ public static partial class GameHost
 
 		// The rotaries' state lives with the player, so their handler stays with the first scene.
 		Add<RotaryHandler>(Make("RotaryHandler"), "RotaryHandler");
-		Resources.Register("Rewards/Vehicle", () => new GameObject("Vehicle"));
+		// A vehicle is tapped away by its button (TrafficRotary listens); the crate is picked up by its own.
+		Resources.Register("Rewards/Vehicle", () => new GameObject("Vehicle", typeof(Button)));
 		Resources.Register("Rewards/PickUpReward", () =>
 		{
 			var holder = new GameObject("PickUpReward");
-			Make("Crate", holder.transform).AddComponent<PickUpReward>();
+			var crate = Make("Crate", holder.transform);
+			UnityEventTools.AddVoidPersistentListener(crate.AddComponent<Button>().onClick, crate.AddComponent<PickUpReward>().MouseDown);
 			return holder;
 		});
 		Add<RotaryRewards>(Make("RotaryRewards"), "RotaryRewards").pickUpRewardPrefab = Resources.Load<GameObject>("Rewards/PickUpReward");
@@ -49,9 +52,10 @@ public static partial class GameHost
 			story.Prefab = Resources.Load<GameObject>("Tutorial/Story");
 	}
 
-	/// <summary>The map's rotaries, each with its vehicle points.</summary>
+	/// <summary>The map's spinner and rotaries, each rotary with its vehicle points.</summary>
 	static partial void AddMapRewardParts(GameObject map)
 	{
+		Add<SpinnerTarget>(Make("SpinnerTarget", map.transform));
 		for (int i = 0; i < RotaryHandler.I.numberOfRotarys; i++)
 		{
 			var rotary = Make("Rotary" + i, map.transform).AddComponent<TrafficRotary>();
@@ -102,10 +106,46 @@ public static partial class GameHost
 		{
 			var box = Panel(kv.Key + "Box", popup);
 			var on = Make("On", box.transform);
-			on.AddComponent<Button>().onClick.AddListener(kv.Value);
+			UnityEventTools.AddVoidPersistentListener(on.AddComponent<Button>().onClick, kv.Value);
 			rewardUI.buttons.Add(new MissionRewardUI.RewardButton { reward = kv.Key, buttonOn = on, buttonOff = Make("Off", box.transform) });
 		}
 		return popup;
+	}
+
+	/// <summary>The windows of what a race unlocks: on its result, the map and the garage.</summary>
+	static void AddUnlockWindows(UnlockManager unlocks)
+	{
+		int mask = 1 << (int)LevelScenes.MapScene | 1 << (int)LevelScenes.Garage | 1 << (int)LevelScenes.RaceLevel;
+		AddUnlockWindow<UnlockCar>(unlocks, typeof(Car), mask);
+		AddUnlockWindow<UnlockTrick>(unlocks, typeof(CheapTrick), mask);
+		AddUnlockWindow<UnlockChallenge>(unlocks, typeof(ChallengeUnlock), mask);
+	}
+
+	/// <summary>The unlock window that shows what data (a car, trick or challenge) unlocks, with its close
+	/// button; the car's also with its confirm and early-buy buttons.</summary>
+	static void AddUnlockWindow<T>(UnlockManager unlocks, Type data, int sceneMask) where T : UnlockWindow
+	{
+		Resources.Register("Rewards/" + typeof(T).Name, () =>
+		{
+			var window = new GameObject(typeof(T).Name).AddComponent<T>();
+			GameObject close = UnlockButton("CloseButton", window, window.Clicked);
+			if (window is UnlockCar car)
+			{
+				car.CloseButton = close;
+				car.ConfirmButton = UnlockButton("ConfirmButton", window, car.Clicked);
+				car.BuyButton = UnlockButton("BuyButton", window, car.TryBuyCar);
+				car.UnlockPriceText = Make("PriceText", window.transform).AddComponent<Text>();
+			}
+			return window.gameObject;
+		});
+		unlocks.UnlockTypes.Add(new UnlockManager.UnlockPairPrefab(data.FullName) { Prefab = Resources.Load<GameObject>("Rewards/" + typeof(T).Name), SceneMask = sceneMask });
+	}
+
+	static GameObject UnlockButton(string name, Component window, UnityEngine.Events.UnityAction onClick)
+	{
+		var button = Make(name, window.transform).AddComponent<Button>();
+		UnityEventTools.AddVoidPersistentListener(button.onClick, onClick);
+		return button.gameObject;
 	}
 
 	[Serializable]

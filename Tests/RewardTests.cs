@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class RewardRotaryTests
@@ -38,11 +39,12 @@ public class RewardRotaryTests
 		ToMap();
 	}
 
-	// The vehicles of rotary 0 leave, as the vehicle's own script tells the handler; the emptied rotary is rewarded.
+	// The player taps rotary 0's vehicles away; the last one leaves the rotary's crate.
 	static void EmptyRotary0()
 	{
-		while (RotaryHandler.I.TryRemoveVehicle(0)) { }
-		Assert.True(RotaryHandler.I.TrySetRotaryReward(0));
+		foreach (Button vehicle in Rotary(0).vehiclePoints.GetComponentsInChildren<Button>())
+			vehicle.onClick.Invoke();
+		Launch.Frames(1);
 	}
 
 	[Fact]
@@ -56,14 +58,14 @@ public class RewardRotaryTests
 		Assert.All(Rotary(0).vehiclePoints.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Point")), p => Assert.Equal(1, p.childCount));
 
 		EmptyRotary0();
-		Relaunch();
-		PickUpReward crate = Crate(0);
-		Assert.NotNull(crate);
 		Assert.Equal(0, Vehicles(0));
+		Assert.Equal(3, Vehicles(1));
+		Assert.Empty(Rotary(0).vehiclePoints.GetComponentsInChildren<Button>());
+		PickUpReward crate = Crate(0);
 		GeneralRewarder.GeneralReward content = RotaryRewards.I.rewards[crate.rewardId];
 		int before = Balance(content.reward);
-		crate.MouseDown();
-		crate.MouseDown();
+		crate.GetComponent<Button>().onClick.Invoke();
+		crate.GetComponent<Button>().onClick.Invoke();
 		Launch.Frames(1);
 		Assert.Equal(before + content.amount, Balance(content.reward));
 		Assert.Null(Crate(0));
@@ -83,12 +85,12 @@ public class RewardRotaryTests
 		ToMap();
 		EmptyRotary0();
 		// The crate's drawn content, as saved: the fuel reward; the tank already holds twice its size.
-		DataMaster.I.CurrentPlayer.rotaryRewards.Add(new PlayerData.RewardData { index = 0, value = 2 });
+		DataMaster.I.CurrentPlayer.rotaryRewards.Single().value = 2;
 		Delegator.I.SetFuel(2 * (int)DataMaster.I.CurrentPlayer.MaxFuel - Delegator.I.GetFuel());
 		Relaunch();
 		int fuel = Delegator.I.GetFuel();
 
-		Crate(0).MouseDown();
+		Crate(0).GetComponent<Button>().onClick.Invoke();
 		Launch.Frames(1);
 		Assert.Equal(fuel, Delegator.I.GetFuel());
 		Assert.NotNull(Crate(0));
@@ -135,25 +137,65 @@ public class RewardMissionTests
 {
 	static OpenQuest Quest(string param) => new OpenQuest { QuestID = "Q" + param, Message = "CompletedLevel", Param = param, Target = 1, Reward = MissionRewardUI.Reward.Gear, Amount = 3 };
 
+	static void TapBox(MissionRewardUI.Reward reward)
+	{
+		MissionRewardHelper.I.popup.GetComponent<MissionRewardUI>().buttons.Single(b => b.reward == reward).buttonOn.GetComponent<Button>().onClick.Invoke();
+	}
+
+	// Level 1 pays its own quest at its end; the quest of 12 orbs counts the orbs picked over the runs and pays once.
 	[Fact]
-	public void FinishingLevelOnePaysItsQuestInTheMissionPopup()
+	public void FinishedLevelsPayTheirQuestsOnceInTheMissionPopup()
 	{
 		PreScreenRace pre = RaceJobTests.OpenLevel(1);
-		Assert.Contains(DataMaster.I.CurrentPlayer.openQuests, q => q.QuestID == "QUEST_LEVEL_1");
+		PlayerData p = DataMaster.I.CurrentPlayer;
+		OpenQuest orbs = p.openQuests.Single(q => q.Message == "OrbsPicked");
 		GameObject popup = MissionRewardHelper.I.popup;
 		Assert.False(popup.activeSelf);
 
 		TutorialTests.PlayToResult(pre);
 		Assert.True(popup.activeSelf);
-		Assert.Empty(DataMaster.I.CurrentPlayer.openQuests);
-		int coins = DataMaster.I.CurrentPlayer.Coins;
-
-		MissionRewardUI ui = popup.GetComponent<MissionRewardUI>();
-		ui.buttons.Single(b => b.reward == MissionRewardUI.Reward.Coin).buttonOn.GetComponent<Button>().onClick.Invoke();
-		Assert.Equal(coins + 20, DataMaster.I.CurrentPlayer.Coins);
+		Assert.Equal(new[] { orbs }, p.openQuests);
+		Assert.InRange(orbs.Progress, 1, orbs.Target - 1);
+		int coins = p.Coins;
+		TapBox(MissionRewardUI.Reward.Coin);
+		Assert.Equal(coins + 20, p.Coins);
 		// The popup closes once the coins have been counted up.
 		Assert.True(GameHost.RunUntil(() => !popup.activeSelf, 1000));
-		Assert.Equal(coins + 20, DataMaster.I.CurrentPlayer.Coins);
+		Assert.Equal(coins + 20, p.Coins);
+
+		for (int run = 0; run < 3 && p.openQuests.Count > 0; run++)
+		{
+			p.Save(false);
+			Launch.ToMainMenu();
+			p = DataMaster.I.CurrentPlayer;
+			LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
+			Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<PreScreenRace>(), 2000));
+			TutorialTests.PlayToResult(Object.FindObjectOfType<PreScreenRace>());
+		}
+		Assert.Empty(p.openQuests);
+		int gears = p.Gears;
+		TapBox(MissionRewardUI.Reward.Gear);
+		Assert.True(GameHost.RunUntil(() => !MissionRewardHelper.I.popup.activeSelf, 1000));
+		Assert.Equal(gears + 5, p.Gears);
+	}
+
+	// Each window waits for its button; the car's confirm takes the player to the garage.
+	[Fact]
+	public void FinishedLevelOneShowsTheCarTrickAndChallengeItUnlocksEachUntilClosed()
+	{
+		TutorialTests.PlayToResult(RaceJobTests.OpenLevel(1));
+		var seen = new System.Collections.Generic.List<Type>();
+		while (seen.Count < 3 && GameHost.RunUntil(() => UnlockManager.I.GetCurrent() is UnlockWindow w && w.IsActive, 300))
+		{
+			UnlockBase window = UnlockManager.I.GetCurrent();
+			seen.Add(window.GetType());
+			window.GetComponentsInChildren<Button>().Single().onClick.Invoke();
+			Assert.False(window.gameObject.activeSelf);
+		}
+		Assert.Equal(new[] { "UnlockCar", "UnlockChallenge", "UnlockTrick" }, seen.Select(t => t.Name).OrderBy(n => n));
+		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevelType == LevelScenes.Garage, 300));
+		// The map's spinner armed itself when level 2 opened.
+		Assert.True(DataMaster.I.CurrentPlayer.spinnerLevel.enabled);
 	}
 
 	[Fact]

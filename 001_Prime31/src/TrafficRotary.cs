@@ -1,11 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 //  Description:
 //  One rotary on the map. Registers with RotaryHandler once the save is read, shows its vehicles on the
 //  vehicle points and takes the vehicles that arrive with time. An emptied rotary holds a pick-up reward
-//  (RotaryRewards), placed when the rotary registers.
+//  (RotaryRewards), placed when the rotary registers or when its last vehicle is tapped away.
 //
 
 public class TrafficRotary : RotaryBase {
@@ -59,6 +60,8 @@ public class TrafficRotary : RotaryBase {
 				if (tPoint.childCount > 0) continue;
 				GameObject tVehicle = Instantiate(vehiclePrefab, tPoint, false);
 				tVehicle.SetActive(true);
+				Button tButton = tVehicle.GetComponent<Button>();
+				if (tButton != null) tButton.onClick.AddListener(() => TapVehicle(tVehicle));
 				vehicles.Add(tVehicle);
 				tPlaced++;
 			}
@@ -66,6 +69,14 @@ public class TrafficRotary : RotaryBase {
 
 		RotaryHandler.SpawnedVehicleCount += tPlaced;
 		return tPlaced > 0;
+	}
+
+	//  A tapped vehicle drives off; the rotary it empties is rewarded with its crate
+	public void TapVehicle(GameObject argVehicle) {
+		if (vehicles.Remove(argVehicle) == false || RotaryHandler.I.TryRemoveVehicle(rotaryId) == false) return;
+		Destroy(argVehicle);
+		RotaryHandler.SpawnedVehicleCount--;
+		if (RotaryHandler.I.TrySetRotaryReward(rotaryId)) RotaryRewards.I.TryPlacePickUpReward(this);
 	}
 
 	public bool TryRemoveAllVehicles() {
