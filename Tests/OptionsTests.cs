@@ -31,6 +31,12 @@ public class OptionsJobTests
 		return UnityEngine.Object.FindObjectOfType<OptionsPanelUI>();
 	}
 
+	/// <summary>The options panel's button of that name.</summary>
+	static void Press(OptionsPanelUI options, string button)
+	{
+		Press(Array.Find(options.GetComponentsInChildren<Button>(), b => b.name == button));
+	}
+
 	static PushNotifictionCheckbox Checkbox(OptionsPanelUI options, string groupID)
 	{
 		return Array.Find(options.CheckBoxPlacementObject.GetComponentsInChildren<PushNotifictionCheckbox>(),
@@ -51,7 +57,8 @@ public class OptionsJobTests
 		options.VolumeMusicSlider.value = 0.25f;
 		options.VolumeSFXSlider.value = 0.5f;
 		// The panel's close button hides it, which saves the settings.
-		options.gameObject.SetActive(false);
+		Press(options, "CloseButton");
+		Assert.False(options);
 
 		Launch.ToMainMenu();
 		Assert.Equal(0.25f, DataMaster.I.Settings.MusicVolume);
@@ -71,7 +78,7 @@ public class OptionsJobTests
 		Text label = Checkbox(options, "ID_PUSH_GROUP_FUEL").LabelText;
 		Assert.Equal("Fuel tank full", label.text);
 
-		options.OpenLanguageSelection();
+		Press(options, "LanguageButton");
 		Press(Parts.Flags[1]);
 		Press(Parts.LanguageConfirm);
 		Assert.Equal("Tank voll", label.text);
@@ -110,17 +117,21 @@ public class OptionsJobTests
 		Launch.ToMainMenu();
 		int coins = DataMaster.I.CurrentPlayer.Coins;
 		Delegator.I.SetCoins(25, true);
-		// The reset button asks first; the back key answers no.
-		DataMaster.I.PlayerProgressResetConfirm();
+		// The reset button asks first; no keeps the progress.
+		var options = OpenOptions();
+		Press(options, "ResetButton");
 		Launch.Frames(10);
-		PressBack();
+		Press(GameHost.OnlineParts.ConfirmNo);
 		Assert.False(GameHost.OnlineParts.Confirm.gameObject.activeSelf);
 		Assert.Equal(coins + 25, DataMaster.I.CurrentPlayer.Coins);
 
-		DataMaster.I.PlayerProgressResetConfirm();
+		Press(options, "ResetButton");
 		Launch.Frames(10);
 		Press(GameHost.OnlineParts.ConfirmYes);
 		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
+		// The back key closes the options.
+		PressBack();
+		Assert.False(options);
 		GameHost.Boot();
 		Assert.True(GameHost.RunUntil(() => DataMaster.I && DataMaster.I.PlayerDataFinalized));
 		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
@@ -144,6 +155,12 @@ public class OptionsJobTests
 		PressBack();
 		Assert.True(Game.I.paused);
 		Assert.True(paused.activeSelf);
+		// The pause menu's language button switches the language and its flag.
+		Press(Parts.PauseLanguage);
+		Press(Parts.Flags[1]);
+		Press(Parts.LanguageConfirm);
+		Assert.Same(Parts.Language.LanguageFlagSprites[1], paused.GetComponent<GameUIPausePanel>().CurrentLanguageImage.sprite);
+		Assert.Equal("Kaufen", Translation.Translate("ID_BUY"));
 		PressBack();
 		Assert.False(Game.I.paused);
 		Assert.False(paused.activeSelf);
@@ -196,6 +213,25 @@ public class OptionsRuleTests
 		Delegator.I.SetFuel(3, true);
 		Launch.Frames(2);
 		Assert.DoesNotContain(PushNotificationsManager.I.Scheduled, s => s.ID == (int)N.FuelTankFull);
+	}
+
+	[Fact]
+	public void PurchaseWithoutNetworkShowsTheWarningUntilRead()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		OptionsJobTests.Press(GameHost.ShopOpenButton);
+		Assert.True(GameHost.RunUntil(ShopManager.I.IsShopPanelOpen, 100));
+		IAPManager.I.hasNetwork = false;
+		UIShop shop = ShopManager.I.GetComponentInChildren<UIShop>();
+		OptionsJobTests.Press(shop.Tabs[UIShop.CoinTab].Grid.GetComponentInChildren<ShopButton>().GetComponent<Button>());
+		GenericPopupUI warning = Array.Find(Parts.Popups, p => p.MyID == "POPUP_WARNING");
+		Assert.True(warning.gameObject.activeSelf);
+		Assert.Equal("No network connection.", warning.ourUIText.text);
+
+		Launch.Frames(10);
+		OptionsJobTests.Press(warning.GetComponentInChildren<Button>());
+		Assert.False(warning.gameObject.activeSelf);
 	}
 
 	[Fact]
