@@ -230,6 +230,7 @@ public static partial class GameHost
 		Add<LevelNodeHandler>(map, "LevelNodeHandler");
 		AddMapParts(map);
 		AddMapRewardParts(map);
+		AddMapTools(map);
 		// The scroller puts the game in its map state as the map starts; its camera looks down on the map.
 		var scroller = Add<MapScroller>(map);
 		scroller.MapCamera = Make("MapCamera").AddComponent<Camera>();
