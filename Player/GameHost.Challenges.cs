@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.Cameras;
 
 // The challenges: the single player challenge asset, the map's challenge button, the browser, the result screen
-// and each challenge type's card, how-to, pre-screen and rival list on the canvas, and the four challenge scenes.
+// and each challenge type's card, how-to, pre-screen and rival list on the canvas, with their buttons; and the four
+// special stage scenes with their parts, which a challenge and a campaign node load alike, and each one's campaign
+// pre-screen and result panel.
 public static partial class GameHost
 {
 	/// <summary>The challenge screens, as the player finds them.</summary>
@@ -39,6 +43,8 @@ public static partial class GameHost
 			var go = new GameObject("RoadPiece");
 			go.transform.localScale = new Vector3(12f, 1f, 40f);
 			go.AddComponent<MeshRenderer>();
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			go.AddComponent<DunsRoad>();
 			return go;
 		});
 		Resources.Register("Challenges/CarPreview", () => new GameObject("CarPreview"));
@@ -48,6 +54,18 @@ public static partial class GameHost
 			go.AddComponent<TrackTorVisuals>().SpeedAnimator = go.AddComponent<Animator>();
 			return go;
 		});
+		for (int i = 0; i < 2; i++)
+		{
+			int c = i;
+			Resources.Register("Challenges/Turnip" + OrbColours[c], () =>
+			{
+				var go = Orb(OrbColours[c], c + 1);
+				go.name = "Turnip";
+				go.GetComponent<CubeDestroyer>().stageScore = 1;
+				return go;
+			});
+		}
+		RegisterSpecialStageParts();
 		SceneManager.RegisterScene(LevelScenes.DunsfoldLevel.ToString(), BuildDunsfoldLevel);
 		SceneManager.RegisterScene(LevelScenes.BoatLevel.ToString(), BuildBoatLevel);
 		SceneManager.RegisterScene(LevelScenes.RobinLevel.ToString(), BuildRobinLevel);
@@ -78,7 +96,7 @@ public static partial class GameHost
 		var gameUI = ui.transform.Find("GameUI").GetComponent<GameUI>();
 		var mapButton = ChallengeFill(Make("ChallengeButton", gameUI.MapScreenPanel.transform).AddComponent<UIMapChallengeButton>());
 		ChallengeParts.MapButton = mapButton.gameObject.AddComponent<Button>();
-		ChallengeParts.MapButton.onClick.AddListener(() => mapButton.OpenChallenges(false));
+		UnityEventTools.AddBoolPersistentListener(ChallengeParts.MapButton.onClick, mapButton.OpenChallenges, false);
 
 		// The browser is awake in the scene, so that it has found its list, and closed until the player opens it.
 		var browser = ChallengeParts.Browser = Add<ChallengeBrowser>(Make("ChallengeBrowser", ui.transform));
@@ -90,6 +108,8 @@ public static partial class GameHost
 		var result = ChallengeParts.ResultScreen = ChallengeFill(Add<ChallengeResultScreen>(Panel("ChallengeResultScreen", ui)));
 		result.RewardLine = ChallengeRewardLine(result.transform);
 		result.BestScoreLine = ChallengeRewardLine(result.transform);
+		ChallengeButton(result, "BrowserButton", result.ReturnToBrowser);
+		ChallengeButton(result, "MapButton", result.ReturnToMap);
 		helper.ChallengeResultScreen = result;
 
 		var panels = new List<UIHelper.ChallengePanels>();
@@ -118,10 +138,14 @@ public static partial class GameHost
 		{
 			var card = ChallengeFill(new GameObject(name + "Card").AddComponent<TCard>());
 			card.RewardElement = ChallengeRewardLine(card.transform);
+			UnityEventTools.AddVoidPersistentListener(card.NormalButton.AddComponent<Button>().onClick, card.OnChallengeClicked);
 			return card.gameObject;
 		});
 		var preScreen = ChallengeFill(Add<TPreScreen>(Panel(name + "PreScreen", ui)));
 		preScreen.RaceStartAnimator = Make("RaceStart", preScreen.transform).AddComponent<Animator>();
+		UnityEventTools.AddVoidPersistentListener(preScreen.StartButton.onClick, preScreen.TryStartRace);
+		ChallengeButton(preScreen.RaceStartAnimator, "ContinueButton", preScreen.LoadChallenge);
+		ChallengeButton(preScreen, "MapButton", preScreen.ReturnToMap);
 		panels.Add(new UIHelper.ChallengePanels
 		{
 			ChallengeType = name,
@@ -134,7 +158,17 @@ public static partial class GameHost
 		rivals.HighscorePrefab = Resources.Load<HighscoreElement>("Challenges/Highscore");
 		rivals.LinePrefab = Resources.Load<HighscoreListRewardLine>("Challenges/RewardLine");
 		rivals.BestScoreReward = ChallengeRewardLine(rivals.transform);
+		UnityEventTools.AddVoidPersistentListener(rivals.StartButton.onClick, rivals.LoadRace);
+		ChallengeButton(rivals, "MapButton", rivals.ReturnToMap);
 		panels.Add(new UIHelper.ChallengePanels { ChallengeType = typeof(TChallenge).BaseType.Name, RivalList = rivals });
+	}
+
+	/// <summary>A button under the panel that calls the panel's method, as the scene wires it.</summary>
+	static Button ChallengeButton(Component panel, string name, UnityAction call)
+	{
+		var button = Make(name, panel.transform).AddComponent<Button>();
+		UnityEventTools.AddVoidPersistentListener(button.onClick, call);
+		return button;
 	}
 
 	/// <summary>A reward line: its stars and the content that its reward elements go in.</summary>
@@ -166,31 +200,151 @@ public static partial class GameHost
 		return c;
 	}
 
-	/// <summary>The scene's camera and its orbs (the race's orb prefabs), one for each of the scene's pick types.</summary>
-	static T ChallengeScene<T>(string name, int orbs) where T : SceneBase
+	/// <summary>
+	/// The prefabs that the special stages hold: each one's campaign pre-screen and result panel, the boat's
+	/// obstacles, the Dunsfold finish, coin and HUD, and the meter of heights and medals.
+	/// </summary>
+	static void RegisterSpecialStageParts()
+	{
+		Resources.Register("Challenges/PreScreenDunsfold", () => SpecialPreScreen<PreScreenDunsfoldAction>("PreScreenDunsfold"));
+		Resources.Register("Challenges/PreScreenBoat", () => SpecialPreScreen<PreScreenBoat>("PreScreenBoat"));
+		Resources.Register("Challenges/PreScreenRobin", () => SpecialPreScreen<PreScreenRobin>("PreScreenRobin"));
+		Resources.Register("Challenges/PreScreenTrackTor", () => SpecialPreScreen<PreScreenTrackTor>("PreScreenTrackTor"));
+		Resources.Register("Challenges/ResultDunsfold", () => SpecialResult<ResultHandlerDunsfold>("ResultDunsfold"));
+		Resources.Register("Challenges/ResultBoat", () => SpecialResult<ResultHandlerBoat>("ResultBoat"));
+		Resources.Register("Challenges/ResultRobin", () => SpecialResult<ResultHandlerRobin>("ResultRobin"));
+		Resources.Register("Challenges/ResultTrackTor", () => SpecialResult<ResultHandlerTrackTor>("ResultTrackTor"));
+		Resources.Register("Challenges/Effect", () => new GameObject("Effect", typeof(ParticleSystem)));
+		Resources.Register("Challenges/Bouncer", () => StagePart<BoatObstacleBouncer>("Bouncer", Vector3.one * 2f, true).gameObject);
+		Resources.Register("Challenges/WaterFiller", () => StagePart<BoatObstacleWFiller>("WaterFiller", Vector3.one * 2f, true).gameObject);
+		Resources.Register("Challenges/BoatCoin", () => StagePart<BoatObstacleCoin>("BoatCoin", Vector3.one * 2f, true).gameObject);
+		Resources.Register("Challenges/FinishLine", () => StagePart<GameOverTrigger>("FinishLine", new Vector3(40f, 40f, 2f), true).gameObject);
+		Resources.Register("Challenges/Coin", () =>
+		{
+			var coin = new GameObject("Coin").AddComponent<CoinTrigger>();
+			coin.PlayerTag = "Player";
+			coin.OnCoinPickedParticles = Resources.Load<GameObject>("Challenges/Effect");
+			StagePart<DelegateTrigger>("Trigger", Vector3.one * 2f, true).transform.SetParent(coin.transform, false);
+			return coin.gameObject;
+		});
+		Resources.Register("Challenges/DunsfoldHUD", () =>
+		{
+			var go = new GameObject("DunsfoldHUD");
+			ChallengeFill(go.AddComponent<UIDistance>());
+			ChallengeFill(go.AddComponent<UITimer>());
+			ChallengeFill(go.AddComponent<UIVelocity>());
+			return go;
+		});
+		Resources.Register("Challenges/HeightMeter", () =>
+		{
+			var meter = ChallengeFill(new GameObject("HeightMeter").AddComponent<MeterRocketHeight>());
+			meter.meterBar.gameObject.AddComponent<Image>();
+			meter.DistanceBarImage.AddComponent<RectTransform>();
+			meter.PlayerCarPositionImage = Make("Player", meter.transform).AddComponent<Image>();
+			meter.RivalCarPostionImages = new[] { Make("Marker", meter.transform).AddComponent<Image>() };
+			foreach (string id in new[] { "BOAT_PLAYER", "PERSONAL_BEST", "BRONZE", "SILVER", "GOLD" })
+				meter.Icons.Add(new MeterRocketHeight.IconIndexer { IconID = id, IconPrefab = Make(id, meter.transform) });
+			return meter.gameObject;
+		});
+	}
+
+	/// <summary>A special stage's campaign pre-screen: its panel with the start and map buttons.</summary>
+	static GameObject SpecialPreScreen<T>(string name) where T : GameUILoadingPanel
+	{
+		var pre = ChallengeFill(new GameObject(name).AddComponent<T>());
+		pre.RaceStartAnimator = Make("RaceStart", pre.transform).AddComponent<Animator>();
+		ChallengeButton(pre.PreRacePanel.transform, "StartButton", pre.TryStartRace);
+		ChallengeButton(pre.PreRacePanel.transform, "MapButton", pre.ReturnToMap);
+		return pre.gameObject;
+	}
+
+	/// <summary>A special stage's result panel with its texts, and its return (to the map) and restart buttons.</summary>
+	static GameObject SpecialResult<T>(string name) where T : ResultHandler
+	{
+		var go = new GameObject(name);
+		var result = Add<T>(go, "RaceResultPanel");
+		result.ReturnButton = Make("Text", ChallengeButton(result, "ReturnButton", result.Map).transform).AddComponent<Text>();
+		result.RestartButton = ChallengeButton(result, "RestartButton", result.Restart).gameObject;
+		ChallengeFill(result);
+		return go;
+	}
+
+	/// <summary>A part of a stage with its box collider (a trigger, or solid) and script T.</summary>
+	static T StagePart<T>(string name, Vector3 size, bool trigger, Transform parent = null) where T : Component
+	{
+		var go = Make(name, parent);
+		var box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = trigger;
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>How far below the cube field the stages' car, boat and road run, out of the way of the pointer's picks.</summary>
+	const float Below = -10f;
+
+	/// <summary>The scene's camera, the scene (cleaned up when the game changes scene), its pick types (prefix + colour), and its campaign pre-screen and result panel.</summary>
+	static T ChallengeScene<T>(string name, int orbs, string panels, string prefix = "Race/Orb") where T : SceneBase
 	{
 		var camera = Make("Main Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 0.5f, -15f);
 		camera.AddComponent<Camera>();
 		var scene = Add<T>(Make(name));
+		scene.gameObject.AddComponent<SceneCleanUp>();
 		scene.BasicCubes = new CubeData[orbs];
 		for (int i = 0; i < orbs; i++)
-			scene.BasicCubes[i] = new CubeData { Weight = 1, BasicCubePrefab = Resources.Load<GameObject>("Race/Orb" + new[] { "Red", "Blue", "Green" }[i]) };
+			scene.BasicCubes[i] = new CubeData { Weight = 1, BasicCubePrefab = Resources.Load<GameObject>(prefix + OrbColours[i]) };
+		scene.UI_SceneLoadingScreenPanelPrefab = Resources.Load<GameObject>("Challenges/PreScreen" + panels);
+		scene.UI_SceneOverResultScreenPanelPrefab = Resources.Load<GameObject>("Challenges/Result" + panels);
 		return scene;
 	}
 
-	/// <summary>Burnout: the player's car on a road that the level spawner lays ahead of it.</summary>
+	/// <summary>
+	/// Burnout: the player's car on a road that the level spawner lays ahead of it, between bumpers and grass that
+	/// slows it, its finish, coins, ghost and mode objects, the camera that the boxer flies at, and its HUD.
+	/// </summary>
 	static void BuildDunsfoldLevel()
 	{
-		var scene = ChallengeScene<DunsfoldScene>("DunsfoldScene", 3);
+		var scene = ChallengeScene<DunsfoldScene>("DunsfoldScene", 3, "Dunsfold");
 		var car = Make("PlayerCar", scene.transform);
-		car.AddComponent<Rigidbody>();
+		car.tag = "Player";
+		car.transform.localPosition = new Vector3(0f, Below, 0f);
+		car.AddComponent<Rigidbody>().useGravity = false;
+		car.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
 		scene.PlayerCar = Add<DunsCar>(car, "DunsCar");
-		scene.PlayerCar.ControllerData = ScriptableObject.CreateInstance<CarControllerData>();
+		scene.PlayerCar.ControllerData = Resources.Load<CarControllerData>("Challenges/CarControllerData");
 		CarContainer cars = Delegator.I.TryGetCarContainer();
 		if (!cars.FallbackPreviewPrefab)
 			cars.FallbackPreviewPrefab = Resources.Load<GameObject>("Challenges/CarPreview");
+		Make("SceneCamera", car.transform).transform.localPosition = new Vector3(0f, 3f, -8f);
+		scene.FinishLineObject = Resources.Load<GameObject>("Challenges/FinishLine");
+		scene.UI_HeightMatchingElementPrefabs = new[] { Resources.Load<GameObject>("Challenges/DunsfoldHUD") };
+		scene.ModeObjects.Add(ScriptableObject.CreateInstance<GMDunsRT>());
+		scene.ModeObjects.Add(ScriptableObject.CreateInstance<GMDunsTB>());
+		Add<FoulStartEvents>(Make("FoulStart", scene.transform)).EnableObjectsOnFoulStart.Add(Panel("FoulStartSign", scene.gameObject));
+		Add<GhostCar>(Make("GhostCar", scene.transform));
+		var boxer = Make("Boxer", scene.transform);
+		boxer.transform.localPosition = new Vector3(-6f, Below + 2f, 30f);
+		boxer.AddComponent<Rigidbody>().useGravity = false;
+		var boxerMaster = boxer.AddComponent<BoxerMaster>();
+		boxerMaster.ForwardDirection = Vector3.forward;
+		boxerMaster.SpawnTheseOnCollision = new[] { Resources.Load<GameObject>("Challenges/Effect") };
+		foreach (int side in new[] { -1, 1 })
+		{
+			StagePart<DunsBumper>("Bumper", new Vector3(1f, 2f, 4000f), false, scene.transform).transform.localPosition = new Vector3(side * 9f, Below, 0f);
+			// The grass makes its dust when it wakes, so it wakes once its dust is set.
+			var grass = Panel("Grass", scene.gameObject);
+			grass.transform.localPosition = new Vector3(side * 7f, Below, 0f);
+			var grassBox = grass.AddComponent<BoxCollider>();
+			grassBox.size = new Vector3(3f, 4f, 4000f);
+			grassBox.isTrigger = true;
+			grass.AddComponent<DunsfoldSlowdownTrigger>().ParticleSystemPrefab = Resources.Load<ParticleSystem>("Challenges/Effect");
+			grass.SetActive(true);
+		}
+		var coins = Add<DunsfoldCoinSpawner>(Make("CoinSpawner", scene.transform));
+		coins.FollowTarget = scene.PlayerCar;
+		coins.CoinPrefab = Resources.Load<CoinTrigger>("Challenges/Coin");
+		coins.SpawnPivots = new List<Vector3> { new Vector3(-2f, Below, 60f), new Vector3(2f, Below, 60f) };
 
 		var road = ScriptableObject.CreateInstance<RaceLevelBlock>();
 		road.Objects = new RaceLevelBlock.ObjectData { Prefab = Resources.Load<GameObject>("Challenges/RoadPiece"), LocScale = new Vector3(12f, 1f, 40f) };
@@ -201,36 +355,49 @@ public static partial class GameHost
 		spawner.ForwardDirection = Vector3.forward;
 		spawner.DefaultDesign = design;
 		spawner.BlockRoot = Make("Road", spawner.transform);
+		spawner.SpawnHeight = Below - 1f;
 		AddChallengeSceneTools(scene);
 	}
 
-	/// <summary>The boat between its side bounds, its obstacle manager and its distance and water meters.</summary>
+	/// <summary>The boat between its side bouncers, its obstacle manager with the obstacles, and its distance, water and medal meters.</summary>
 	static void BuildBoatLevel()
 	{
-		var scene = ChallengeScene<BoatScene>("BoatScene", 3);
-		Make("Toybota", scene.transform).AddComponent<Rigidbody>().gameObject.AddComponent<Toybota>();
-		Add<BoatObstManager>(Make("Obstacles", scene.transform));
-		scene.LeftBounds = Make("LeftBounds", scene.transform);
-		scene.RightBounds = Make("RightBounds", scene.transform);
-		scene.UI_HeightMatchingElementPrefabs = new[] { Resources.Load<GameObject>("Challenges/Distance"), Resources.Load<GameObject>("Challenges/WaterFill") };
+		var scene = ChallengeScene<BoatScene>("BoatScene", 3, "Boat");
+		var boat = Make("Toybota", scene.transform);
+		boat.transform.localPosition = new Vector3(0f, Below, 0f);
+		boat.AddComponent<Rigidbody>().useGravity = false;
+		boat.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 4f);
+		boat.AddComponent<Toybota>();
+		var obstacles = Add<BoatObstManager>(Make("Obstacles", scene.transform));
+		obstacles.Prefabs = new List<BoatObstacle> { Resources.Load<BoatObstacle>("Challenges/Bouncer"), Resources.Load<BoatObstacle>("Challenges/WaterFiller") };
+		obstacles.CoinPrefab = Resources.Load<BoatObstacle>("Challenges/BoatCoin");
+		scene.LeftBounds = StagePart<BoatSideBouncer>("LeftBounds", new Vector3(1f, 4f, 40f), false, scene.transform).gameObject;
+		scene.RightBounds = StagePart<BoatSideBouncer>("RightBounds", new Vector3(1f, 4f, 40f), false, scene.transform).gameObject;
+		scene.TurnTimePerCube = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(10f, 1f));
+		scene.UI_HeightMatchingElementPrefabs = new[] { Resources.Load<GameObject>("Challenges/Distance"), Resources.Load<GameObject>("Challenges/WaterFill"), Resources.Load<GameObject>("Challenges/HeightMeter") };
 		AddChallengeSceneTools(scene);
 	}
 
-	/// <summary>The rocket and the height bars that follow it.</summary>
+	/// <summary>The rocket whose thruster the picks fire, the scene handler that takes the picks, and the height bars and meter.</summary>
 	static void BuildRobinLevel()
 	{
-		var scene = ChallengeScene<RobinScene>("RobinScene", 3);
-		scene.Rocket = Make("Rocket").transform;
+		var scene = ChallengeScene<RobinScene>("RobinScene", 3, "Robin");
+		var rocket = Make("Rocket");
+		var stuff = rocket.AddComponent<RocketStuff>();
+		stuff.MainThruster = rocket.AddComponent<Rigidbody>();
+		scene.Rocket = rocket.transform;
+		Add<Scenehandler>(Make("Scenehandler", scene.transform)).rocker = rocket;
 		var bars = Add<RobinHeightBars>(Make("HeightBars", scene.transform));
 		bars.ObjectToTrack = scene.Rocket;
 		bars.MedalBars = new[] { Make("Bronze", bars.transform).transform, Make("Silver", bars.transform).transform, Make("Gold", bars.transform).transform };
+		scene.UI_HeightMatchingElementPrefabs = new[] { Resources.Load<GameObject>("Challenges/HeightMeter") };
 		AddChallengeSceneTools(scene);
 	}
 
-	/// <summary>The field's start points on both sides, the escape and end points, and the camera rig that follows the tractor.</summary>
+	/// <summary>The turnips, the field's start points on both sides, the escape and end points, and the camera rig that follows the tractor.</summary>
 	static void BuildTrackTorLevel()
 	{
-		var scene = ChallengeScene<TrackTorScene>("TrackTorScene", 2);
+		var scene = ChallengeScene<TrackTorScene>("TrackTorScene", 2, "TrackTor", "Challenges/Turnip");
 		Fill(scene, "TrackTorScene");
 		scene.TrackTorPrefab = Resources.Load<GameObject>("Challenges/TrackTor");
 		scene.TrackTorStartPositionsLeft = new[] { ChallengePoint("Left1", scene, -10f, 0f), ChallengePoint("Left2", scene, -10f, 10f) };

@@ -1,122 +1,226 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Each challenge mode from the map's challenge button: its card in the browser, its rival list and pre-screen,
-/// the run to its end, the result in the rival list, and a week later its rewards and result screen.
+/// Each special stage from the map by buttons and pointer: as a challenge (its card in the browser, its rival list
+/// and pre-screen, the run to its end, the result in the rival list, and a week later its rewards and result
+/// screen), and as a campaign node (its own pre-screen, the run and its own result panel).
 /// </summary>
 public class ChallengeModeTests
 {
 	[Fact]
 	public void BurnoutEndsAtTheFinishAndItsTimeLeftWinsFirstPlace()
 	{
-		// After the countdown the picks accelerate the car, but it needs physics to reach the finish, whose
-		// trigger ends the run: the score is the time left.
-		PlayWeekAndClaim<ChalDunsBurnout>(scene =>
+		// After the countdown the picks of the first colour accelerate the car, which drives to its finish line.
+		PlayWeekAndClaim<ChalDunsBurnout>(() =>
 		{
 			Launch.Frames(100);
-			Pick(0, 5);
-			Launch.Frames(30);
-			((IGameOverTrigger)scene).OnGameOver();
-		}, score => Assert.InRange(score, 60f, 69f), coins: 300, gears: 30);
+			PickUntilOver("Red", 7);
+		}, score => Assert.InRange(score, 30f, 60f));
 	}
 
 	[Fact]
-	public void BoatSinksWhenItFillsWithWaterAndComesLast()
+	public void BoatSailsUntilItFillsWithWaterAndSinks()
 	{
-		// Left alone, the boat sails until it fills with water and sinks.
-		PlayWeekAndClaim<ChalBoatDistance>(scene => { }, score => Assert.True(score > 0f), coins: 50, gears: 0);
+		PlayWeekAndClaim<ChalBoatDistance>(() => { }, score => Assert.InRange(score, 20f, 300f));
 	}
 
 	[Fact]
-	public void RocketLaunchesWithTheFirstPickAndLandsWhenItsTimeIsUp()
+	public void RocketClimbsWithItsPicksAndLandsWhenItsTimeIsUp()
 	{
-		// The rocket needs physics to climb, so its height stays 0.
-		PlayWeekAndClaim<ChalRobinTimed>(scene => Pick(0, 3), score => Assert.Equal(0f, score), coins: 50, gears: 0);
+		PlayWeekAndClaim<ChalRobinTimed>(() =>
+		{
+			PickUntilOver(null, 7);
+		}, score => Assert.True(score > 1f));
 	}
 
 	[Fact]
 	public void TrackTorEndsWhenAllTurnipsArePickedAndItsTimeLeftWinsFirstPlace()
 	{
-		PlayWeekAndClaim<ChalTrackTorTimed>(scene =>
+		PlayWeekAndClaim<ChalTrackTorTimed>(() =>
 		{
-			Pick(0, 10);
-			Launch.Frames(30);
-			Pick(0, 20);
-		}, score => Assert.InRange(score, 55f, 60f), coins: 300, gears: 30);
+			PickUntilOver(null, 10);
+		}, score => Assert.InRange(score, 36f, 60f));
 	}
 
-	/// <summary>A pick of count pieces of a type, as the cube field reports it.</summary>
-	static void Pick(int type, int count)
+	[Theory]
+	[InlineData(4, typeof(PreScreenDunsfoldAction), typeof(ResultHandlerDunsfold), "Red")]
+	[InlineData(5, typeof(PreScreenBoat), typeof(ResultHandlerBoat), "")]
+	[InlineData(6, typeof(PreScreenRobin), typeof(ResultHandlerRobin), null)]
+	[InlineData(7, typeof(PreScreenTrackTor), typeof(ResultHandlerTrackTor), null)]
+	public void ACampaignStageOpensItsOwnPreScreenAndEndsInItsOwnResult(int level, Type preScreenType, Type resultType, string picks)
 	{
-		Delegator.I.picked.stageScore = count;
-		Delegator.I.CubesPicked(type, count);
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		for (int i = 3; i <= level; i++)
+			DataMaster.I.UnlockLevel(i);
+		DataMaster.I.SavePlayer();
+		Launch.Frames(1);
+		Launch.ToMainMenu();
+		int fuel = DataMaster.I.CurrentPlayer.Fuel;
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == level).button.GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => !DataMaster.I.IsLoading && UnityEngine.Object.FindObjectOfType(preScreenType), 2000));
+
+		Press((Component)UnityEngine.Object.FindObjectOfType(preScreenType), "StartButton");
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 300));
+		Assert.Equal(fuel - DataMaster.I.GetDifficulty(level).FuelCost, DataMaster.I.CurrentPlayer.Fuel);
+		if (picks != "")
+			PickUntilOver(picks, 10);
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && UnityEngine.Object.FindObjectOfType(resultType), 3000));
+		// The panel takes the stage's own result.
+		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong"));
+
+		// Its return button leads back to the map.
+		Press((Component)UnityEngine.Object.FindObjectOfType(resultType), "ReturnButton");
+		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevelType == LevelScenes.MapScene && !DataMaster.I.IsLoading, 600));
+	}
+
+	/// <summary>Presses the button of that name under the panel.</summary>
+	internal static void Press(Component panel, string name)
+	{
+		panel.GetComponentsInChildren<Button>(true).First(b => b.name == name).onClick.Invoke();
+	}
+
+	/// <summary>Picks chains until the run is over (or 40 picks).</summary>
+	static void PickUntilOver(string colour, int max)
+	{
+		for (int i = 0; i < 40 && Game.I.state < GameStates.GameOver; i++)
+			PickChain(colour, max);
+	}
+
+	/// <summary>
+	/// Once the board rests, drags the finger over the longest chain (up to max) of the colour, or of any colour
+	/// when none is named.
+	/// </summary>
+	internal static void PickChain(string colour, int max)
+	{
+		List<GameObject> chain = null;
+		if (GameHost.RunUntil(() => Game.I.state >= GameStates.GameOver || Settled() && (chain = Chain(colour, max)).Count >= 3, 600) && chain != null)
+			RaceJobTests.Drag(chain);
+	}
+
+	static bool Settled()
+	{
+		List<Vector3> before = RaceJobTests.Board().Select(o => o.transform.position).ToList();
+		Launch.Frames(3);
+		return before.Count == 35 && before.SequenceEqual(RaceJobTests.Board().Select(o => o.transform.position));
+	}
+
+	static List<GameObject> Chain(string colour, int max)
+	{
+		List<GameObject> board = RaceJobTests.Board();
+		var best = new List<GameObject>();
+		foreach (GameObject start in board.Where(o => o.tag != "Coin" && (colour == null || o.tag == colour)))
+			Extend(new List<GameObject> { start }, board, max, ref best);
+		return best;
+	}
+
+	static void Extend(List<GameObject> chain, List<GameObject> board, int max, ref List<GameObject> best)
+	{
+		if (chain.Count > best.Count)
+			best = new List<GameObject>(chain);
+		if (chain.Count == max)
+			return;
+		foreach (GameObject o in board.Where(o => o.tag == chain[0].tag && !chain.Contains(o) && RaceJobTests.Near(o, chain[chain.Count - 1])).ToList())
+		{
+			chain.Add(o);
+			Extend(chain, board, max, ref best);
+			chain.RemoveAt(chain.Count - 1);
+		}
 	}
 
 	static UIHelper.ChallengePanels Panels(string type) => Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == type);
 
-	/// <summary>From the map: the browser's card of the first challenge of type T, its rival list's race button; the
-	/// pre-screen that this opens.</summary>
+	/// <summary>A new player's launch to the map, then the pre-screen of the first challenge of type T.</summary>
 	internal static ChallengePreScreenBase OpenPreScreen<T>(out Challenge challenge) where T : Challenge
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
+		return FromMap<T>(out challenge);
+	}
+
+	/// <summary>From the map: the challenge button, the browser's card of the first challenge of type T and its rival
+	/// list's start button; the pre-screen that this opens.</summary>
+	static ChallengePreScreenBase FromMap<T>(out Challenge challenge) where T : Challenge
+	{
 		GameHost.ChallengeParts.MapButton.onClick.Invoke();
 		ChallengeElement card = GameHost.ChallengeParts.Browser.activeElements.Select(e => e.Element).First(e => e._Challenge is T);
 		challenge = card._Challenge;
-		card.OnChallengeClicked();
+		card.NormalButton.GetComponent<Button>().onClick.Invoke();
 		HighscorePanel rivals = Panels(typeof(T).BaseType.Name).RivalList;
 		Assert.True(GameHost.RunUntil(() => Delegator.I.CurrentScene != null && !DataMaster.I.IsLoading && rivals.gameObject.activeSelf, 300));
-		rivals.LoadRace();
+		rivals.StartButton.onClick.Invoke();
 		return Panels(typeof(T).Name).PreScreen;
 	}
 
-	/// <summary>
-	/// Opens the challenge from the browser, starts it, plays it, continues after its end, then moves its week
-	/// into the past, launches again and opens the browser, which pays its rewards.
-	/// </summary>
-	static void PlayWeekAndClaim<T>(Action<SceneBase> play, Action<float> checkScore, int coins, int gears) where T : Challenge
+	/// <summary>Starts the run from the pre-screen, plays it to its end and continues to the rival list.</summary>
+	internal static Highscore Play<T>(Action play) where T : Challenge
 	{
 		Challenge challenge;
-		ChallengePreScreenBase preScreen = OpenPreScreen<T>(out challenge);
-		HighscorePanel rivals = Panels(typeof(T).BaseType.Name).RivalList;
+		ChallengePreScreenBase preScreen = FromMap<T>(out challenge);
 		int fuel = DataMaster.I.CurrentPlayer.Fuel;
-		preScreen.TryStartRace();
+		preScreen.StartButton.onClick.Invoke();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 200));
 		Assert.Equal(fuel - challenge.FuelCost, DataMaster.I.CurrentPlayer.Fuel);
-		play(Delegator.I.CurrentScene);
-		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 1500));
+		play();
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 3000));
 
 		// Continuing loads the challenge again: the ended run's result goes into the rival list.
-		preScreen.LoadChallenge();
+		Press(preScreen, "ContinueButton");
 		Launch.Frames(2);
+		HighscorePanel rivals = Panels(typeof(T).BaseType.Name).RivalList;
 		Assert.True(rivals.gameObject.activeSelf);
-		Highscore mine = challenge.Names.Find(h => h.PlayerID == Highscore.LocalPlayerID);
-		checkScore(mine.Score);
 
 		// Back on the map, where the campaign is set again, the challenge keeps its run.
-		rivals.ReturnToMap();
+		Press(rivals, "MapButton");
 		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevelType == LevelScenes.MapScene && !DataMaster.I.IsLoading, 300));
-		ChallengeManager.ActiveChallengeIndexer indexer = challenge.OwnerChallengeIndexer;
-		Assert.Contains(indexer, DataMaster.I.CurrentPlayer.ActiveChallenges);
-		Assert.True(indexer.PlayerHasParticipated);
+		Assert.Contains(challenge.OwnerChallengeIndexer, DataMaster.I.CurrentPlayer.ActiveChallenges);
+		Assert.True(challenge.OwnerChallengeIndexer.PlayerHasParticipated);
+		return challenge.Names.Find(h => h.PlayerID == Highscore.LocalPlayerID);
+	}
+
+	/// <summary>Moves the running challenges' week into the past and launches again.</summary>
+	internal static void WeekLater()
+	{
 		long week = TimeSpan.FromDays(7).Ticks;
-		indexer.StartCycle -= week;
-		indexer.LastAIUpdate -= week;
+		foreach (ChallengeManager.ActiveChallengeIndexer indexer in DataMaster.I.CurrentPlayer.ActiveChallenges)
+		{
+			indexer.StartCycle -= week;
+			indexer.LastAIUpdate -= week;
+		}
 		DataMaster.I.SavePlayer();
 		Launch.Frames(1);
-
 		Launch.ToMainMenu();
+	}
+
+	/// <summary>The coins and gears that the challenge pays for the player's place, and its best score's reward if the player holds it.</summary>
+	internal static int[] Reward(Challenge challenge)
+	{
+		var types = challenge.GetRewardByID(Highscore.LocalPlayerID).Types.ToList();
+		if (challenge.GetBestScore().PlayerID == Highscore.LocalPlayerID)
+			types.AddRange(challenge.BestScore.Types);
+		return new[] { RewardType.COIN, RewardType.GEAR }.Select(r => types.Where(t => t.Type == r).Sum(t => t.Amount)).ToArray();
+	}
+
+	/// <summary>Plays the challenge of type T, then a week later opens the browser, which pays its rewards.</summary>
+	static void PlayWeekAndClaim<T>(Action play, Action<float> checkScore) where T : Challenge
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		checkScore(Play<T>(play).Score);
+
+		WeekLater();
 		int coinsBefore = DataMaster.I.CurrentPlayer.Coins, gearsBefore = DataMaster.I.CurrentPlayer.Gears;
 		GameHost.ChallengeParts.MapButton.onClick.Invoke();
 		// The browser lists the next week's challenge and shows the ended one's result.
 		Assert.Contains(GameHost.ChallengeParts.Browser.activeElements, e => e.Element._Challenge is T && e.Element._Challenge.IsActive());
 		Assert.True(GameHost.ChallengeParts.ResultScreen.gameObject.activeSelf);
-		Assert.Equal(challenge._id, DataMaster.I.SelectedChallenge._id);
-		Assert.Equal(coinsBefore + coins, DataMaster.I.CurrentPlayer.Coins);
-		Assert.Equal(gearsBefore + gears, DataMaster.I.CurrentPlayer.Gears);
+		Assert.IsType<T>(DataMaster.I.SelectedChallenge);
+		Assert.Equal(Reward(DataMaster.I.SelectedChallenge), new[] { DataMaster.I.CurrentPlayer.Coins - coinsBefore, DataMaster.I.CurrentPlayer.Gears - gearsBefore });
 		Assert.Equal(0, DataMaster.I.GetFinishedChallengeCount());
 	}
 }
@@ -176,14 +280,48 @@ public class ChallengeRuleTests
 		ChallengePreScreenBase preScreen = ChallengeModeTests.OpenPreScreen<ChalBoatDistance>(out challenge);
 
 		Delegator.I.SetFuel(challenge.FuelCost - 1 - DataMaster.I.CurrentPlayer.Fuel);
-		preScreen.TryStartRace();
+		preScreen.StartButton.onClick.Invoke();
 		Delegator.I.SetFuel(1);
 		challenge.EndTime = DataMaster.UtcNow.Ticks + TimeSpan.FromSeconds(challenge.MissionTime).Ticks;
-		preScreen.TryStartRace();
+		preScreen.StartButton.onClick.Invoke();
 
 		Launch.Frames(60);
 		Assert.Equal(GameStates.GameLoad, Game.I.state);
 		Assert.Equal(challenge.FuelCost, DataMaster.I.CurrentPlayer.Fuel);
 		Assert.False(challenge.OwnerChallengeIndexer.PlayerHasParticipated);
+	}
+
+	[Fact]
+	public void TwoChallengesFinishedInOneWeekArePaidOnceEach()
+	{
+		Launch.NewSaveFolder();
+		Launch.ToMainMenu();
+		ChallengeModeTests.Play<ChalBoatDistance>(() => { });
+		ChallengeModeTests.Play<ChalRobinTimed>(() => ChallengeModeTests.PickChain(null, 3));
+
+		ChallengeModeTests.WeekLater();
+		PlayerData p = DataMaster.I.CurrentPlayer;
+		int coins = p.Coins, gears = p.Gears;
+		// The browser pays the first and shows its result; back in the browser it pays the second.
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
+		Challenge first = DataMaster.I.SelectedChallenge;
+		ChallengeModeTests.Press(GameHost.ChallengeParts.ResultScreen, "BrowserButton");
+		Launch.Frames(2);
+		Challenge second = DataMaster.I.SelectedChallenge;
+		Assert.NotEqual(first._id, second._id);
+		Assert.True(GameHost.ChallengeParts.ResultScreen.gameObject.activeSelf);
+		ChallengeModeTests.Press(GameHost.ChallengeParts.ResultScreen, "BrowserButton");
+		Launch.Frames(5);
+		Assert.Equal(new[] { 0, 1 }.Select(i => ChallengeModeTests.Reward(first)[i] + ChallengeModeTests.Reward(second)[i]), new[] { p.Coins - coins, p.Gears - gears });
+
+		// Nothing more is paid on the next launch.
+		DataMaster.I.SavePlayer();
+		Launch.Frames(1);
+		Launch.ToMainMenu();
+		coins = DataMaster.I.CurrentPlayer.Coins;
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
+		Launch.Frames(5);
+		Assert.Equal(coins, DataMaster.I.CurrentPlayer.Coins);
+		Assert.Equal(0, DataMaster.I.GetFinishedChallengeCount());
 	}
 }

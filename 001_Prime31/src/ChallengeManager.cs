@@ -275,8 +275,6 @@ public class ChallengeManager : ScriptableObject
 			result = FinishedChallengeIndexers[0].GetChallenge;
 		}
 		FinishedChallengeIndexers.RemoveAt(0);
-		// Clears every saved finished entry, not just the one returned.
-		DataMaster.I.CurrentPlayer.FinishedChallenges.Clear();
 		return result;
 	}
 

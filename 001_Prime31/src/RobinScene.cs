@@ -49,6 +49,9 @@ public class RobinScene : SceneTimedBase
 			if (rocket)
 				Rocket = rocket.transform;
 		}
+
+		// The rocket's mass and drag are the level's, with its defaults filled in, as TrackTor does.
+		Game.I.lvl.check();
 	}
 
 	public override void InitChallenge(Challenge challenge)
