@@ -265,6 +265,7 @@ public static partial class GameHost
 		var result = Add<T>(go, "RaceResultPanel");
 		result.ReturnButton = Make("Text", ChallengeButton(result, "ReturnButton", result.Map).transform).AddComponent<Text>();
 		result.RestartButton = ChallengeButton(result, "RestartButton", result.Restart).gameObject;
+		result.RestartFuelCost = Make("Text", Make("FuelCost", result.RestartButton.transform).transform).AddComponent<Text>();
 		ChallengeFill(result);
 		return go;
 	}

@@ -20,6 +20,7 @@ public class ChallengeModeTests
 		{
 			Launch.Frames(100);
 			PickUntilOver("Red", 7);
+			Assert.NotEqual("0.0km/h", UnityEngine.Object.FindObjectOfType<UIVelocity>().VelocityText.text);
 		}, score => Assert.InRange(score, 30f, 60f));
 	}
 
