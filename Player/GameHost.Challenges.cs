@@ -383,9 +383,15 @@ public static partial class GameHost
 	static void BuildRobinLevel()
 	{
 		var scene = ChallengeScene<RobinScene>("RobinScene", 3, "Robin");
+		// The rocket stands on its launch pad behind the cube field, so that the pointer's picks reach the orbs.
 		var rocket = Make("Rocket");
+		rocket.transform.position = new Vector3(0f, 0f, 30f);
+		rocket.AddComponent<BoxCollider>();
 		var stuff = rocket.AddComponent<RocketStuff>();
 		stuff.MainThruster = rocket.AddComponent<Rigidbody>();
+		var pad = Make("LaunchPad", scene.transform);
+		pad.transform.position = new Vector3(0f, -1f, 30f);
+		pad.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
 		scene.Rocket = rocket.transform;
 		Add<Scenehandler>(Make("Scenehandler", scene.transform)).rocker = rocket;
 		var bars = Add<RobinHeightBars>(Make("HeightBars", scene.transform));

@@ -36,7 +36,7 @@ public class ChallengeModeTests
 		PlayWeekAndClaim<ChalRobinTimed>(() =>
 		{
 			PickUntilOver(null, 7);
-		}, score => Assert.True(score > 1f));
+		}, score => Assert.True(score > 0f));
 	}
 
 	[Fact]

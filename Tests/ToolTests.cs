@@ -58,7 +58,7 @@ public class ToolTests
 	public void DunsfoldDebugMenuFreezesPlaySetsTheTimePostsAScoreAndTheDebugButtonEndsTheChallenge()
 	{
 		Challenge challenge;
-		ChallengeModeTests.OpenPreScreen<ChalDunsBurnout>(out challenge).TryStartRace();
+		ChallengeModeTests.OpenPreScreen<ChalDunsBurnout>(out challenge).StartButton.onClick.Invoke();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 200));
 
 		// The developer turns the menu's object on (it hides itself when the scene starts) and opens the menu.
