@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -77,6 +79,8 @@ public static partial class GameHost
 		pre.PreRacePanel = Make("PreRacePanel", go.transform);
 		pre.RaceStartAnimator = Make("RaceStart", go.transform).AddComponent<Animator>();
 		pre.GasCost = Make("GasCost", pre.PreRacePanel.transform).AddComponent<Text>();
+		RaceButton("StartButton", pre.PreRacePanel.transform, pre.TryStartRace);
+		pre.MapButton = RaceButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap).gameObject;
 		return go;
 	}
 
@@ -84,10 +88,9 @@ public static partial class GameHost
 	{
 		var go = new GameObject("RaceResultPanel");
 		var result = Add<ResultHandlerRace>(go, "RaceResultPanel");
-		result.RestartButton = Make("RestartButton", go.transform);
-		result.RestartButton.AddComponent<Button>();
+		result.RestartButton = RaceButton("RestartButton", go.transform, result.Restart).gameObject;
 		result.ResultText = Make("ResultText", go.transform).AddComponent<Text>();
-		result.ReturnButton = Make("Text", Make("ReturnButton", go.transform).transform).AddComponent<Text>();
+		result.ReturnButton = Make("Text", RaceButton("ReturnButton", go.transform, result.Map).transform).AddComponent<Text>();
 		result.GearsEarned = Make("GearsEarned", go.transform).AddComponent<Text>();
 		result.CoinsEarned = Make("CoinsEarned", go.transform).AddComponent<Text>();
 		result.CheapTrickBonus = Make("TrickBonus", go.transform).AddComponent<Text>();
@@ -102,6 +105,14 @@ public static partial class GameHost
 		objectives.StarsRoot = Make("Stars", go.transform);
 		objectives.ObjectiveRoot = Make("Objectives", go.transform);
 		return go;
+	}
+
+	/// <summary>A button whose click calls the scene's method, as the inspector wires it.</summary>
+	static Button RaceButton(string name, Transform parent, UnityAction call)
+	{
+		var button = Make(name, parent).AddComponent<Button>();
+		UnityEventTools.AddVoidPersistentListener(button.onClick, call);
+		return button;
 	}
 
 	/// <summary>What the first scene holds for races: the cube field's prefab, the particle camera, the index
@@ -125,8 +136,11 @@ public static partial class GameHost
 		unlocks.UnlockTypes.Add(new UnlockManager.UnlockPairPrefab(typeof(PlayerData.StarsEarned).FullName) { Prefab = Resources.Load<GameObject>("Race/UnlockLevelComplete"), SceneMask = onMap });
 		// The race panel's pause button and the pause panel's resume button.
 		var gameUI = ui.GetComponentInChildren<GameUI>();
-		Make("PauseButton", gameUI.RacePanel.transform).AddComponent<GameUIPauseButton>().gameObject.AddComponent<Button>();
-		Make("ResumeButton", gameUI.GamePausedPanel.transform).AddComponent<GameUIPauseButton>().gameObject.AddComponent<Button>();
+		foreach (GameObject panel in new[] { gameUI.RacePanel, gameUI.GamePausedPanel })
+		{
+			var pause = Make(panel == gameUI.RacePanel ? "PauseButton" : "ResumeButton", panel.transform).AddComponent<GameUIPauseButton>();
+			UnityEventTools.AddBoolPersistentListener(pause.gameObject.AddComponent<Button>().onClick, pause.SetPause, panel == gameUI.RacePanel);
+		}
 
 		var next = Add<NextUnlockHandler>(Make("NextUnlock", ui.transform));
 		next.WidgetRoot = Make("Widget", next.transform);

@@ -150,6 +150,7 @@ public static partial class GameHost
 		var movable = Make("MovablePanel", panel.transform);
 		movable.AddComponent<Image>();
 		panel.MovablePanel = movable.AddComponent<RectTransform>();
+		UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(Make("CloseButton", panel.transform).AddComponent<Button>().onClick, panel.CloseTutorialPanel);
 		return panel.gameObject;
 	}
 }

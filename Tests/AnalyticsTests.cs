@@ -41,9 +41,7 @@ public class AnalyticsJobTests
 			RaceJobTests.Drag(RaceJobTests.FindChain(7));
 			GameHost.RunUntil(() =>
 			{
-				TutorialPanel bubble = Object.FindObjectOfType<TutorialPanel>();
-				if (TutorialManager.I.TutorialIsBlocking && bubble)
-					bubble.CloseTutorialPanel();
+				RaceJobTests.CloseTutorialBubbles();
 				return !Delegator.I.CurrentScene.IsAllowedToPickOrbs || (Game.I.playerCanPick && RaceJobTests.Board().Count == 35);
 			}, 1000);
 			Launch.Frames(5);

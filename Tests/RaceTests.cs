@@ -17,10 +17,16 @@ public class RaceJobTests
 		return Object.FindObjectOfType<PreScreenRace>();
 	}
 
+	/// <summary>The player presses the button of that name showing under root.</summary>
+	internal static void Press(Component root, string name)
+	{
+		root.GetComponentsInChildren<Button>().First(b => b.name == name).onClick.Invoke();
+	}
+
 	/// <summary>Presses the pre-screen's start and waits until the orbs can be picked.</summary>
 	internal static void StartRace(PreScreenRace pre)
 	{
-		pre.TryStartRace();
+		Press(pre, "StartButton");
 		Assert.True(GameHost.RunUntil(() => CloseTutorialBubbles() && Game.I.gogo && Game.I.playerCanPick && Settled(), 2000));
 	}
 
@@ -29,7 +35,7 @@ public class RaceJobTests
 	{
 		TutorialPanel bubble = Object.FindObjectOfType<TutorialPanel>();
 		if (TutorialManager.I.TutorialIsBlocking && bubble)
-			bubble.CloseTutorialPanel();
+			Press(bubble, "CloseButton");
 		return true;
 	}
 
@@ -201,13 +207,13 @@ public class RaceRuleTests
 	{
 		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
 		List<GameObject> chain = RaceJobTests.FindChain(3);
-		GameUI.inst.RacePanel.GetComponentInChildren<GameUIPauseButton>().SetPause(true);
+		RaceJobTests.Press(GameUI.inst.RacePanel.transform, "PauseButton");
 		Assert.True(GameUI.inst.GamePausedPanel.activeSelf);
 
 		RaceJobTests.Drag(chain);
 		Assert.Equal("20", RaceJobTests.MovesLeft());
 
-		GameUI.inst.GamePausedPanel.GetComponentInChildren<GameUIPauseButton>().SetPause(false);
+		RaceJobTests.Press(GameUI.inst.GamePausedPanel.transform, "ResumeButton");
 		Assert.False(GameUI.inst.GamePausedPanel.activeSelf);
 		RaceJobTests.Drag(chain);
 		Assert.Equal("19", RaceJobTests.MovesLeft());
@@ -219,7 +225,7 @@ public class RaceRuleTests
 		PreScreenRace pre = RaceJobTests.OpenLevel(1);
 		DataMaster.I.CurrentPlayer.Fuel = 1;
 
-		pre.TryStartRace();
+		RaceJobTests.Press(pre, "StartButton");
 		Launch.Frames(120);
 		Assert.True(ShopManager.I.FuelShopPanel.GetComponent<GameUIOutOfFuelPanel>().gameObject.activeInHierarchy);
 		Assert.False(Game.I.gogo);

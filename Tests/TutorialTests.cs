@@ -17,7 +17,9 @@ public class TutorialTests
 	// The player taps the bubble's close button, if one is up.
 	internal static void CloseBubble()
 	{
-		Object.FindObjectOfType<TutorialPanel>()?.CloseTutorialPanel();
+		TutorialPanel bubble = Object.FindObjectOfType<TutorialPanel>();
+		if (bubble)
+			RaceJobTests.Press(bubble, "CloseButton");
 		Launch.Frames(1);
 	}
 
@@ -25,7 +27,7 @@ public class TutorialTests
 	// has settled.
 	static void StartRace(PreScreenRace pre, List<string> shown)
 	{
-		pre.TryStartRace();
+		RaceJobTests.Press(pre, "StartButton");
 		Launch.Frames(3);
 		shown.Add(Shown());
 		Go(shown);
@@ -119,7 +121,7 @@ public class TutorialRuleTests
 	public void TextBubbleHoldsTheRaceAndThePickStepTakesOnlyItsOrb()
 	{
 		PreScreenRace pre = RaceJobTests.OpenLevel(1);
-		pre.TryStartRace();
+		RaceJobTests.Press(pre, "StartButton");
 		Launch.Frames(90);
 		Assert.True(TutorialManager.I.TutorialIsBlocking);
 		Assert.False(Game.I.gogo);
