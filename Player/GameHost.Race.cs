@@ -21,17 +21,66 @@ public static partial class GameHost
 		{
 			int c = i;
 			Resources.Register("Race/Orb" + OrbColours[c], () => Orb(OrbColours[c], c + 1));
+			Resources.Register("Race/Gear" + OrbColours[c], () => Orb(OrbColours[c], c + 1, p => p.GearShift = 1));
+			Resources.Register("Race/Bonus" + OrbColours[c], () => Orb(OrbColours[c], c + 1, p => { p.multi = 1; p.IsSpecial = true; }));
 		}
 		Resources.Register("Race/Coin", () => Orb("Coin", 0));
+		Resources.Register("Race/Overtake", () => Orb("stig", 0, p => p.IsTakeover = true));
+		Resources.Register("Race/Bomb", () => Orb("Bomb", 0, p => p.gameObject.AddComponent<CubeBomb>().BombType = BombTypes.LR));
+		// A hazard: a red piece that the road's hazard clears with, and the thing on the road.
+		Resources.Register("Race/Hazards/RoadWorks", () => Orb(OrbColours[0], 1, p => { p.MyHP = 1; p.HazardVisual = p.GetComponent<MeshRenderer>(); }));
+		Resources.Register("Race/Hazards/RoadWorksVisual", () => new GameObject("RoadWorks", typeof(CarRaceHazardVisual)));
+		Resources.Register("Race/Enemy", () => new GameObject("Enemy", typeof(Enemy)));
+		Resources.Register("Race/TrickButtons", BuildTrickButtons);
+		Resources.Register("Race/ObjectiveInRace", () => ObjectiveElement<ObjectiveElementPreScreen>().gameObject);
+		Resources.Register("Race/ObjectiveInResult", () => ObjectiveElement<ObjectiveElementResultScreen>().gameObject);
+		// What the tricks throw at a rival, and the splash where they hit.
+		Resources.Register("Race/TrickSplash", () => new GameObject("TrickSplash"));
+		Resources.Register("Race/TrickThrown", () =>
+		{
+			var go = Thrown("TrickThrown");
+			var hit = go.AddComponent<CheapTrickColliderDetector>();
+			hit.SpawnTheseOnCollision = new[] { Resources.Load<GameObject>("Race/TrickSplash") };
+			hit.DestroySelfOnCollision = true;
+			return go;
+		});
+		Resources.Register("Race/TrickDropped", () =>
+		{
+			var go = Thrown("TrickDropped");
+			go.AddComponent<DirtyTrickSpawnOnCollision>().effect = Resources.Load<GameObject>("Race/TrickSplash");
+			return go;
+		});
 		Resources.Register("Race/CubeHandler", BuildCubeHandler);
-		Resources.Register("Race/FinishLine", () => new GameObject("FinishLine"));
-		Resources.Register("Race/FinishLineBillboards", () => new GameObject("FinishLineBillboards"));
-		Resources.Register("Race/PlayerCar", () => new GameObject("PlayerCar", typeof(PlayerCarVisuals)));
+		Resources.Register("Race/FinishLine", () =>
+		{
+			var effects = new GameObject("FinishLine").AddComponent<RaceEndBillboardEffects>();
+			effects.BillboardParticleObject = Make("BillboardParticles", effects.transform);
+			effects.RoadSideParticles = new GameObject("RoadSideParticles");
+			effects.RoadSideParticleCount = 4;
+			return effects.gameObject;
+		});
+		Resources.Register("Race/FinishLineBillboards", () =>
+		{
+			var goal = new GameObject("FinishLineBillboards").AddComponent<CarRaceGoalVisual>();
+			goal.SweetSpot = Make("SweetSpot", goal.transform).transform;
+			return goal.gameObject;
+		});
+		Resources.Register("Race/PlayerCar", () =>
+		{
+			var go = new GameObject("PlayerCar", typeof(PlayerCarVisuals));
+			Make("Bonnet", go.transform).AddComponent<BonnetVisuals>().MyMeshRenderer = go.transform.GetChild(0).gameObject.AddComponent<MeshRenderer>();
+			return go;
+		});
 		Resources.Register("Race/RivalCar", () => new GameObject("RivalCar", typeof(RivalCarVisuals)));
 		Resources.Register("Race/RivalCarrier", () =>
 		{
 			var go = new GameObject("RivalCarrier");
-			go.AddComponent<RivalCarVisualsCarrier>().LisencePlatePoint = Make("LisencePlatePoint", go.transform).transform;
+			go.AddComponent<BoxCollider>();
+			var carrier = go.AddComponent<RivalCarVisualsCarrier>();
+			carrier.LisencePlatePoint = Make("LisencePlatePoint", go.transform).transform;
+			Make("Plate", carrier.LisencePlatePoint).AddComponent<Text>().gameObject.AddComponent<RivalCarVisualPlate>();
+			carrier.DriverNameText = Make("DriverName", go.transform).AddComponent<Text>();
+			carrier.BlockerIndicatorObject = Make("Blocker", go.transform);
 			return go;
 		});
 		Resources.Register("Race/Meters", () =>
@@ -41,6 +90,25 @@ public static partial class GameHost
 			meters.PositionText = Make("Position", go.transform).AddComponent<Text>();
 			meters.DistanceText = Make("MovesLeft", go.transform).AddComponent<Text>();
 			meters.GearText = Make("Gear", go.transform).AddComponent<Text>();
+			// The gear's dial and the colours' dials, the gear's display, the distance bars.
+			for (int i = 0; i <= OrbColours.Length; i++)
+			{
+				var dial = Make("Dial" + i, go.transform).AddComponent<MeterAnalogue>();
+				dial.meterNumber = i;
+				dial.meterNeedle = Make("Needle", dial.transform).AddComponent<RectTransform>();
+				dial.meterFill = MeterImage("Fill", dial.transform);
+				dial.meterFillPreview = MeterImage("Preview", dial.transform);
+				dial.meterDecreasePreview = MeterImage("Decrease", dial.transform);
+			}
+			var digits = Make("GearDisplay", go.transform).AddComponent<MeterLcd>().meterGearDisplay = Make("Digits", go.transform).AddComponent<RectTransform>();
+			digits.gameObject.AddComponent<Text>();
+			meters.DistanceBarMeter = Make("DistanceBar", go.transform).AddComponent<MeterAnalogueHorizontal>();
+			meters.DistanceBarMeter.meterBar = MeterImage("Bar", meters.DistanceBarMeter.transform);
+			var toGo = Make("DistanceToGo", go.transform).AddComponent<MeterDistanceToGo>();
+			toGo.meterBar = MeterImage("Bar", toGo.transform);
+			toGo.DistanceBarImage = toGo.meterBar.gameObject;
+			toGo.PlayerCarPositionImage = Make("Player", toGo.transform).AddComponent<Image>();
+			toGo.RivalCarPostionImages = new[] { Make("Rival", toGo.transform).AddComponent<Image>() };
 			return go;
 		});
 		Resources.Register("Race/PreScreenRace", BuildPreScreen);
@@ -50,8 +118,9 @@ public static partial class GameHost
 		SceneManager.RegisterScene(LevelScenes.RaceLevel.ToString(), BuildRaceScene);
 	}
 
-	/// <summary>An orb: its colour tag, a box to pick it by, a renderer and its CubeDestroyer.</summary>
-	static GameObject Orb(string tag, int colourIndex)
+	/// <summary>An orb: its colour tag, a box to pick it by, a renderer and its CubeDestroyer, with what makes
+	/// it a special piece set.</summary>
+	static GameObject Orb(string tag, int colourIndex, System.Action<CubeDestroyer> special = null)
 	{
 		var go = new GameObject("Orb" + tag) { tag = tag };
 		go.AddComponent<BoxCollider>();
@@ -60,7 +129,43 @@ public static partial class GameHost
 		cd.ColorIndex = colourIndex;
 		cd.IsCoin = tag == "Coin";
 		cd.CanBeReplacedWithCoin = !cd.IsCoin;
+		if (special != null)
+			special(cd);
 		return go;
+	}
+
+	/// <summary>A meter's filled image.</summary>
+	static RectTransform MeterImage(string name, Transform parent)
+	{
+		var rect = Make(name, parent).AddComponent<RectTransform>();
+		rect.gameObject.AddComponent<Image>();
+		return rect;
+	}
+
+	/// <summary>What a trick throws: it falls onto the rival's car.</summary>
+	static GameObject Thrown(string name)
+	{
+		var go = new GameObject(name);
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<Rigidbody>();
+		return go;
+	}
+
+	/// <summary>The race's trick buttons: one for each loadout slot, with its icon and count.</summary>
+	static GameObject BuildTrickButtons()
+	{
+		var handler = new GameObject("TrickButtons").AddComponent<TrickButtonHandler>();
+		handler.Parent = handler.transform;
+		for (int i = 0; i < 3; i++)
+		{
+			var go = Make("TrickButton" + i, handler.transform);
+			go.AddComponent<Button>();
+			var button = go.AddComponent<CheapTrickButton>();
+			button.Img = go.AddComponent<Image>();
+			button.Amount = Make("Amount", go.transform).AddComponent<Text>();
+			handler.TrickButtons.Add(button);
+		}
+		return handler.gameObject;
 	}
 
 	static GameObject BuildCubeHandler()
@@ -69,6 +174,7 @@ public static partial class GameHost
 		var handler = go.AddComponent<CubeHandler>();
 		handler.LineObject = new[] { Make("Line", go.transform).AddComponent<LRenderer>(), Make("LongLine", go.transform).AddComponent<LRenderer>() };
 		handler.BlockerObject = Make("Blocker", go.transform);
+		handler.TG_CoinPrefab = Resources.Load<GameObject>("Race/Coin");
 		return go;
 	}
 
@@ -104,7 +210,19 @@ public static partial class GameHost
 		var objectives = go.AddComponent<ObjectiveResultScreen>();
 		objectives.StarsRoot = Make("Stars", go.transform);
 		objectives.ObjectiveRoot = Make("Objectives", go.transform);
+		objectives.ElementPrefab = Resources.Load<ObjectiveElementResultScreen>("Race/ObjectiveInResult");
 		return go;
+	}
+
+	/// <summary>An objective's line: its icon, text and done and failed marks.</summary>
+	static T ObjectiveElement<T>() where T : ObjectiveElementBase
+	{
+		var element = new GameObject(typeof(T).Name).AddComponent<T>();
+		element.ObjectiveSprite = element.gameObject.AddComponent<Image>();
+		element.ObjectiveText = Make("Text", element.transform).AddComponent<Text>();
+		element.CompletedObject = Make("Completed", element.transform);
+		element.FailureObject = Make("Failed", element.transform);
+		return element;
 	}
 
 	/// <summary>A button whose click calls the scene's method, as the inspector wires it.</summary>
@@ -125,8 +243,11 @@ public static partial class GameHost
 		// The scripts look the particle camera up by this name, trailing space included.
 		hack.ParticleCamera = Make("ParticleCamera ").AddComponent<Camera>();
 		var indexer = Add<CubeIndexer>(Make("CubeIndexer"));
-		foreach (string tag in new List<string>(OrbColours) { "Coin" })
-			indexer.CubeTypes.Add(new CubeIndexer.ObjectPair { JsonId = tag, Prefab = Resources.Load<GameObject>(tag == "Coin" ? "Race/Coin" : "Race/Orb" + tag) });
+		var pieces = new List<string> { "Coin", "Bomb", "Overtake" };
+		foreach (string colour in OrbColours)
+			pieces.AddRange(new[] { "Orb" + colour, "Gear" + colour, "Bonus" + colour });
+		foreach (string piece in pieces)
+			indexer.CubeTypes.Add(new CubeIndexer.ObjectPair { JsonId = piece.Replace("Orb", ""), Prefab = Resources.Load<GameObject>("Race/" + piece) });
 
 		var unlocks = ui.GetComponentInChildren<UnlockManager>();
 		if (!unlocks.UnlockRoot)
@@ -148,10 +269,14 @@ public static partial class GameHost
 		next.StarTarget = Make("StarTarget", next.WidgetRoot.transform);
 	}
 
-	/// <summary>The map's level nodes, one for each node of the map's campaign, each with its button; the
-	/// first is the start node.</summary>
+	/// <summary>The map's scroller with its camera, which tells the game the map has started, and its level
+	/// nodes, one for each node of the map's campaign, each with its button; the first is the start node.</summary>
 	static partial void AddMapParts(GameObject map)
 	{
+		var scroller = map.AddComponent<MapScroller>();
+		scroller.MapCamera = Make("MapCamera", map.transform).AddComponent<Camera>();
+		scroller.ScrolledObject = map.transform;
+
 		var nodes = new Dictionary<int, LevelNode>();
 		foreach (NodeData data in map.GetComponent<LevelNodeHandler>().Campaigns[0].Data.Nodes)
 		{
@@ -175,22 +300,54 @@ public static partial class GameHost
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 0.5f, -15f);
 		camera.AddComponent<Camera>();
+		camera.AddComponent<CameraShaker>();
+		Make("BonnetSpawnPoint", camera.transform).AddComponent<BonnetSpawnPoint>();
 
 		var root = Make("RaceLevel");
 		root.AddComponent<SceneCleanUp>();
 		var visuals = Make("CarRaceVisuals", root.transform);
-		Add<CarRaceVisuals>(visuals, "CarRaceVisuals").RivalCarrierPrefab = Resources.Load<GameObject>("Race/RivalCarrier");
+		var carVisuals = Add<CarRaceVisuals>(visuals, "CarRaceVisuals");
+		carVisuals.RivalCarrierPrefab = Resources.Load<GameObject>("Race/RivalCarrier");
+		// Traffic comes down the road from ahead; hazards come in from ahead, hang there and leave behind.
+		carVisuals.Enemies[0].EnemyPrefabs = new[] { Resources.Load<GameObject>("Race/Enemy") };
+		carVisuals.Enemies[0].StartPosition = Make("TrafficStart", visuals.transform).transform;
+		carVisuals.Enemies[0].StartPosition.localPosition = new Vector3(30f, 0f, 2f);
+		carVisuals.HazardsVisualSpawnPoint = Make("HazardSpawn", visuals.transform).transform;
+		carVisuals.HazardsVisualHangPoint = Make("HazardHang", visuals.transform).transform;
+		carVisuals.HazardsVisualEscapePoint = Make("HazardEscape", visuals.transform).transform;
+		carVisuals.CarMovementIndicator = Make("MoveArrow", visuals.transform).transform;
+		carVisuals.CarMovementIndicatorRenderer = carVisuals.CarMovementIndicator.gameObject.AddComponent<MeshRenderer>();
+		var arrow = Make("NoMoveArrow", visuals.transform).AddComponent<CarRaceArrowHelper>();
+		arrow.MyRenderer = arrow.gameObject.AddComponent<MeshRenderer>();
+		arrow.MyAnimation = arrow.gameObject.AddComponent<Animation>();
+		arrow.MyTransform = arrow.transform;
+		var objectives = Add<ObjectiveAnchorUI>(Make("Objectives", root.transform), "ObjectiveAnchorUI");
+		objectives.ObjectiveUI = objectives.gameObject.AddComponent<ObjectiveUIBase>();
+		objectives.ObjectiveUI.ElementPrefab = Resources.Load<ObjectiveElementPreScreen>("Race/ObjectiveInRace");
+		root.AddComponent<GameModeObjective>();
 
 		var race = Add<RaceScene>(root, "RaceScene");
 		race.CarRaceVisualsObject = visuals;
 		race.SceneCamera = camera.GetComponent<Camera>();
 		race.FinishLinePrefab = Resources.Load<GameObject>("Race/FinishLine");
 		race.FinishLineBillboardsPrefab = Resources.Load<GameObject>("Race/FinishLineBillboards");
-		race.UI_HeightMatchingElementPrefabs = new[] { Resources.Load<GameObject>("Race/Meters") };
+		race.UI_HeightMatchingElementPrefabs = new[] { Resources.Load<GameObject>("Race/Meters"), Resources.Load<GameObject>("Race/TrickButtons") };
 		race.UI_SceneLoadingScreenPanelPrefab = Resources.Load<GameObject>("Race/PreScreenRace");
 		race.UI_SceneOverResultScreenPanelPrefab = Resources.Load<GameObject>("Race/ResultPanel");
 		for (int i = 0; i < race.BasicCubes.Length; i++)
 			race.BasicCubes[i].BasicCubePrefab = Resources.Load<GameObject>("Race/Orb" + OrbColours[i]);
+		race.GearShiftPrefabs = System.Array.ConvertAll(OrbColours, c => Resources.Load<GameObject>("Race/Gear" + c));
+		race.BonusCubePrefabs = System.Array.ConvertAll(OrbColours, c => Resources.Load<GameObject>("Race/Bonus" + c));
+		race.OvertakeCubePrefabs = new[] { Resources.Load<GameObject>("Race/Overtake") };
+
+		// The tricks' effects: the first throws, the second drops.
+		foreach (TrickVisual trick in Delegator.I.TryGetTrickVisuals().Tricks)
+			if (trick.Steps.Count == 0)
+			{
+				var step = ScriptableObject.CreateInstance<SO_TrickEffect>();
+				step.Effect = Resources.Load<GameObject>(trick == Delegator.I.TryGetTrickVisuals().Tricks[0] ? "Race/TrickThrown" : "Race/TrickDropped");
+				trick.Steps.Add(step);
+			}
 
 		// The car container's fallback cars, for the race's player and rivals.
 		CarContainer cars = Delegator.I.TryGetCarContainer();

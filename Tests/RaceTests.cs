@@ -12,6 +12,14 @@ public class RaceJobTests
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
+		if (level > 1)
+		{
+			// A player who has won the first two levels: the map shows their nodes open from the next launch.
+			DataMaster.I.UnlockLevel(3);
+			DataMaster.I.SavePlayer();
+			Launch.Frames(1);
+			Launch.ToMainMenu();
+		}
 		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == level).button.GetComponent<Button>().onClick.Invoke();
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
 		return Object.FindObjectOfType<PreScreenRace>();
@@ -143,6 +151,46 @@ public class RaceJobTests
 		Assert.Equal(gears + 30, p.Gears);
 		Assert.Equal(fuel - DataMaster.I.GetDifficulty(1).FuelCost, p.Fuel);
 	}
+
+	[Fact]
+	public void OnLevelTwoAChainThroughAGearAndABombShiftsUpClearsTheRowAndMeetsTheObjective()
+	{
+		StartRace(OpenLevel(2));
+		Enemy enemy = Object.FindObjectOfType<Enemy>();
+		float enemyX = enemy.transform.position.x;
+		Text objective = ObjectiveAnchorUI.I.GetComponentInChildren<ObjectiveElementBase>().ObjectiveText;
+		Assert.Equal("ID_OBJECTIVE_SHIFT_UP0/1", objective.text);
+
+		// The level's first row: two reds, a red gear and a bomb, then three more orbs that the bomb clears.
+		GameObject bomb = Board().Single(o => o.tag == "Bomb");
+		List<GameObject> row = Board().Where(o => Mathf.Abs(o.transform.position.y - bomb.transform.position.y) < 0.1f).OrderBy(o => o.transform.position.x).ToList();
+		Drag(row.Take(4).ToList());
+		Assert.True(GameHost.RunUntil(() => row.All(o => !o), 1000));
+		Assert.Equal("ID_OBJECTIVE_SHIFT_UP1/1", objective.text);
+		Assert.True(AdditionalObjectives.IsCompleted);
+		Assert.True(GameHost.RunUntil(() => enemy.transform.position.x < enemyX, 1000));
+	}
+
+	[Fact]
+	public void ABoughtTrickIsThrownAtARivalAndItsStackGoesDown()
+	{
+		PlayerData p = GarageJobTests.OpenGarage();
+		GarageJobTests.Press(GameHost.GarageParts.TabTricks);
+		GarageJobTests.Press(GameHost.GarageParts.Tricks.BuyButton);
+		GarageJobTests.Press(GameHost.GarageParts.TrickBuy);
+		GarageJobTests.Press(GameHost.GarageParts.Back);
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.MainMenu && !DataMaster.I.IsLoading && LevelNodeHandler.I, 2000));
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 2).button.GetComponent<Button>().onClick.Invoke();
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
+		StartRace(Object.FindObjectOfType<PreScreenRace>());
+
+		CheapTrickButton trick = Object.FindObjectOfType<TrickButtonHandler>().TrickButtons[0];
+		Assert.Equal("2", trick.Amount.text);
+		trick.GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(1, p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount);
+		Assert.Equal("1", trick.Amount.text);
+		Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<CheapTrickColliderDetector>().Any(t => t.transform.parent && t.transform.parent.GetComponent<RivalCarVisualsCarrier>()), 100));
+	}
 }
 
 /// <summary>The rules a race rests on: chains, the deadlocked board, pausing, the fuel a start needs.</summary>
@@ -237,19 +285,19 @@ public class RaceRuleTests
 /// <summary>A race that runs out of moves while behind offers more moves for coins.</summary>
 public class RaceMovesTests
 {
-	/// <summary>Level 1 with one move left and every rival a race length ahead: the last pick leaves the car 4th
-	/// and the dialog comes up.</summary>
+	/// <summary>Level 2, whose rivals are fast, played with the shortest chains: the last move leaves the car
+	/// last and the dialog comes up.</summary>
 	static RaceScene LastMoveBehind()
 	{
-		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
-		var race = (RaceScene)Delegator.I.CurrentScene;
-		race.raceData.RaceMoves = 1;
-		for (int i = 0; i < race.rivalPosition.Count; i++)
-			race.rivalPosition[i] += new Vector2(race.raceData.RaceLength, 0f);
-		RaceJobTests.Drag(RaceJobTests.FindChain(3));
+		RaceJobTests.StartRace(RaceJobTests.OpenLevel(2));
+		while (RaceJobTests.MovesLeft() != "0")
+		{
+			RaceJobTests.Drag(RaceJobTests.FindChain(3));
+			GameHost.RunUntil(() => UIHelper.I.BuyMoreMovesDialog.gameObject.activeSelf || RaceJobTests.Board().Count == 35, 1000);
+		}
 		Assert.Equal("4/4", MetersHandler.I.PositionText.text);
 		Assert.True(UIHelper.I.BuyMoreMovesDialog.gameObject.activeSelf);
-		return race;
+		return (RaceScene)Delegator.I.CurrentScene;
 	}
 
 	[Fact]
@@ -262,7 +310,11 @@ public class RaceMovesTests
 		ResultHandlerRace result = null;
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && (result = Object.FindObjectOfType<ResultHandlerRace>()), 3000));
 		Assert.True(result.Reached3rdNo.activeSelf);
-		Assert.Equal(0, DataMaster.I.GetStars(1));
+		Assert.Equal(0, DataMaster.I.GetStars(2));
+
+		// A player with three levels open continues from the result to the map.
+		RaceJobTests.Press(result, "ReturnButton");
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.MainMenu && !DataMaster.I.IsLoading && LevelNodeHandler.I, 2000));
 	}
 
 	[Fact]

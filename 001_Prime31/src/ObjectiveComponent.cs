@@ -23,7 +23,7 @@ public class ObjectiveComponent : MonoBehaviour
 			foreach (ObjectiveBase o in found)
 			{
 				int i = System.Array.IndexOf(difficulty.SecondaryReqID, o.ObjectiveID);
-				if (o.IsGameModeValid() && i >= 0 && i < difficulty.SecondaryReqVal.Length)
+				if (i >= 0 && i < difficulty.SecondaryReqVal.Length)
 				{
 					objectives.Add(o);
 					values.Add(difficulty.SecondaryReqVal[i]);
@@ -35,11 +35,13 @@ public class ObjectiveComponent : MonoBehaviour
 
 	protected virtual IEnumerator Start()
 	{
-		// A frame later, so that the objective anchor UI has set itself up.
+		// A frame later, so that the objective anchor UI has set itself up; the game mode is checked here, as the
+		// level's type is known once its scene has loaded.
 		yield return null;
 		List<ObjectiveBase> active = new List<ObjectiveBase>();
 		for (int i = 0; i < objectives.Count; i++)
-			active.Add(AdditionalObjectives.RunObjective(objectives[i], values[i]));
+			if (objectives[i].IsGameModeValid())
+				active.Add(AdditionalObjectives.RunObjective(objectives[i], values[i]));
 		AdditionalObjectives.ActiveObjectives = active;
 	}
 }

@@ -24,3 +24,17 @@ public interface IAction
 {
 	void Action(RaceScene scene, int opponent, CheapTrick trick);
 }
+
+/// <summary>
+/// A trick step that sends its effect (what the trick throws) to the targeted rival's car, through
+/// CarRaceVisuals.ShowDirtyTrickEffect.
+/// </summary>
+public class SO_TrickEffect : SO_TrickBase, IAction
+{
+	public GameObject Effect;
+
+	public void Action(RaceScene scene, int opponent, CheapTrick trick)
+	{
+		scene.CarRaceVisualsObject.SendMessage("ShowDirtyTrickEffect", new DirtyTrickData(opponent, Effect));
+	}
+}
