@@ -257,6 +257,15 @@ public static partial class GameHost
 		unlocks.UnlockTypes.Add(new UnlockManager.UnlockPairPrefab(typeof(PlayerData.StarsEarned).FullName) { Prefab = Resources.Load<GameObject>("Race/UnlockLevelComplete"), SceneMask = onMap });
 		// The race panel's pause button and the pause panel's resume button.
 		var gameUI = ui.GetComponentInChildren<GameUI>();
+		Add<GameUIMissionTime>(gameUI.RacePanel).MissionTimeText = Make("MissionTime", gameUI.RacePanel.transform).AddComponent<Text>();
+		// The race-over panel, with its restart, and the failure tip that a result can show.
+		var over = Add<GameUIRaceOverPanel>(gameUI.GameOverPanel);
+		over.RestartButton = RaceButton("RestartButton", gameUI.GameOverPanel.transform, gameUI.Restart).gameObject;
+		over.MoreFuelInfo = Make("MoreFuelInfo", gameUI.GameOverPanel.transform);
+		over.RewardImages = new[] { Make("Reward1", over.transform), Make("Reward2", over.transform), Make("Reward3", over.transform) };
+		var tip = Panel("FailureTip", ui).AddComponent<FailureTip>();
+		tip.FailureText = Make("Text", tip.transform).AddComponent<Text>();
+		ui.GetComponent<UIHelper>().FailureTips = new[] { tip };
 		foreach (GameObject panel in new[] { gameUI.RacePanel, gameUI.GamePausedPanel })
 		{
 			var pause = Make(panel == gameUI.RacePanel ? "PauseButton" : "ResumeButton", panel.transform).AddComponent<GameUIPauseButton>();
