@@ -314,7 +314,9 @@ public static partial class GameHost
 
 		var root = Make("RaceLevel");
 		root.AddComponent<SceneCleanUp>();
+		// The road with its cars lies below the cube field, out of the rays that pick the orbs.
 		var visuals = Make("CarRaceVisuals", root.transform);
+		visuals.transform.localPosition = new Vector3(0f, -10f, 0f);
 		var carVisuals = Add<CarRaceVisuals>(visuals, "CarRaceVisuals");
 		carVisuals.RivalCarrierPrefab = Resources.Load<GameObject>("Race/RivalCarrier");
 		// Traffic comes down the road from ahead; hazards come in from ahead, hang there and leave behind.

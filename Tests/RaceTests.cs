@@ -189,7 +189,9 @@ public class RaceJobTests
 		trick.GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(1, p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount);
 		Assert.Equal("1", trick.Amount.text);
-		Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<CheapTrickColliderDetector>().Any(t => t.transform.parent && t.transform.parent.GetComponent<RivalCarVisualsCarrier>()), 100));
+		// What it throws lands on a rival's car and splashes there.
+		Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "TrickSplash(Clone)" && t.parent.GetComponent<RivalCarVisualsCarrier>()), 100));
+		Assert.Empty(Object.FindObjectsOfType<CheapTrickColliderDetector>());
 	}
 }
 
