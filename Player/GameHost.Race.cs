@@ -27,8 +27,8 @@ public static partial class GameHost
 		Resources.Register("Race/Coin", () => Orb("Coin", 0));
 		Resources.Register("Race/Overtake", () => Orb("stig", 0, p => p.IsTakeover = true));
 		Resources.Register("Race/Bomb", () => Orb("Bomb", 0, p => p.gameObject.AddComponent<CubeBomb>().BombType = BombTypes.LR));
-		// A hazard: a red piece that the road's hazard clears with, and the thing on the road.
-		Resources.Register("Race/Hazards/RoadWorks", () => Orb(OrbColours[0], 1, p => { p.MyHP = 1; p.HazardVisual = p.GetComponent<MeshRenderer>(); }));
+		// A hazard: a piece that a pick beside it clears, and the thing on the road that goes with it.
+		Resources.Register("Race/Hazards/RoadWorks", () => Orb("Untagged", 0, p => { p.MyHP = 1; p.HazardVisual = p.GetComponent<MeshRenderer>(); }));
 		Resources.Register("Race/Hazards/RoadWorksVisual", () => new GameObject("RoadWorks", typeof(CarRaceHazardVisual)));
 		Resources.Register("Race/Enemy", () => new GameObject("Enemy", typeof(Enemy)));
 		Resources.Register("Race/TrickButtons", BuildTrickButtons);
@@ -128,7 +128,7 @@ public static partial class GameHost
 		var cd = go.AddComponent<CubeDestroyer>();
 		cd.ColorIndex = colourIndex;
 		cd.IsCoin = tag == "Coin";
-		cd.CanBeReplacedWithCoin = !cd.IsCoin;
+		cd.CanBeReplacedWithCoin = colourIndex > 0;
 		if (special != null)
 			special(cd);
 		return go;
