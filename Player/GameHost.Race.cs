@@ -68,7 +68,7 @@ public static partial class GameHost
 		Resources.Register("Race/PlayerCar", () =>
 		{
 			var go = new GameObject("PlayerCar", typeof(PlayerCarVisuals));
-			Make("Bonnet", go.transform).AddComponent<BonnetVisuals>().MyMeshRenderer = go.transform.GetChild(0).gameObject.AddComponent<MeshRenderer>();
+			go.AddComponent<BonnetVisuals>().MyMeshRenderer = go.AddComponent<MeshRenderer>();
 			return go;
 		});
 		Resources.Register("Race/RivalCar", () => new GameObject("RivalCar", typeof(RivalCarVisuals)));
@@ -100,8 +100,9 @@ public static partial class GameHost
 				dial.meterFillPreview = MeterImage("Preview", dial.transform);
 				dial.meterDecreasePreview = MeterImage("Decrease", dial.transform);
 			}
-			var digits = Make("GearDisplay", go.transform).AddComponent<MeterLcd>().meterGearDisplay = Make("Digits", go.transform).AddComponent<RectTransform>();
-			digits.gameObject.AddComponent<Text>();
+			var lcd = Make("GearDisplay", go.transform).AddComponent<MeterLcd>();
+			lcd.meterGearDisplay = Make("Digits", lcd.transform).AddComponent<RectTransform>();
+			lcd.meterGearDisplay.gameObject.AddComponent<Text>();
 			meters.DistanceBarMeter = Make("DistanceBar", go.transform).AddComponent<MeterAnalogueHorizontal>();
 			meters.DistanceBarMeter.meterBar = MeterImage("Bar", meters.DistanceBarMeter.transform);
 			var toGo = Make("DistanceToGo", go.transform).AddComponent<MeterDistanceToGo>();
@@ -234,8 +235,8 @@ public static partial class GameHost
 	}
 
 	/// <summary>What the first scene holds for races: the cube field's prefab, the particle camera, the index
-	/// of the pieces that level data names, the pause buttons, and the popups and widget of what a race
-	/// unlocks (on the map).</summary>
+	/// of the pieces that level data names, the race panel's mission time, the race-over panel, the failure
+	/// tip, the pause buttons, and the popups and widget of what a race unlocks (on the map).</summary>
 	static partial void AddRaceParts(GameObject ui)
 	{
 		var hack = Object.FindObjectOfType<GameDataHack>();
@@ -352,12 +353,13 @@ public static partial class GameHost
 		race.OvertakeCubePrefabs = new[] { Resources.Load<GameObject>("Race/Overtake") };
 
 		// The tricks' effects: the first throws, the second drops.
-		foreach (TrickVisual trick in Delegator.I.TryGetTrickVisuals().Tricks)
-			if (trick.Steps.Count == 0)
+		List<TrickVisual> tricks = Delegator.I.TryGetTrickVisuals().Tricks;
+		for (int i = 0; i < tricks.Count; i++)
+			if (tricks[i].Steps.Count == 0)
 			{
 				var step = ScriptableObject.CreateInstance<SO_TrickEffect>();
-				step.Effect = Resources.Load<GameObject>(trick == Delegator.I.TryGetTrickVisuals().Tricks[0] ? "Race/TrickThrown" : "Race/TrickDropped");
-				trick.Steps.Add(step);
+				step.Effect = Resources.Load<GameObject>(i == 0 ? "Race/TrickThrown" : "Race/TrickDropped");
+				tricks[i].Steps.Add(step);
 			}
 
 		// The car container's fallback cars, for the race's player and rivals.
