@@ -212,6 +212,7 @@ public static partial class GameHost
 		objectives.StarsRoot = Make("Stars", go.transform);
 		objectives.ObjectiveRoot = Make("Objectives", go.transform);
 		objectives.ElementPrefab = Resources.Load<ObjectiveElementResultScreen>("Race/ObjectiveInResult");
+		Make("PersonalRecord", go.transform).AddComponent<Text>().gameObject.AddComponent<PersonalRecordDisplay>();
 		return go;
 	}
 
