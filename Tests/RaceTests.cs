@@ -313,6 +313,8 @@ public class RaceMovesTests
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && (result = Object.FindObjectOfType<ResultHandlerRace>()), 3000));
 		Assert.True(result.Reached3rdNo.activeSelf);
 		Assert.Equal(0, DataMaster.I.GetStars(2));
+		// A level without tutorial steps, failed, still puts its result on the UI.
+		Assert.NotNull(result.transform.parent);
 
 		// A player with three levels open continues from the result to the map.
 		RaceJobTests.Press(result, "ReturnButton");

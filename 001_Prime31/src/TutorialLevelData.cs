@@ -65,9 +65,8 @@ public class TutorialLevelData : MonoBehaviour
                     }
                 }
             }
+            CheckForNext(i);
         }
-
-        CheckForNext(i);
     }
 
     public void CheckForNext(int i, bool report = false)
