@@ -150,6 +150,10 @@ public class RaceJobTests
 		Assert.Equal(coins + coinsPicked, p.Coins);
 		Assert.Equal(gears + 30, p.Gears);
 		Assert.Equal(fuel - DataMaster.I.GetDifficulty(1).FuelCost, p.Fuel);
+
+		// With fewer than three levels open, continuing from the result goes straight on to the next level.
+		Press(Object.FindObjectOfType<ResultHandlerRace>(), "ReturnButton");
+		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevel == 2 && Game.I.state == GameStates.GameLoad && Object.FindObjectOfType<PreScreenRace>(), 2000));
 	}
 
 	[Fact]
