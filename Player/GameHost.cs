@@ -231,5 +231,11 @@ public static partial class GameHost
 		AddMapParts(map);
 		AddMapRewardParts(map);
 		AddMapTools(map);
+		// The scroller puts the game in its map state as the map starts; its camera looks down on the map.
+		var scroller = Add<MapScroller>(map);
+		scroller.MapCamera = Make("MapCamera").AddComponent<Camera>();
+		scroller.MapCamera.transform.position = new Vector3(0, 10, -10);
+		scroller.MapCamera.transform.rotation = Quaternion.Euler(45, 0, 0);
+		scroller.ScrolledObject = map.transform;
 	}
 }
