@@ -281,14 +281,10 @@ public static partial class GameHost
 		next.StarTarget = Make("StarTarget", next.WidgetRoot.transform);
 	}
 
-	/// <summary>The map's scroller with its camera, which tells the game the map has started, and its level
-	/// nodes, one for each node of the map's campaign, each with its button; the first is the start node.</summary>
+	/// <summary>The map's level nodes, one for each node of the map's campaign, each with its button; the
+	/// first is the start node.</summary>
 	static partial void AddMapParts(GameObject map)
 	{
-		var scroller = map.AddComponent<MapScroller>();
-		scroller.MapCamera = Make("MapCamera", map.transform).AddComponent<Camera>();
-		scroller.ScrolledObject = map.transform;
-
 		var nodes = new Dictionary<int, LevelNode>();
 		foreach (NodeData data in map.GetComponent<LevelNodeHandler>().Campaigns[0].Data.Nodes)
 		{

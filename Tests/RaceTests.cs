@@ -163,14 +163,14 @@ public class RaceJobTests
 		Enemy enemy = Object.FindObjectOfType<Enemy>();
 		float enemyX = enemy.transform.position.x;
 		Text objective = ObjectiveAnchorUI.I.GetComponentInChildren<ObjectiveElementBase>().ObjectiveText;
-		Assert.Equal("ID_OBJECTIVE_SHIFT_UP0/1", objective.text);
+		Assert.Equal("ID_PRE_FORMAT0/1", objective.text);
 
 		// The level's first row: two reds, a red gear and a bomb, then three more orbs that the bomb clears.
 		GameObject bomb = Board().Single(o => o.tag == "Bomb");
 		List<GameObject> row = Board().Where(o => Mathf.Abs(o.transform.position.y - bomb.transform.position.y) < 0.1f).OrderBy(o => o.transform.position.x).ToList();
 		Drag(row.Take(4).ToList());
 		Assert.True(GameHost.RunUntil(() => row.All(o => !o), 1000));
-		Assert.Equal("ID_OBJECTIVE_SHIFT_UP1/1", objective.text);
+		Assert.Equal("ID_PRE_FORMAT1/1", objective.text);
 		Assert.True(AdditionalObjectives.IsCompleted);
 		Assert.True(GameHost.RunUntil(() => enemy.transform.position.x < enemyX, 1000));
 	}
