@@ -196,6 +196,11 @@ public class RaceJobTests
 		// What it throws lands on a rival's car and splashes there.
 		Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "TrickSplash(Clone)" && t.parent.GetComponent<RivalCarVisualsCarrier>()), 100));
 		Assert.Empty(Object.FindObjectsOfType<CheapTrickColliderDetector>());
+
+		// One trick a pick: the button waits for the next pick.
+		Assert.False(trick.GetComponent<Button>().interactable);
+		Drag(FindChain(3));
+		Assert.True(trick.GetComponent<Button>().interactable);
 	}
 }
 
