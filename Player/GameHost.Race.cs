@@ -7,8 +7,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The campaign race: the map's level nodes, the race level scene, the parts of the first scene that a race
-/// uses, and the prefabs of the orbs, cars and race panels (blank placeholders with the tags, colliders and
-/// components the scripts look for).
+/// uses, and the prefabs of the orbs and special pieces, cars, traffic, tricks, objectives and race panels (blank
+/// placeholders with the tags, colliders and components the scripts look for).
 /// </summary>
 public static partial class GameHost
 {
