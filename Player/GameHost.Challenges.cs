@@ -78,7 +78,7 @@ public static partial class GameHost
 		var gameUI = ui.transform.Find("GameUI").GetComponent<GameUI>();
 		var mapButton = ChallengeFill(Make("ChallengeButton", gameUI.MapScreenPanel.transform).AddComponent<UIMapChallengeButton>());
 		ChallengeParts.MapButton = mapButton.gameObject.AddComponent<Button>();
-		ChallengeParts.MapButton.onClick.AddListener(() => mapButton.OpenChallenges(false));
+		UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(ChallengeParts.MapButton.onClick, mapButton.OpenChallenges, Multiplayer);
 
 		// The browser is awake in the scene, so that it has found its list, and closed until the player opens it.
 		var browser = ChallengeParts.Browser = Add<ChallengeBrowser>(Make("ChallengeBrowser", ui.transform));

@@ -15,6 +15,9 @@ public static partial class GameHost
 	/// <summary>Where Connection and the socket point; the start and the tests set it to the server stand-in.</summary>
 	public static string ServerUrl;
 
+	/// <summary>The scene's challenge setting: true leaves the single player asset unset, so the server's challenges run.</summary>
+	public static bool Multiplayer;
+
 	/// <summary>Clears the engine and loads the first scene, as Unity does at launch.</summary>
 	public static void Boot()
 	{
@@ -220,7 +223,9 @@ public static partial class GameHost
 	static void BuildCarContainerScene()
 	{
 		// The challenge asset is first read once DataMaster is awake, as its own Awake reads DataMaster.I.
-		DataMaster.I.SingePlayerChallengesAsset = Resources.Load<ChallengesSinglePlayer>("Challenges");
+		DataMaster.I.ChallengesAsset = ScriptableObject.CreateInstance<ChallengeManager>();
+		if (!Multiplayer)
+			DataMaster.I.SingePlayerChallengesAsset = Resources.Load<ChallengesSinglePlayer>("Challenges");
 		Add<CarContainer>(Make("CarContainer"), "CarContainer");
 	}
 

@@ -7,6 +7,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		int frames = 600;
+		GameHost.Multiplayer = Array.IndexOf(args, "--multiplayer") >= 0;
 		for (int i = 0; i < args.Length - 1; i++)
 		{
 			if (args[i] == "--frames")

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Net;
 using System.Net.Sockets;
 using Facebook.Unity;
@@ -13,6 +15,7 @@ public class OnlineTests : IDisposable
 		PlayGameServices.TestPlayer = null;
 		AccessToken.CurrentAccessToken = null;
 		GameHost.ServerUrl = Launch.Server.Url;
+		GameHost.Multiplayer = false;
 	}
 
 	static void Until(Func<bool> done) { Assert.True(GameHost.RunUntil(done, 5000)); }
@@ -136,27 +139,64 @@ public class OnlineTests : IDisposable
 		Assert.False(GameHost.ChallengeParts.Browser.gameObject.activeSelf);
 	}
 
-	[Fact]
-	public void ChallengeResultComesBackInTheServersHighscores()
+	/// <summary>Publishes a challenge of a shipped kind (Resources/Challenges/[file]) under a new id, unlocked after level 1 and
+	/// running for the next hour.</summary>
+	static string Publish(string file)
 	{
 		string id = "MP_" + Guid.NewGuid().ToString("N");
 		long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-		Launch.Server.AddChallenge("{\"OBJECT_TYPE\":\"ChalBoatDistance\",\"_id\":\"" + id + "\",\"Name\":\"Server boat\",\"StartTime\":" + (now - 3600000) + ",\"EndTime\":" + (now + 3600000) + "}");
+		string json = Resources.Load<TextAsset>("Challenges/" + file).text.Replace("\"m_Script\"", "\"OBJECT_TYPE\"");
+		json = Regex.Replace(Regex.Replace(json, "\"_id\": \"\\w+\"", "\"_id\": \"" + id + "\""), "\"UnlocksAfterLevel\": \\d+", "\"UnlocksAfterLevel\": 1");
+		Launch.Server.AddChallenge("{\"StartTime\":" + (now - 60000) + ",\"EndTime\":" + (now + 3600000) + "," + json.Trim().Substring(1));
+		return id;
+	}
+
+	/// <summary>Another player's result, posted as that player's game would.</summary>
+	static string PostAsAnotherPlayer(string challengeId, float score)
+	{
+		using (var http = new System.Net.Http.HttpClient())
+		{
+			Func<string, string, string> post = (path, form) => http.PostAsync(Launch.Server.Url + path,
+				new System.Net.Http.StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
+			string user = System.Text.Json.JsonDocument.Parse(post("/auth", "DeviceID=" + Guid.NewGuid() + "&Name=Rival")).RootElement.GetProperty("UserID").GetString();
+			post("/result", "UserID=" + user + "&ChallengeID=" + challengeId + "&Score=" + score.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			return user;
+		}
+	}
+
+	[Fact]
+	public void MultiplayerStartListsServerChallengesAndAPlayedOnesResultJoinsTheServersHighscores()
+	{
+		string tracktor = Publish("TrackTor/Timed1"), boat = Publish("Boat/Distance1");
+		string rival = PostAsAnotherPlayer(tracktor, 12f);
+		GameHost.Multiplayer = true;
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		Challenge challenge = null;
-		Until(() => (challenge = System.Linq.Enumerable.FirstOrDefault(DataMaster.I.Challenges, c => c._id == id)) != null);
-		Assert.True(challenge.IsMultiplayer);
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
+		ChallengeBrowser browser = GameHost.ChallengeParts.Browser;
+		Until(() => browser.activeElements.Count >= 2);
+		ChallengeElement card = browser.activeElements.Select(e => e.Element).First(e => e._Challenge._id == tracktor);
+		Assert.Contains(browser.activeElements, e => e.Element._Challenge._id == boat);
 
-		bool posted = false, listed = false;
-		challenge.UpdateResult(new ChallengeResultData(123f), c => posted = true);
-		Until(() => posted);
-		challenge.TryGetHighscoresMultiplayer(c => listed = true);
-		Until(() => listed);
-
-		Highscore mine = Assert.Single(challenge.Names);
-		Assert.Equal(ServerUser, mine.PlayerID);
-		Assert.Equal(123f, mine.Score);
+		// Played as the challenge tests play TrackTor (the card, rival list and pre-screen by their handlers).
+		Challenge challenge = card._Challenge;
+		card.OnChallengeClicked();
+		HighscorePanel rivals = Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "TrackTor").RivalList;
+		Until(() => !DataMaster.I.IsLoading && rivals.gameObject.activeSelf);
+		rivals.LoadRace();
+		ChallengePreScreenBase preScreen = Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "ChalTrackTorTimed").PreScreen;
+		preScreen.TryStartRace();
+		Until(() => Game.I.state == GameStates.GameLevel);
+		foreach (int count in new[] { 10, 20 })
+		{
+			Delegator.I.picked.stageScore = count;
+			Delegator.I.CubesPicked(0, count);
+			Launch.Frames(30);
+		}
+		Until(() => Game.I.state == GameStates.GameOverResult);
+		preScreen.LoadChallenge();
+		Until(() => rivals.gameObject.activeSelf && challenge.Names.Exists(h => h.PlayerID == rival) && challenge.Names.Exists(h => h.PlayerID == ServerUser));
+		Assert.InRange(challenge.Names.Find(h => h.PlayerID == ServerUser).Score, 55f, 60f);
 	}
 
 	[Fact]

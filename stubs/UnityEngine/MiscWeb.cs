@@ -28,7 +28,8 @@ namespace UnityEngine
 		}
 	}
 
-	// A POST of a form; a coroutine that yields it waits until the answer (or the failure) is in.
+	// A POST of a form; a coroutine that yields it waits until the answer (or the failure) is in, seen no earlier than the
+	// next frame, as the engine takes in downloads between frames.
 	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -36,7 +37,8 @@ namespace UnityEngine
 		public string url { get; }
 		public string text { get; private set; } = "";
 		public string error { get; private set; }
-		public bool isDone => task.IsCompleted;
+		readonly int frame = Time.frameCount;
+		public bool isDone => task.IsCompleted && Time.frameCount > frame;
 		public override bool keepWaiting => !isDone;
 
 		public WWW(string url, WWWForm form)
