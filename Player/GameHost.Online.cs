@@ -1,15 +1,16 @@
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-// The online part: the sign-in button and popup, the connecting popup, the confirm popup the server save asks
-// through, the share popup and the server test panel.
+// The online part: the sign-in button and the popup a failed sign-in offers, the connecting popup, the confirm popup
+// the server save asks through, the share popup, and the debug button with the server test panel it opens.
 public static partial class GameHost
 {
 	/// <summary>The online buttons and panels, as the player finds them.</summary>
 	public static class OnlineParts
 	{
-		public static Button SignIn, PopupLogin, ConnectingCancel, ConfirmYes, ConfirmNo;
+		public static Button SignIn, PopupLogin, ConnectingCancel, ConfirmYes, ConfirmNo, DebugButton;
 		public static MultiplayerServiceLoginPopup LoginPopup;
 		public static ConnectionPopup Connecting;
 		public static ConfirmPopupUI Confirm;
@@ -31,6 +32,7 @@ public static partial class GameHost
 		var popup = Make("MultiplayerServiceLoginPopup", ui.transform);
 		popup.SetActive(false);
 		OnlineParts.LoginPopup = Add<MultiplayerServiceLoginPopup>(popup);
+		OnlineParts.LoginPopup.MyID = "POPUP_MULTIPLAYER_LOGIN";
 		OnlineParts.LoginPopup.buttonText = Make("ButtonText", popup.transform).AddComponent<Text>();
 		OnlineParts.PopupLogin = OnlineButton(OnlineParts.LoginPopup.buttonText.gameObject, OnlineParts.LoginPopup.Login);
 		popup.SetActive(true);
@@ -52,22 +54,30 @@ public static partial class GameHost
 
 		Resources.Register("Online/FbPopup", () =>
 		{
-			var go = new GameObject("FbPopup");
-			go.AddComponent<FbPopupUI>().MessageText = Make("MessageText", go.transform).AddComponent<Text>();
-			return go;
+			var share = new GameObject("FbPopup").AddComponent<FbPopupUI>();
+			share.MessageText = Make("MessageText", share.transform).AddComponent<Text>();
+			OnlineButton(Make("ShareButton", share.transform), share.Share);
+			OnlineButton(Make("CloseButton", share.transform), share.Close);
+			return share.gameObject;
 		});
 		Add<WebShare>(Make("WebShare", ui.transform)).PopupPrefab = Resources.Load<FbPopupUI>("Online/FbPopup");
 
-		var test = Panel("WebTestPanel", ui);
+		// The game UI's debug panel is the server test panel, which its debug button opens; GameUI.Start removes both.
+		var gameUI = ui.GetComponentInChildren<GameUI>(true);
+		var test = gameUI.DebugPanel = Panel("WebTestPanel", gameUI.gameObject);
 		OnlineParts.TestPanel = Add<WebTestUI>(test);
 		OnlineParts.TestPanel.QueryTexts = new InputField[0];
 		OnlineParts.TestPanel.ResponseText = Make("ResponseText", test.transform).AddComponent<InputField>();
+		OnlineButton(Make("CloseButton", test.transform), OnlineParts.TestPanel.ClosePanel);
+		gameUI.DebugButton = Make("DebugButton", gameUI.transform);
+		OnlineParts.DebugButton = gameUI.DebugButton.AddComponent<Button>();
+		UnityEventTools.AddBoolPersistentListener(OnlineParts.DebugButton.onClick, test.SetActive, true);
 	}
 
 	static Button OnlineButton(GameObject go, UnityAction onClick)
 	{
 		var button = go.AddComponent<Button>();
-		button.onClick.AddListener(onClick);
+		UnityEventTools.AddVoidPersistentListener(button.onClick, onClick);
 		return button;
 	}
 }

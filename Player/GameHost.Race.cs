@@ -98,6 +98,7 @@ public static partial class GameHost
 		result.BasicObjectiveFailure = Make("ObjectiveFailure", go.transform);
 		result.Reached3rdYes = Make("Reached3rdYes", go.transform);
 		result.Reached3rdNo = Make("Reached3rdNo", go.transform);
+		result.Medals = new[] { Make("Medal1", go.transform), Make("Medal2", go.transform), Make("Medal3", go.transform) };
 		var objectives = go.AddComponent<ObjectiveResultScreen>();
 		objectives.StarsRoot = Make("Stars", go.transform);
 		objectives.ObjectiveRoot = Make("Objectives", go.transform);

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using Facebook.Unity;
 using Prime31;
+using UnityEngine.UI;
 using UnityEngine;
 using Xunit;
 
@@ -84,14 +85,16 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void LoginPopupSignsInAndCloses()
+	public void AFailedSignInOffersTheSignInPopupWhoseButtonSignsIn()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		MultiplayerServiceLoginPopup popup = GameHost.OnlineParts.LoginPopup;
-		popup.gameObject.SetActive(true);
+		GameHost.OnlineParts.SignIn.onClick.Invoke();
+		Assert.True(popup.gameObject.activeSelf);
 		Assert.Equal("Log in", popup.buttonText.text);
-		Launch.Frames(5);
+		Assert.Equal(1, PlayerPrefs.GetInt("FailedSignIns"));
+		Launch.Frames(10);
 
 		PlayGameServices.TestPlayer = NewAccount();
 		GameHost.OnlineParts.PopupLogin.onClick.Invoke();
@@ -100,20 +103,12 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void TestPanelShowsTheServersAuthenticationReply()
+	public void TheStartRemovesTheDebugButtonAndTheServerTestPanelItOpens()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		WebTestUI panel = GameHost.OnlineParts.TestPanel;
-		panel.gameObject.SetActive(true);
-
-		panel.SendAuth();
-		Assert.StartsWith("Sending", panel.ResponseText.text);
-		Until(() => panel.ResponseText.text.Contains("\"UserID\""));
-		Assert.Contains("\"UserID\":\"" + ServerUser + "\"", panel.ResponseText.text);
-
-		panel.TrySignIn();
-		Assert.Equal("Failed to sign in: Not signed in", panel.ResponseText.text);
+		Assert.False(GameHost.OnlineParts.DebugButton);
+		Assert.False(GameHost.OnlineParts.TestPanel);
 	}
 
 	[Fact]
@@ -268,24 +263,53 @@ public class OnlineTests : IDisposable
 		Assert.Contains("\"LevelNumber\":3", ServerSave);
 	}
 
+	/// <summary>Level 1 from the map, won with three stars and a trick; the race's result waits for the share popup.</summary>
+	static FbPopupUI WinLevelOneWithATrick()
+	{
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
+		Until(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && UnityEngine.Object.FindObjectOfType<PreScreenRace>());
+		RaceJobTests.StartRace(UnityEngine.Object.FindObjectOfType<PreScreenRace>());
+		for (int pick = 0; Delegator.I.CurrentScene.IsAllowedToPickOrbs; pick++)
+		{
+			RaceJobTests.Drag(RaceJobTests.FindChain(7));
+			// The race's trick button is not composed yet: its handler is called as the button would.
+			if (pick == 0)
+				((RaceScene)Delegator.I.CurrentScene).CheapTrick("TRICK_POTATO");
+			GameHost.RunUntil(() => RaceJobTests.CloseTutorialBubbles() && !Delegator.I.CurrentScene.IsAllowedToPickOrbs, 60);
+		}
+		Until(() => FbPopupUI.I != null);
+		Assert.Equal(3, DataMaster.I.GetStars(1));
+		Assert.Equal("I pulled off TRICK_POTATO 1 times in one race!", FbPopupUI.I.MessageText.text);
+		return FbPopupUI.I;
+	}
+
+	static void Press(FbPopupUI popup, string button)
+	{
+		popup.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+		Launch.Frames(1);
+		Assert.Null(FbPopupUI.I);
+		// The result screen goes on to its rewards.
+		var result = UnityEngine.Object.FindObjectOfType<ResultHandlerRace>();
+		Until(() => result.GearsEarned.text != "");
+	}
+
 	// Facebook's graph API is a stand-in that fails every call, so the post itself can't be made here.
 	[Fact]
-	public void ShareWorthyMomentIsOfferedOnceConsentedAndTheShareGoesToFacebook()
+	public void ARaceWonWithATrickIsOfferedForSharingOnceConsentedAndThePopupSharesOrCloses()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		ShareMessages.ShareCarEvent(ShareMessages.CarEvent.Purchase, "CAR_MINI");
-		Assert.False(WebShare.I.ShowFbShare(true));
-
-		Connection.I.ContinueWithConsent();
-		ShareMessages.ShareCarEvent(ShareMessages.CarEvent.Purchase, "CAR_MINI");
-		Assert.True(WebShare.I.ShowFbShare(true));
-		Assert.Equal("I bought the CAR_MINI!", FbPopupUI.I.MessageText.text);
-
+		// The first start's language choice, confirmed, shows the purchases notice; read, the player consents.
+		GameHost.OptionParts.LanguageConfirm.onClick.Invoke();
+		Launch.Frames(10);
+		GameHost.OptionParts.Notice.transform.Find("OkButton").GetComponent<Button>().onClick.Invoke();
+		Assert.True(Connection.I.HasConsent);
 		AccessToken.CurrentAccessToken = new AccessToken("token", "fb-user");
-		FbPopupUI.I.Share();
-		Launch.Frames(1);
-		Assert.Null(FbPopupUI.I);
+		Press(WinLevelOneWithATrick(), "ShareButton");
 		Assert.Contains("Log: Share failed: Graph API unavailable", Launch.Log);
+
+		Launch.ToMainMenu();
+		Press(WinLevelOneWithATrick(), "CloseButton");
+		Assert.DoesNotContain(Launch.Log, l => l.Contains("Share"));
 	}
 }

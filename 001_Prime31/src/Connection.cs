@@ -112,8 +112,12 @@ public class Connection : MonoBehaviour
 		if (I != this)
 			return;
 		Debug.Log("Sign-in failed: " + error);
+		// A failed sign-in that the player asked for is counted, and the sign-in popup offers to try again.
 		if (signInInteractive)
+		{
 			PlayerPrefs.SetInt("FailedSignIns", PlayerPrefs.GetInt("FailedSignIns") + 1);
+			Delegator.I.TryGivePopup("POPUP_MULTIPLAYER_LOGIN", error);
+		}
 	}
 
 	public void TryAuthenticate()
