@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Facebook.Unity;
 using Prime31;
-using UnityEngine.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class OnlineTests : IDisposable
@@ -114,10 +114,11 @@ public class OnlineTests : IDisposable
 	[Fact]
 	public void ConnectingPopupWaitsForTheServerAndCancelCloses()
 	{
+		GameHost.Multiplayer = true;
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		ConnectionPopup popup = GameHost.OnlineParts.Connecting;
-		UIHelper.OpenChallengeBrowser(true);
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
 		Assert.True(popup.gameObject.activeSelf);
 		Until(() => !popup.gameObject.activeSelf);
 		Assert.True(GameHost.ChallengeParts.Browser.gameObject.activeSelf);
@@ -125,7 +126,7 @@ public class OnlineTests : IDisposable
 		GameHost.ServerUrl = ClosedPort();
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		UIHelper.OpenChallengeBrowser(true);
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
 		Launch.Frames(30);
 		popup = GameHost.OnlineParts.Connecting;
 		Assert.True(popup.gameObject.activeSelf);
@@ -288,9 +289,9 @@ public class OnlineTests : IDisposable
 		popup.transform.Find(button).GetComponent<Button>().onClick.Invoke();
 		Launch.Frames(1);
 		Assert.Null(FbPopupUI.I);
-		// The result screen goes on to its rewards.
+		// The result screen goes on to count up its rewards.
 		var result = UnityEngine.Object.FindObjectOfType<ResultHandlerRace>();
-		Until(() => result.GearsEarned.text != "");
+		Until(() => result.GearsEarned.text == "30");
 	}
 
 	// Facebook's graph API is a stand-in that fails every call, so the post itself can't be made here.
