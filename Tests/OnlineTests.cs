@@ -192,6 +192,9 @@ public class OnlineTests : IDisposable
 		Until(() => Game.I.state == GameStates.GameOverResult);
 		preScreen.LoadChallenge();
 		Until(() => rivals.gameObject.activeSelf && challenge.Names.Exists(h => h.PlayerID == rival) && challenge.Names.Exists(h => h.PlayerID == ServerUser));
+		// Each entry once, though the list was asked more than once at the same time.
+		Launch.Frames(30);
+		Assert.Equal(2, rivals.GetComponentsInChildren<HighscoreElement>().Length);
 		Assert.InRange(challenge.Names.Find(h => h.PlayerID == ServerUser).Score, 55f, 60f);
 	}
 

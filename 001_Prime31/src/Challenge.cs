@@ -335,6 +335,8 @@ public abstract class Challenge : ScriptableObject, IComparable<Challenge>
 			// Elements are parsed as the subclass's score type before the cast to Highscore.
 			object[] highscores = Helpers.JSONToArray(json, GetScoreType());
 
+			// Each reply replaces the list, so that overlapping requests don't list a player twice.
+			Names.Clear();
 			Names.AddRange(Array.ConvertAll(highscores, element => (Highscore)element));
 
 			if (onGotHighscores != null)
