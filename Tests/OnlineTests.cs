@@ -1,9 +1,12 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Facebook.Unity;
 using Prime31;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class OnlineTests : IDisposable
@@ -13,6 +16,7 @@ public class OnlineTests : IDisposable
 		PlayGameServices.TestPlayer = null;
 		AccessToken.CurrentAccessToken = null;
 		GameHost.ServerUrl = Launch.Server.Url;
+		GameHost.Multiplayer = false;
 	}
 
 	static void Until(Func<bool> done) { Assert.True(GameHost.RunUntil(done, 5000)); }
@@ -81,14 +85,16 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void LoginPopupSignsInAndCloses()
+	public void AFailedSignInOffersTheSignInPopupWhoseButtonSignsIn()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		MultiplayerServiceLoginPopup popup = GameHost.OnlineParts.LoginPopup;
-		popup.gameObject.SetActive(true);
+		GameHost.OnlineParts.SignIn.onClick.Invoke();
+		Assert.True(popup.gameObject.activeSelf);
 		Assert.Equal("Log in", popup.buttonText.text);
-		Launch.Frames(5);
+		Assert.Equal(1, PlayerPrefs.GetInt("FailedSignIns"));
+		Launch.Frames(10);
 
 		PlayGameServices.TestPlayer = NewAccount();
 		GameHost.OnlineParts.PopupLogin.onClick.Invoke();
@@ -97,29 +103,22 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void TestPanelShowsTheServersAuthenticationReply()
+	public void TheStartRemovesTheDebugButtonAndTheServerTestPanelItOpens()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		WebTestUI panel = GameHost.OnlineParts.TestPanel;
-		panel.gameObject.SetActive(true);
-
-		panel.SendAuth();
-		Assert.StartsWith("Sending", panel.ResponseText.text);
-		Until(() => panel.ResponseText.text.Contains("\"UserID\""));
-		Assert.Contains("\"UserID\":\"" + ServerUser + "\"", panel.ResponseText.text);
-
-		panel.TrySignIn();
-		Assert.Equal("Failed to sign in: Not signed in", panel.ResponseText.text);
+		Assert.False(GameHost.OnlineParts.DebugButton);
+		Assert.False(GameHost.OnlineParts.TestPanel);
 	}
 
 	[Fact]
 	public void ConnectingPopupWaitsForTheServerAndCancelCloses()
 	{
+		GameHost.Multiplayer = true;
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		ConnectionPopup popup = GameHost.OnlineParts.Connecting;
-		UIHelper.OpenChallengeBrowser(true);
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
 		Assert.True(popup.gameObject.activeSelf);
 		Until(() => !popup.gameObject.activeSelf);
 		Assert.True(GameHost.ChallengeParts.Browser.gameObject.activeSelf);
@@ -127,7 +126,7 @@ public class OnlineTests : IDisposable
 		GameHost.ServerUrl = ClosedPort();
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		UIHelper.OpenChallengeBrowser(true);
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
 		Launch.Frames(30);
 		popup = GameHost.OnlineParts.Connecting;
 		Assert.True(popup.gameObject.activeSelf);
@@ -136,27 +135,67 @@ public class OnlineTests : IDisposable
 		Assert.False(GameHost.ChallengeParts.Browser.gameObject.activeSelf);
 	}
 
-	[Fact]
-	public void ChallengeResultComesBackInTheServersHighscores()
+	/// <summary>Publishes a challenge of a shipped kind (Resources/Challenges/[file]) under a new id, unlocked after level 1 and
+	/// running for the next hour.</summary>
+	static string Publish(string file)
 	{
 		string id = "MP_" + Guid.NewGuid().ToString("N");
 		long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-		Launch.Server.AddChallenge("{\"OBJECT_TYPE\":\"ChalBoatDistance\",\"_id\":\"" + id + "\",\"Name\":\"Server boat\",\"StartTime\":" + (now - 3600000) + ",\"EndTime\":" + (now + 3600000) + "}");
+		string json = Resources.Load<TextAsset>("Challenges/" + file).text.Replace("\"m_Script\"", "\"OBJECT_TYPE\"");
+		json = Regex.Replace(Regex.Replace(json, "\"_id\": \"\\w+\"", "\"_id\": \"" + id + "\""), "\"UnlocksAfterLevel\": \\d+", "\"UnlocksAfterLevel\": 1");
+		Launch.Server.AddChallenge("{\"StartTime\":" + (now - 60000) + ",\"EndTime\":" + (now + 3600000) + "," + json.Trim().Substring(1));
+		return id;
+	}
+
+	/// <summary>Another player's result, posted as that player's game would.</summary>
+	static string PostAsAnotherPlayer(string challengeId, float score)
+	{
+		using (var http = new System.Net.Http.HttpClient())
+		{
+			Func<string, string, string> post = (path, form) => http.PostAsync(Launch.Server.Url + path,
+				new System.Net.Http.StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
+			string user = System.Text.Json.JsonDocument.Parse(post("/auth", "DeviceID=" + Guid.NewGuid() + "&Name=Rival")).RootElement.GetProperty("UserID").GetString();
+			post("/result", "UserID=" + user + "&ChallengeID=" + challengeId + "&Score=" + score.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			return user;
+		}
+	}
+
+	[Fact]
+	public void MultiplayerStartListsServerChallengesAndAPlayedOnesResultJoinsTheServersHighscores()
+	{
+		string tracktor = Publish("TrackTor/Timed1"), boat = Publish("Boat/Distance1");
+		string rival = PostAsAnotherPlayer(tracktor, 12f);
+		GameHost.Multiplayer = true;
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		Challenge challenge = null;
-		Until(() => (challenge = System.Linq.Enumerable.FirstOrDefault(DataMaster.I.Challenges, c => c._id == id)) != null);
-		Assert.True(challenge.IsMultiplayer);
+		GameHost.ChallengeParts.MapButton.onClick.Invoke();
+		ChallengeBrowser browser = GameHost.ChallengeParts.Browser;
+		Until(() => browser.activeElements.Count >= 2);
+		ChallengeElement card = browser.activeElements.Select(e => e.Element).First(e => e._Challenge._id == tracktor);
+		Assert.Contains(browser.activeElements, e => e.Element._Challenge._id == boat);
 
-		bool posted = false, listed = false;
-		challenge.UpdateResult(new ChallengeResultData(123f), c => posted = true);
-		Until(() => posted);
-		challenge.TryGetHighscoresMultiplayer(c => listed = true);
-		Until(() => listed);
-
-		Highscore mine = Assert.Single(challenge.Names);
-		Assert.Equal(ServerUser, mine.PlayerID);
-		Assert.Equal(123f, mine.Score);
+		// Played as the challenge tests play TrackTor (the card, rival list and pre-screen by their handlers).
+		Challenge challenge = card._Challenge;
+		card.OnChallengeClicked();
+		HighscorePanel rivals = Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "TrackTor").RivalList;
+		Until(() => !DataMaster.I.IsLoading && rivals.gameObject.activeSelf);
+		rivals.LoadRace();
+		ChallengePreScreenBase preScreen = Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "ChalTrackTorTimed").PreScreen;
+		preScreen.TryStartRace();
+		Until(() => Game.I.state == GameStates.GameLevel);
+		foreach (int count in new[] { 10, 20 })
+		{
+			Delegator.I.picked.stageScore = count;
+			Delegator.I.CubesPicked(0, count);
+			Launch.Frames(30);
+		}
+		Until(() => Game.I.state == GameStates.GameOverResult);
+		preScreen.LoadChallenge();
+		Until(() => rivals.gameObject.activeSelf && challenge.Names.Exists(h => h.PlayerID == rival) && challenge.Names.Exists(h => h.PlayerID == ServerUser));
+		// Each entry once, though the list was asked more than once at the same time.
+		Launch.Frames(30);
+		Assert.Equal(2, rivals.GetComponentsInChildren<HighscoreElement>().Length);
+		Assert.InRange(challenge.Names.Find(h => h.PlayerID == ServerUser).Score, 55f, 60f);
 	}
 
 	[Fact]
@@ -228,24 +267,53 @@ public class OnlineTests : IDisposable
 		Assert.Contains("\"LevelNumber\":3", ServerSave);
 	}
 
+	/// <summary>Level 1 from the map, won with three stars and a trick; the race's result waits for the share popup.</summary>
+	static FbPopupUI WinLevelOneWithATrick()
+	{
+		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
+		Until(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && UnityEngine.Object.FindObjectOfType<PreScreenRace>());
+		RaceJobTests.StartRace(UnityEngine.Object.FindObjectOfType<PreScreenRace>());
+		for (int pick = 0; Delegator.I.CurrentScene.IsAllowedToPickOrbs; pick++)
+		{
+			RaceJobTests.Drag(RaceJobTests.FindChain(7));
+			// The race's trick button is not composed yet: its handler is called as the button would.
+			if (pick == 0)
+				((RaceScene)Delegator.I.CurrentScene).CheapTrick("TRICK_POTATO");
+			GameHost.RunUntil(() => RaceJobTests.CloseTutorialBubbles() && !Delegator.I.CurrentScene.IsAllowedToPickOrbs, 60);
+		}
+		Until(() => FbPopupUI.I != null);
+		Assert.Equal(3, DataMaster.I.GetStars(1));
+		Assert.Equal("I pulled off TRICK_POTATO 1 times in one race!", FbPopupUI.I.MessageText.text);
+		return FbPopupUI.I;
+	}
+
+	static void Press(FbPopupUI popup, string button)
+	{
+		popup.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+		Launch.Frames(1);
+		Assert.Null(FbPopupUI.I);
+		// The result screen goes on to count up its rewards.
+		var result = UnityEngine.Object.FindObjectOfType<ResultHandlerRace>();
+		Until(() => result.GearsEarned.text == "30");
+	}
+
 	// Facebook's graph API is a stand-in that fails every call, so the post itself can't be made here.
 	[Fact]
-	public void ShareWorthyMomentIsOfferedOnceConsentedAndTheShareGoesToFacebook()
+	public void ARaceWonWithATrickIsOfferedForSharingOnceConsentedAndThePopupSharesOrCloses()
 	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
-		ShareMessages.ShareCarEvent(ShareMessages.CarEvent.Purchase, "CAR_MINI");
-		Assert.False(WebShare.I.ShowFbShare(true));
-
-		Connection.I.ContinueWithConsent();
-		ShareMessages.ShareCarEvent(ShareMessages.CarEvent.Purchase, "CAR_MINI");
-		Assert.True(WebShare.I.ShowFbShare(true));
-		Assert.Equal("I bought the CAR_MINI!", FbPopupUI.I.MessageText.text);
-
+		// The first start's language choice, confirmed, shows the purchases notice; read, the player consents.
+		GameHost.OptionParts.LanguageConfirm.onClick.Invoke();
+		Launch.Frames(10);
+		GameHost.OptionParts.Notice.transform.Find("OkButton").GetComponent<Button>().onClick.Invoke();
+		Assert.True(Connection.I.HasConsent);
 		AccessToken.CurrentAccessToken = new AccessToken("token", "fb-user");
-		FbPopupUI.I.Share();
-		Launch.Frames(1);
-		Assert.Null(FbPopupUI.I);
+		Press(WinLevelOneWithATrick(), "ShareButton");
 		Assert.Contains("Log: Share failed: Graph API unavailable", Launch.Log);
+
+		Launch.ToMainMenu();
+		Press(WinLevelOneWithATrick(), "CloseButton");
+		Assert.DoesNotContain(Launch.Log, l => l.Contains("Share"));
 	}
 }
