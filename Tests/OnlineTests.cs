@@ -275,10 +275,9 @@ public class OnlineTests : IDisposable
 		RaceJobTests.StartRace(UnityEngine.Object.FindObjectOfType<PreScreenRace>());
 		for (int pick = 0; Delegator.I.CurrentScene.IsAllowedToPickOrbs; pick++)
 		{
-			RaceJobTests.Drag(RaceJobTests.FindChain(7));
-			// The race's trick button is not composed yet: its handler is called as the button would.
 			if (pick == 0)
-				((RaceScene)Delegator.I.CurrentScene).CheapTrick("TRICK_POTATO");
+				UnityEngine.Object.FindObjectOfType<TrickButtonHandler>().TrickButtons[0].GetComponent<Button>().onClick.Invoke();
+			RaceJobTests.Drag(RaceJobTests.FindChain(7));
 			GameHost.RunUntil(() => RaceJobTests.CloseTutorialBubbles() && !Delegator.I.CurrentScene.IsAllowedToPickOrbs, 60);
 		}
 		Until(() => FbPopupUI.I != null);
@@ -309,6 +308,14 @@ public class OnlineTests : IDisposable
 		GameHost.OptionParts.Notice.transform.Find("OkButton").GetComponent<Button>().onClick.Invoke();
 		Assert.True(Connection.I.HasConsent);
 		AccessToken.CurrentAccessToken = new AccessToken("token", "fb-user");
+		// A trick bought in the garage, for the race.
+		DataMaster.I.AddTrophies(3);
+		GarageJobTests.Press(GameHost.GarageParts.Enter);
+		Until(() => Garage.I && Game.I.state == GameStates.Garage && !DataMaster.I.IsLoading);
+		Launch.Frames(3);
+		foreach (Button b in new[] { GameHost.GarageParts.TabTricks, GameHost.GarageParts.Tricks.BuyButton, GameHost.GarageParts.TrickBuy, GameHost.GarageParts.Back })
+			GarageJobTests.Press(b);
+		Until(() => Game.I.state == GameStates.MainMenu && !DataMaster.I.IsLoading && LevelNodeHandler.I);
 		Press(WinLevelOneWithATrick(), "ShareButton");
 		Assert.Contains("Log: Share failed: Graph API unavailable", Launch.Log);
 
