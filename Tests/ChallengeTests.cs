@@ -13,7 +13,7 @@ using Xunit;
 public class ChallengeModeTests
 {
 	[Fact]
-	public void BurnoutEndsAtTheFinishAndItsTimeLeftWinsFirstPlace()
+	public void BurnoutDrivesToItsFinishAndScoresItsTimeLeft()
 	{
 		// After the countdown the picks of the first colour accelerate the car, which drives to its finish line.
 		PlayWeekAndClaim<ChalDunsBurnout>(() =>
@@ -27,25 +27,21 @@ public class ChallengeModeTests
 	[Fact]
 	public void BoatSailsUntilItFillsWithWaterAndSinks()
 	{
+		// Left alone it sails on, bounced and filled by what it hits, until the water sinks it; its score is the distance.
 		PlayWeekAndClaim<ChalBoatDistance>(() => { }, score => Assert.InRange(score, 20f, 300f));
 	}
 
 	[Fact]
 	public void RocketClimbsWithItsPicksAndLandsWhenItsTimeIsUp()
 	{
-		PlayWeekAndClaim<ChalRobinTimed>(() =>
-		{
-			PickUntilOver(null, 7);
-		}, score => Assert.True(score > 0f));
+		PlayWeekAndClaim<ChalRobinTimed>(() => PickUntilOver(null, 7), score => Assert.True(score > 0f));
 	}
 
 	[Fact]
-	public void TrackTorEndsWhenAllTurnipsArePickedAndItsTimeLeftWinsFirstPlace()
+	public void TrackTorCountsItsTurnipsAndScoresItsTimeLeft()
 	{
-		PlayWeekAndClaim<ChalTrackTorTimed>(() =>
-		{
-			PickUntilOver(null, 10);
-		}, score => Assert.InRange(score, 36f, 60f));
+		// A run that times out scores 0: the picked turnips count up to the 30 that end it.
+		PlayWeekAndClaim<ChalTrackTorTimed>(() => PickUntilOver(null, 10), score => Assert.InRange(score, 36f, 60f));
 	}
 
 	[Theory]
