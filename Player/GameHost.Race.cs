@@ -188,6 +188,7 @@ public static partial class GameHost
 		pre.GasCost = Make("GasCost", pre.PreRacePanel.transform).AddComponent<Text>();
 		RaceButton("StartButton", pre.PreRacePanel.transform, pre.TryStartRace);
 		pre.MapButton = RaceButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap).gameObject;
+		RaceButton("GarageButton", pre.PreRacePanel.transform, pre.GoToGarage);
 		return go;
 	}
 

@@ -169,6 +169,18 @@ public static partial class GameHost
 		var data = new GameObject("TutorialData").AddComponent<TutorialData>();
 		data.TextBubblePrefab = TutorialBubble("TextBubble");
 		data.PromptBubblePrefab = TutorialBubble("PromptBubble");
+		// The prompt darkens the screen around the board, and its clip moves a point that draws the finger's trail.
+		var mask = Make("Mask", data.PromptBubblePrefab.transform).AddComponent<RectTransform>().gameObject.AddComponent<TutorialMask>();
+		mask.maskBackgroundTop = MeterImage("Top", mask.transform).gameObject;
+		mask.maskBackgroundBottom = MeterImage("Bottom", mask.transform).gameObject;
+		mask.maskBackgroundLeft = MeterImage("Left", mask.transform).gameObject;
+		mask.maskBackgroundRight = MeterImage("Right", mask.transform).gameObject;
+		mask.maskAnchorLeft = mask.maskAnchorBottom = 0.1f;
+		mask.maskAnchorRight = 0.9f;
+		mask.maskAnchorTop = 0.6f;
+		var trail = Make("TrailPoint", data.PromptBubblePrefab.transform).AddComponent<UITrailPointForAnchor>();
+		trail.gameObject.AddComponent<Animator>();
+		trail.LRenderer = Make("Trail", trail.transform).AddComponent<LRenderer>();
 		data.DummyObjectPrefab = new GameObject("DummyBubble");
 		data.UITappingHand = new GameObject("UITappingHand");
 		data.MapTappingHand = new GameObject("MapTappingHand");

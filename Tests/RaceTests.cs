@@ -279,6 +279,17 @@ public class RaceRuleTests
 	}
 
 	[Fact]
+	public void ThePreScreensGarageButtonLeadsToTheGarageAndItsBackButtonToTheLevel()
+	{
+		RaceJobTests.Press(RaceJobTests.OpenLevel(2), "GarageButton");
+		Assert.True(GameHost.RunUntil(() => Garage.I && Game.I.state == GameStates.Garage && !DataMaster.I.IsLoading, 2000));
+
+		GarageJobTests.Press(GameHost.GarageParts.Back);
+		Assert.True(GameHost.RunUntil(() => !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
+		Assert.Equal(2, DataMaster.I.CurrentLevel);
+	}
+
+	[Fact]
 	public void WithTooLittleFuelTheRaceDoesNotStartAndTheFuelPopupShows()
 	{
 		PreScreenRace pre = RaceJobTests.OpenLevel(1);
