@@ -112,7 +112,8 @@ public static partial class GameHost
 			toGo.RivalCarPostionImages = new[] { Make("Rival", toGo.transform).AddComponent<Image>() };
 			return go;
 		});
-		Resources.Register("Race/PreScreenRace", BuildPreScreen);
+		Resources.Register("Race/PreScreenRace", BuildPreScreen<PreScreenRace>);
+		Resources.Register("Race/PreScreenRobin", BuildPreScreen<PreScreenRobin>);
 		Resources.Register("Race/ResultPanel", BuildResultPanel);
 		Resources.Register("Race/UnlockLevel", () => new GameObject("UnlockLevel", typeof(UnlockLevel)));
 		Resources.Register("Race/UnlockLevelComplete", () => new GameObject("UnlockLevelComplete", typeof(UnlockLevelComplete)));
@@ -179,16 +180,25 @@ public static partial class GameHost
 		return go;
 	}
 
-	static GameObject BuildPreScreen()
+	/// <summary>A level's pre-screen: its fuel cost, start, map and garage buttons; a timed (rocket) level's shows
+	/// its mission time.</summary>
+	static GameObject BuildPreScreen<T>() where T : GameUILoadingPanel
 	{
-		var go = new GameObject("PreScreenRace");
-		var pre = Add<PreScreenRace>(go);
+		var go = new GameObject(typeof(T).Name);
+		var pre = Add<T>(go);
 		pre.PreRacePanel = Make("PreRacePanel", go.transform);
 		pre.RaceStartAnimator = Make("RaceStart", go.transform).AddComponent<Animator>();
 		pre.GasCost = Make("GasCost", pre.PreRacePanel.transform).AddComponent<Text>();
 		RaceButton("StartButton", pre.PreRacePanel.transform, pre.TryStartRace);
-		pre.MapButton = RaceButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap).gameObject;
+		GameObject map = RaceButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap).gameObject;
 		RaceButton("GarageButton", pre.PreRacePanel.transform, pre.GoToGarage);
+		if (pre is PreScreenRace race)
+			race.MapButton = map;
+		else if (pre is PreScreenRobin robin)
+		{
+			robin.RobinMapButtonForTutorial = map;
+			Make("MissionTime", pre.PreRacePanel.transform).AddComponent<Text>().gameObject.AddComponent<PreMissionTimeDisplay>();
+		}
 		return go;
 	}
 

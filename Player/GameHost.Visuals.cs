@@ -169,6 +169,8 @@ public static partial class GameHost
 			Make("Wake", scene.transform).AddComponent<SmoothFollow3>().target = scene.GetComponentInChildren<Toybota>().transform;
 		else if (scene is RobinScene robin)
 		{
+			// A rocket level of the campaign starts from its pre-screen (challenges have their own).
+			robin.UI_SceneLoadingScreenPanelPrefab = Resources.Load<GameObject>("Race/PreScreenRobin");
 			// Clouds above the rocket's cloud height; the tracker follows the rocket's x and marks the record height.
 			robin.Rocket.gameObject.AddComponent<ParticleEmitter>();
 			robin.Rocket.gameObject.AddComponent<CloudEmitter>();

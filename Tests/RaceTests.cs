@@ -10,19 +10,25 @@ public class RaceJobTests
 	/// <summary>Boots to the map and presses the level's node; returns its pre-screen once it is up.</summary>
 	internal static PreScreenRace OpenLevel(int level)
 	{
+		return OpenLevel<PreScreenRace>(level);
+	}
+
+	internal static T OpenLevel<T>(int level) where T : GameUILoadingPanel
+	{
 		Launch.NewSaveFolder();
 		Launch.ToMainMenu();
 		if (level > 1)
 		{
-			// A player who has won the first two levels: the map shows their nodes open from the next launch.
+			// A player who has won the first two levels (and has the level asked for open): the map shows their nodes open from the next launch.
 			DataMaster.I.UnlockLevel(3);
+			DataMaster.I.UnlockLevel(level);
 			DataMaster.I.SavePlayer();
 			Launch.Frames(1);
 			Launch.ToMainMenu();
 		}
 		LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == level).button.GetComponent<Button>().onClick.Invoke();
-		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
-		return Object.FindObjectOfType<PreScreenRace>();
+		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLoad && !DataMaster.I.IsLoading && Object.FindObjectOfType<T>(), 2000));
+		return Object.FindObjectOfType<T>();
 	}
 
 	/// <summary>The player presses the button of that name showing under root.</summary>
@@ -287,6 +293,14 @@ public class RaceRuleTests
 		GarageJobTests.Press(GameHost.GarageParts.Back);
 		Assert.True(GameHost.RunUntil(() => !DataMaster.I.IsLoading && Object.FindObjectOfType<PreScreenRace>(), 2000));
 		Assert.Equal(2, DataMaster.I.CurrentLevel);
+	}
+
+	[Fact]
+	public void ARocketLevelsPreScreenShowsItsMissionTime()
+	{
+		PreScreenRobin pre = RaceJobTests.OpenLevel<PreScreenRobin>(5);
+		Launch.Frames(1);
+		Assert.Equal("Mission time: 45s", pre.GetComponentInChildren<PreMissionTimeDisplay>().GetComponent<Text>().text);
 	}
 
 	[Fact]
