@@ -254,7 +254,13 @@ public static partial class GameHost
 		var pre = ChallengeFill(new GameObject(name).AddComponent<T>());
 		pre.RaceStartAnimator = Make("RaceStart", pre.transform).AddComponent<Animator>();
 		ChallengeButton(pre.PreRacePanel.transform, "StartButton", pre.TryStartRace);
-		ChallengeButton(pre.PreRacePanel.transform, "MapButton", pre.ReturnToMap);
+		Button map = ChallengeButton(pre.PreRacePanel.transform, "MapButton", pre.ReturnToMap);
+		// The rocket's campaign pre-screen hides its map button during the tutorial and shows the mission time.
+		if (pre is PreScreenRobin robin)
+		{
+			robin.RobinMapButtonForTutorial = map.gameObject;
+			Make("MissionTime", pre.PreRacePanel.transform).AddComponent<Text>().gameObject.AddComponent<PreMissionTimeDisplay>();
+		}
 		return pre.gameObject;
 	}
 

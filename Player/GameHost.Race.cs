@@ -179,6 +179,7 @@ public static partial class GameHost
 		return go;
 	}
 
+	/// <summary>A level's pre-screen: its fuel cost, start, map and garage buttons.</summary>
 	static GameObject BuildPreScreen()
 	{
 		var go = new GameObject("PreScreenRace");
@@ -188,6 +189,7 @@ public static partial class GameHost
 		pre.GasCost = Make("GasCost", pre.PreRacePanel.transform).AddComponent<Text>();
 		RaceButton("StartButton", pre.PreRacePanel.transform, pre.TryStartRace);
 		pre.MapButton = RaceButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap).gameObject;
+		RaceButton("GarageButton", pre.PreRacePanel.transform, pre.GoToGarage);
 		return go;
 	}
 
