@@ -83,7 +83,7 @@ public class ChallengeModeTests
 	}
 
 	/// <summary>Picks chains until the run is over (or 40 picks).</summary>
-	static void PickUntilOver(string colour, int max)
+	internal static void PickUntilOver(string colour, int max)
 	{
 		for (int i = 0; i < 40 && Game.I.state < GameStates.GameOver; i++)
 			PickChain(colour, max);

@@ -174,28 +174,24 @@ public class OnlineTests : IDisposable
 		ChallengeElement card = browser.activeElements.Select(e => e.Element).First(e => e._Challenge._id == tracktor);
 		Assert.Contains(browser.activeElements, e => e.Element._Challenge._id == boat);
 
-		// Played as the challenge tests play TrackTor (the card, rival list and pre-screen by their handlers).
+		// Played as the challenge tests play TrackTor: the card, the rival list's start, the pre-screen's start, the
+		// turnips picked by the pointer, and the pre-screen's continue.
 		Challenge challenge = card._Challenge;
-		card.OnChallengeClicked();
+		card.NormalButton.GetComponent<Button>().onClick.Invoke();
 		HighscorePanel rivals = Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "TrackTor").RivalList;
 		Until(() => !DataMaster.I.IsLoading && rivals.gameObject.activeSelf);
-		rivals.LoadRace();
+		rivals.StartButton.onClick.Invoke();
 		ChallengePreScreenBase preScreen = Array.Find(UIHelper.I.Challenges, p => p.ChallengeType == "ChalTrackTorTimed").PreScreen;
-		preScreen.TryStartRace();
+		preScreen.StartButton.onClick.Invoke();
 		Until(() => Game.I.state == GameStates.GameLevel);
-		foreach (int count in new[] { 10, 20 })
-		{
-			Delegator.I.picked.stageScore = count;
-			Delegator.I.CubesPicked(0, count);
-			Launch.Frames(30);
-		}
+		ChallengeModeTests.PickUntilOver(null, 10);
 		Until(() => Game.I.state == GameStates.GameOverResult);
-		preScreen.LoadChallenge();
+		ChallengeModeTests.Press(preScreen, "ContinueButton");
 		Until(() => rivals.gameObject.activeSelf && challenge.Names.Exists(h => h.PlayerID == rival) && challenge.Names.Exists(h => h.PlayerID == ServerUser));
 		// Each entry once, though the list was asked more than once at the same time.
 		Launch.Frames(30);
 		Assert.Equal(2, rivals.GetComponentsInChildren<HighscoreElement>().Length);
-		Assert.InRange(challenge.Names.Find(h => h.PlayerID == ServerUser).Score, 55f, 60f);
+		Assert.InRange(challenge.Names.Find(h => h.PlayerID == ServerUser).Score, 36f, 60f);
 	}
 
 	[Fact]
