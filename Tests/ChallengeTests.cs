@@ -68,8 +68,8 @@ public class ChallengeModeTests
 		if (picks != "")
 			PickUntilOver(picks, 10);
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && UnityEngine.Object.FindObjectOfType(resultType), 3000));
-		// The panel takes the stage's own result.
-		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong"));
+		// The panel takes the stage's own result; a stage without tutorial steps runs on the tutorial's ignored dummy step.
+		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong") || l.StartsWith("Exception"));
 
 		// Its return button leads back to the map.
 		Press((Component)UnityEngine.Object.FindObjectOfType(resultType), "ReturnButton");

@@ -50,7 +50,7 @@ public class TutorialManager : MonoBehaviour
 
     bool skip;
     public bool PleaseIgnore { get; set; }
-    public TutorialStep dummyStep { get; set; }
+    public TutorialStep dummyStep { get; set; } = new TutorialStep { IsIgnored = true };
     public bool AdForRaceWatched { get; set; }
     bool caravanTutShown;
     /// <summary>
