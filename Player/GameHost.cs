@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Reflection.Emit;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
@@ -203,7 +204,7 @@ public static partial class GameHost
 		gameUI.WideCanvas = Make("WideCanvas", ui.transform).AddComponent<Canvas>();
 		gameUI.LevelLoadingPanels = new[] { Panel("TitlePanel", go), Panel("LevelLoadingPanel", go) };
 		StartButton = Make("StartButton", gameUI.LevelLoadingPanels[0].transform).AddComponent<Button>();
-		StartButton.onClick.AddListener(gameUI.StartButtonPressed);
+		UnityEventTools.AddVoidPersistentListener(StartButton.onClick, gameUI.StartButtonPressed);
 		gameUI.MapScreenPanel = Panel("MapScreenPanel", go);
 		gameUI.RacePanel = Panel("RacePanel", go);
 		gameUI.SpecialStagePanel = Panel("SpecialStagePanel", go);
