@@ -108,8 +108,8 @@ public static partial class GameHost
 		var result = ChallengeParts.ResultScreen = ChallengeFill(Add<ChallengeResultScreen>(Panel("ChallengeResultScreen", ui)));
 		result.RewardLine = ChallengeRewardLine(result.transform);
 		result.BestScoreLine = ChallengeRewardLine(result.transform);
-		ChallengeButton(result, "BrowserButton", result.ReturnToBrowser);
-		ChallengeButton(result, "MapButton", result.ReturnToMap);
+		MakeButton("BrowserButton", result.transform, result.ReturnToBrowser);
+		MakeButton("MapButton", result.transform, result.ReturnToMap);
 		helper.ChallengeResultScreen = result;
 
 		var panels = new List<UIHelper.ChallengePanels>();
@@ -144,8 +144,8 @@ public static partial class GameHost
 		var preScreen = ChallengeFill(Add<TPreScreen>(Panel(name + "PreScreen", ui)));
 		preScreen.RaceStartAnimator = Make("RaceStart", preScreen.transform).AddComponent<Animator>();
 		UnityEventTools.AddVoidPersistentListener(preScreen.StartButton.onClick, preScreen.TryStartRace);
-		ChallengeButton(preScreen.RaceStartAnimator, "ContinueButton", preScreen.LoadChallenge);
-		ChallengeButton(preScreen, "MapButton", preScreen.ReturnToMap);
+		MakeButton("ContinueButton", preScreen.RaceStartAnimator.transform, preScreen.LoadChallenge);
+		MakeButton("MapButton", preScreen.transform, preScreen.ReturnToMap);
 		panels.Add(new UIHelper.ChallengePanels
 		{
 			ChallengeType = name,
@@ -159,17 +159,10 @@ public static partial class GameHost
 		rivals.LinePrefab = Resources.Load<HighscoreListRewardLine>("Challenges/RewardLine");
 		rivals.BestScoreReward = ChallengeRewardLine(rivals.transform);
 		UnityEventTools.AddVoidPersistentListener(rivals.StartButton.onClick, rivals.LoadRace);
-		ChallengeButton(rivals, "MapButton", rivals.ReturnToMap);
+		MakeButton("MapButton", rivals.transform, rivals.ReturnToMap);
 		panels.Add(new UIHelper.ChallengePanels { ChallengeType = typeof(TChallenge).BaseType.Name, RivalList = rivals });
 	}
 
-	/// <summary>A button under the panel that calls the panel's method, as the scene wires it.</summary>
-	static Button ChallengeButton(Component panel, string name, UnityAction call)
-	{
-		var button = Make(name, panel.transform).AddComponent<Button>();
-		UnityEventTools.AddVoidPersistentListener(button.onClick, call);
-		return button;
-	}
 
 	/// <summary>A reward line: its stars and the content that its reward elements go in.</summary>
 	static HighscoreListRewardLine ChallengeRewardLine(Transform parent)
@@ -253,8 +246,8 @@ public static partial class GameHost
 	{
 		var pre = ChallengeFill(new GameObject(name).AddComponent<T>());
 		pre.RaceStartAnimator = Make("RaceStart", pre.transform).AddComponent<Animator>();
-		ChallengeButton(pre.PreRacePanel.transform, "StartButton", pre.TryStartRace);
-		Button map = ChallengeButton(pre.PreRacePanel.transform, "MapButton", pre.ReturnToMap);
+		MakeButton("StartButton", pre.PreRacePanel.transform, pre.TryStartRace);
+		Button map = MakeButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap);
 		// The rocket's campaign pre-screen hides its map button during the tutorial and shows the mission time.
 		if (pre is PreScreenRobin robin)
 		{
@@ -269,8 +262,8 @@ public static partial class GameHost
 	{
 		var go = new GameObject(name);
 		var result = Add<T>(go, "RaceResultPanel");
-		result.ReturnButton = Make("Text", ChallengeButton(result, "ReturnButton", result.Map).transform).AddComponent<Text>();
-		result.RestartButton = ChallengeButton(result, "RestartButton", result.Restart).gameObject;
+		result.ReturnButton = Make("Text", MakeButton("ReturnButton", result.transform, result.Map).transform).AddComponent<Text>();
+		result.RestartButton = MakeButton("RestartButton", result.transform, result.Restart).gameObject;
 		result.RestartFuelCost = Make("Text", Make("FuelCost", result.RestartButton.transform).transform).AddComponent<Text>();
 		ChallengeFill(result);
 		return go;

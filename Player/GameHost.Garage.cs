@@ -34,13 +34,13 @@ public static partial class GameHost
 		Add<TrickVisuals>(tricks, "TrickVisuals");
 
 		var gameUI = ui.transform.Find("GameUI").GetComponent<GameUI>();
-		GarageParts.Enter = GarageButton("GarageButton", gameUI.MapScreenPanel.transform, gameUI.LoadGarage);
+		GarageParts.Enter = MakeButton("GarageButton", gameUI.MapScreenPanel.transform, gameUI.LoadGarage);
 
 		Transform popups = Make("GaragePopups", ui.transform).transform;
 		GarageParts.CarPopup = GaragePopup<BuyCarPopup>(popups);
 		GarageParts.GenericPopup = GaragePopup<BuyGenericPopup>(popups);
 		GarageParts.TrickPopup = GaragePopup<TrickPopupUI>(popups);
-		GarageParts.TrickBuy = GarageButton("BuyButton", GarageParts.TrickPopup.transform, GarageParts.TrickPopup.BuyTrick);
+		GarageParts.TrickBuy = MakeButton("BuyButton", GarageParts.TrickPopup.transform, GarageParts.TrickPopup.BuyTrick);
 		GarageParts.MechanicPopup = GaragePopup<BuyMechanicPopup>(popups);
 		GarageParts.NoCoins = GaragePopup<GenericPopupUI>(popups, "POPUP_INFO_MIN_COIN");
 		GarageParts.NoGears = GaragePopup<GenericPopupUI>(popups, "POPUP_INFO_MIN_GEAR");
@@ -53,7 +53,7 @@ public static partial class GameHost
 		garage.Prev = Add<GaragePreviewer>(Make("Previewer", root.transform));
 		garage.Prev.SpawnPoint = Make("SpawnPoint", garage.Prev.transform).transform;
 		garage.Prev.FallBackRotatePreview = Panel("FallBackPreview", garage.Prev.gameObject);
-		GarageParts.Back = GarageButton("BackButton", root.transform, garage.Prev.ReturnToMainMenu);
+		GarageParts.Back = MakeButton("BackButton", root.transform, garage.Prev.ReturnToMainMenu);
 
 		var cars = Make("CarsPanel", root.transform);
 		var generals = Panel("GeneralsPanel", root);
@@ -84,9 +84,9 @@ public static partial class GameHost
 		// its panel, so that its button follows the selection, and the tab closes it.
 		var rushPopup = Add<RushPopup>(Make("RushPopup", generals.transform));
 		GarageEvent<GarageEventRush>("RushButton", rushPopup.gameObject).GetComponent<GarageEventRush>().Popup = rushPopup;
-		GarageButton("CloseButton", rushPopup.transform, rushPopup.ClosePopup);
+		MakeButton("CloseButton", rushPopup.transform, rushPopup.ClosePopup);
 		UnityEventTools.AddBoolPersistentListener(GarageParts.TabGenerals.onClick, rushPopup.gameObject.SetActive, false);
-		GarageParts.Generals.RushButton = GarageButton("RushButton", generals.transform, null);
+		GarageParts.Generals.RushButton = MakeButton("RushButton", generals.transform, null);
 		UnityEventTools.AddBoolPersistentListener(GarageParts.Generals.RushButton.onClick, rushPopup.gameObject.SetActive, true);
 		GarageParts.RushPopup = rushPopup;
 		GaragePlaceholders(GarageParts.Generals);
@@ -101,7 +101,7 @@ public static partial class GameHost
 	/// <summary>A list entry that selects the item with the given id.</summary>
 	static void GarageItem(string id, GameObject panel)
 	{
-		UnityEventTools.AddStringPersistentListener(GarageButton(id, panel.transform, null).onClick, Delegator.I.ObjectSelected, id);
+		UnityEventTools.AddStringPersistentListener(MakeButton(id, panel.transform, null).onClick, Delegator.I.ObjectSelected, id);
 	}
 
 	static GarageCustomInfo GarageCustom(GameObject panel)
@@ -114,7 +114,7 @@ public static partial class GameHost
 
 	static Button GarageEvent<T>(string name, GameObject panel) where T : GarageEventButton
 	{
-		var button = GarageButton(name, panel.transform, null);
+		var button = MakeButton(name, panel.transform, null);
 		var ev = button.gameObject.AddComponent<T>();
 		ev.Button = button;
 		GaragePlaceholders(ev);
@@ -124,7 +124,7 @@ public static partial class GameHost
 	/// <summary>A tab button that shows its panel and hides the others.</summary>
 	static Button GarageTab<T>(GameObject parent, GameObject show, params GameObject[] hide) where T : GarageTabBase
 	{
-		var tab = GarageButton(typeof(T).Name, parent.transform, null);
+		var tab = MakeButton(typeof(T).Name, parent.transform, null);
 		foreach (GameObject p in hide)
 			UnityEventTools.AddBoolPersistentListener(tab.onClick, p.SetActive, false);
 		UnityEventTools.AddBoolPersistentListener(tab.onClick, show.SetActive, true);
@@ -138,17 +138,10 @@ public static partial class GameHost
 		if (popup is GenericPopupUI generic)
 			generic.MyID = id;
 		GaragePlaceholders(popup);
-		GarageButton("CloseButton", popup.transform, popup.ClosePopup);
+		MakeButton("CloseButton", popup.transform, popup.ClosePopup);
 		return popup;
 	}
 
-	static Button GarageButton(string name, Transform parent, UnityAction onClick)
-	{
-		var button = Make(name, parent).AddComponent<Button>();
-		if (onClick != null)
-			UnityEventTools.AddVoidPersistentListener(button.onClick, onClick);
-		return button;
-	}
 
 	/// <summary>
 	/// A blank child for each of the component's unset text, image, object, button, bar and cost fields, named after

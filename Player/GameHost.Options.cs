@@ -38,8 +38,8 @@ public static partial class GameHost
 			o.VersionText = Make("VersionText", o.transform).AddComponent<Text>();
 			o.CheckBoxPlacementObject = Make("Notifications", o.transform);
 			o.PushNotifictionCheckboxPrefab = Resources.Load<GameObject>("Options/PushNotificationCheckbox");
-			OptionButton("LanguageButton", o.transform, o.OpenLanguageSelection);
-			OptionButton("ResetButton", o.transform, UnityEngine.Object.FindObjectOfType<DataMaster>().PlayerProgressResetConfirm);
+			MakeButton("LanguageButton", o.transform, o.OpenLanguageSelection);
+			MakeButton("ResetButton", o.transform, UnityEngine.Object.FindObjectOfType<DataMaster>().PlayerProgressResetConfirm);
 			// Closing hides the panel, which saves the settings and destroys it; the back key does the same.
 			var close = Make("CloseButton", o.transform).AddComponent<Button>();
 			UnityEventTools.AddBoolPersistentListener(close.onClick, o.gameObject.SetActive, false);
@@ -62,8 +62,8 @@ public static partial class GameHost
 			OptionParts.Flags[i] = Make("Flag" + (i + 1), language.transform).AddComponent<Button>();
 			UnityEventTools.AddIntPersistentListener(OptionParts.Flags[i].onClick, language.SelectLanguage, i + 1);
 		}
-		OptionParts.LanguageConfirm = OptionButton("ConfirmButton", language.transform, language.Confirm);
-		language.CancelButton = OptionButton("CancelButton", language.transform, language.Cancel).gameObject;
+		OptionParts.LanguageConfirm = MakeButton("ConfirmButton", language.transform, language.Confirm);
+		language.CancelButton = MakeButton("CancelButton", language.transform, language.Cancel).gameObject;
 		language.ConsentAgeRoot = Make("ConsentAge", language.transform);
 		ui.GetComponent<UIHelper>().LanguageSelectionPopup = OptionParts.Language = language;
 
@@ -72,7 +72,7 @@ public static partial class GameHost
 		pause.VolumeSFXSlider = Make("VolumeSFXSlider", pause.transform).AddComponent<Slider>();
 		pause.VolumeMusicSlider = Make("VolumeMusicSlider", pause.transform).AddComponent<Slider>();
 		pause.CurrentLanguageImage = Make("CurrentLanguageImage", pause.transform).AddComponent<Image>();
-		OptionParts.PauseLanguage = OptionButton("LanguageButton", pause.transform, pause.OpenLanguageSelection);
+		OptionParts.PauseLanguage = MakeButton("LanguageButton", pause.transform, pause.OpenLanguageSelection);
 		var backPause = Add<BackPauseMenu>(gameUI.GamePausedPanel, "BackPauseMenu");
 		UnityEventTools.AddBoolPersistentListener(backPause.OnInactiveEvent, gameUI.SetPause, true);
 		UnityEventTools.AddBoolPersistentListener(backPause.OnActiveEvent, gameUI.SetPause, false);
@@ -87,7 +87,7 @@ public static partial class GameHost
 			var popup = OptionParts.Popups[i] = Add<GenericPopupUI>(Make(ids[i], ui.transform));
 			popup.MyID = ids[i];
 			popup.ourUIText = Make("Text", popup.transform).AddComponent<OurUIText>();
-			OptionButton("OkButton", popup.transform, popup.TryClosePopup);
+			MakeButton("OkButton", popup.transform, popup.TryClosePopup);
 			BackPopup(popup.gameObject, popup.TryClosePopup);
 		}
 		OptionParts.Notice = OptionParts.Popups[0];
@@ -101,12 +101,5 @@ public static partial class GameHost
 	{
 		popup.AddComponent<FullScreenUI>();
 		UnityEventTools.AddVoidPersistentListener(Add<BackUIElement>(popup, "BackUIElement").OnGoBackEvent, onBack);
-	}
-
-	static Button OptionButton(string name, Transform parent, UnityAction onClick)
-	{
-		var button = Make(name, parent).AddComponent<Button>();
-		UnityEventTools.AddVoidPersistentListener(button.onClick, onClick);
-		return button;
 	}
 }

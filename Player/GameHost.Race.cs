@@ -187,9 +187,9 @@ public static partial class GameHost
 		pre.PreRacePanel = Make("PreRacePanel", go.transform);
 		pre.RaceStartAnimator = Make("RaceStart", go.transform).AddComponent<Animator>();
 		pre.GasCost = Make("GasCost", pre.PreRacePanel.transform).AddComponent<Text>();
-		RaceButton("StartButton", pre.PreRacePanel.transform, pre.TryStartRace);
-		pre.MapButton = RaceButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap).gameObject;
-		RaceButton("GarageButton", pre.PreRacePanel.transform, pre.GoToGarage);
+		MakeButton("StartButton", pre.PreRacePanel.transform, pre.TryStartRace);
+		pre.MapButton = MakeButton("MapButton", pre.PreRacePanel.transform, pre.ReturnToMap).gameObject;
+		MakeButton("GarageButton", pre.PreRacePanel.transform, pre.GoToGarage);
 		return go;
 	}
 
@@ -197,9 +197,9 @@ public static partial class GameHost
 	{
 		var go = new GameObject("RaceResultPanel");
 		var result = Add<ResultHandlerRace>(go, "RaceResultPanel");
-		result.RestartButton = RaceButton("RestartButton", go.transform, result.Restart).gameObject;
+		result.RestartButton = MakeButton("RestartButton", go.transform, result.Restart).gameObject;
 		result.ResultText = Make("ResultText", go.transform).AddComponent<Text>();
-		result.ReturnButton = Make("Text", RaceButton("ReturnButton", go.transform, result.Map).transform).AddComponent<Text>();
+		result.ReturnButton = Make("Text", MakeButton("ReturnButton", go.transform, result.Map).transform).AddComponent<Text>();
 		result.GearsEarned = Make("GearsEarned", go.transform).AddComponent<Text>();
 		result.CoinsEarned = Make("CoinsEarned", go.transform).AddComponent<Text>();
 		result.CheapTrickBonus = Make("TrickBonus", go.transform).AddComponent<Text>();
@@ -230,13 +230,6 @@ public static partial class GameHost
 		return element;
 	}
 
-	/// <summary>A button whose click calls the scene's method, as the inspector wires it.</summary>
-	static Button RaceButton(string name, Transform parent, UnityAction call)
-	{
-		var button = Make(name, parent).AddComponent<Button>();
-		UnityEventTools.AddVoidPersistentListener(button.onClick, call);
-		return button;
-	}
 
 	/// <summary>What the first scene holds for races: the cube field's prefab, the particle camera, the index
 	/// of the pieces that level data names, the race panel's mission time, the race-over panel, the failure
@@ -266,7 +259,7 @@ public static partial class GameHost
 		Add<GameUIMissionTime>(gameUI.RacePanel).MissionTimeText = Make("MissionTime", gameUI.RacePanel.transform).AddComponent<Text>();
 		// The race-over panel, with its restart, and the failure tip that a result can show.
 		var over = Add<GameUIRaceOverPanel>(gameUI.GameOverPanel);
-		over.RestartButton = RaceButton("RestartButton", gameUI.GameOverPanel.transform, gameUI.Restart).gameObject;
+		over.RestartButton = MakeButton("RestartButton", gameUI.GameOverPanel.transform, gameUI.Restart).gameObject;
 		over.MoreFuelInfo = Make("MoreFuelInfo", gameUI.GameOverPanel.transform);
 		over.RewardImages = new[] { Make("Reward1", over.transform), Make("Reward2", over.transform), Make("Reward3", over.transform) };
 		var tip = Panel("FailureTip", ui).AddComponent<FailureTip>();

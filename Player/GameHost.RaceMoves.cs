@@ -17,8 +17,8 @@ public static partial class GameHost
 		var orbs = Make("Orbs", go.transform);
 		orbs.AddComponent<CanvasGroup>();
 		dialog.ToggleOrbsGroup = orbs.AddComponent<UIGroupFader>();
-		RaceButton("BuyButton", go.transform, dialog.BuyMoreMoves);
-		RaceButton("GiveUpButton", go.transform, dialog.IGiveUp);
+		MakeButton("BuyButton", go.transform, dialog.BuyMoreMoves);
+		MakeButton("GiveUpButton", go.transform, dialog.IGiveUp);
 		ui.GetComponent<UIHelper>().BuyMoreMovesDialog = dialog;
 	}
 }

@@ -128,24 +128,17 @@ public static partial class GameHost
 		Resources.Register("Rewards/" + typeof(T).Name, () =>
 		{
 			var window = new GameObject(typeof(T).Name).AddComponent<T>();
-			GameObject close = UnlockButton("CloseButton", window, window.Clicked);
+			GameObject close = MakeButton("CloseButton", window.transform, window.Clicked).gameObject;
 			if (window is UnlockCar car)
 			{
 				car.CloseButton = close;
-				car.ConfirmButton = UnlockButton("ConfirmButton", window, car.Clicked);
-				car.BuyButton = UnlockButton("BuyButton", window, car.TryBuyCar);
+				car.ConfirmButton = MakeButton("ConfirmButton", window.transform, car.Clicked).gameObject;
+				car.BuyButton = MakeButton("BuyButton", window.transform, car.TryBuyCar).gameObject;
 				car.UnlockPriceText = Make("PriceText", window.transform).AddComponent<Text>();
 			}
 			return window.gameObject;
 		});
 		unlocks.UnlockTypes.Add(new UnlockManager.UnlockPairPrefab(data.FullName) { Prefab = Resources.Load<GameObject>("Rewards/" + typeof(T).Name), SceneMask = sceneMask });
-	}
-
-	static GameObject UnlockButton(string name, Component window, UnityEngine.Events.UnityAction onClick)
-	{
-		var button = Make(name, window.transform).AddComponent<Button>();
-		UnityEventTools.AddVoidPersistentListener(button.onClick, onClick);
-		return button.gameObject;
 	}
 
 	[Serializable]

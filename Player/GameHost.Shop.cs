@@ -29,7 +29,7 @@ public static partial class GameHost
 			d.GetText = ShopUIText("GetText", d.gameObject);
 			d.RewardText = ShopUIText("RewardText", d.gameObject);
 			d.PriceText = ShopUIText("PriceText", d.gameObject);
-			UnityEventTools.AddVoidPersistentListener(ShopUIButton("AcceptButton", d.gameObject).onClick, d.AcceptBuy);
+			UnityEventTools.AddVoidPersistentListener(MakeButton("AcceptButton", d.gameObject.transform, null).onClick, d.AcceptBuy);
 			return d.gameObject;
 		});
 		Resources.Register("Shop/SpecialOfferArea", () =>
@@ -52,9 +52,9 @@ public static partial class GameHost
 				var grid = Make("Grid", root.transform).AddComponent<ShopGridHelper>();
 				grid.HeaderText = ShopUIText("HeaderText", grid.gameObject);
 				shop.Tabs[i] = new UIShop.Tab { Root = root, Grid = grid, HeaderID = "ID_SHOP_" + kinds[i], TypeNameID = "ID_TYPE_NAME_" + kinds[i] };
-				UnityEventTools.AddIntPersistentListener(ShopUIButton(kinds[i] + "TabButton", shop.gameObject).onClick, shop.GoToTab, i);
+				UnityEventTools.AddIntPersistentListener(MakeButton(kinds[i] + "TabButton", shop.gameObject.transform, null).onClick, shop.GoToTab, i);
 			}
-			UnityEventTools.AddBoolPersistentListener(ShopUIButton("CloseButton", shop.gameObject).onClick, shop.gameObject.SetActive, false);
+			UnityEventTools.AddBoolPersistentListener(MakeButton("CloseButton", shop.gameObject.transform, null).onClick, shop.gameObject.SetActive, false);
 			shop.ShopButtonPrefab = Resources.Load<GameObject>("Shop/ShopButton");
 			shop.ConfirmationDialogPrefab = Resources.Load<GameObject>("Shop/ShopConfirmationDialog");
 			shop.SpecialOfferPlace = Make("SpecialOfferPlace", shop.transform).transform;
@@ -98,22 +98,17 @@ public static partial class GameHost
 		shop.amountTextColor = Color.white;
 		var popup = panel.AddComponent<UIShopFuel>();
 		var outOfFuel = panel.AddComponent<GameUIOutOfFuelPanel>();
-		outOfFuel.ButtonAddFuelWithAds = ShopUIButton("WatchAdButton", panel).gameObject;
+		outOfFuel.ButtonAddFuelWithAds = MakeButton("WatchAdButton", panel.transform, null).gameObject;
 		UnityEventTools.AddVoidPersistentListener(outOfFuel.ButtonAddFuelWithAds.GetComponent<Button>().onClick, outOfFuel.WatchAdForRace);
-		outOfFuel.TitleCloseButton = ShopUIButton("CloseButton", panel).gameObject;
+		outOfFuel.TitleCloseButton = MakeButton("CloseButton", panel.transform, null).gameObject;
 		UnityEventTools.AddBoolPersistentListener(outOfFuel.TitleCloseButton.GetComponent<Button>().onClick, panel.SetActive, false);
-		UnityEventTools.AddVoidPersistentListener(ShopUIButton("BuyTankButton", panel).onClick, outOfFuel.BuyFullFuelWithGears);
-		UnityEventTools.AddVoidPersistentListener(ShopUIButton("ShopButton", panel).onClick, popup.OpenShop);
+		UnityEventTools.AddVoidPersistentListener(MakeButton("BuyTankButton", panel.transform, null).onClick, outOfFuel.BuyFullFuelWithGears);
+		UnityEventTools.AddVoidPersistentListener(MakeButton("ShopButton", panel.transform, null).onClick, popup.OpenShop);
 		return panel;
 	}
 
 	static Text ShopUIText(string name, GameObject parent)
 	{
 		return Make(name, parent.transform).AddComponent<Text>();
-	}
-
-	static Button ShopUIButton(string name, GameObject parent)
-	{
-		return Make(name, parent.transform).AddComponent<Button>();
 	}
 }

@@ -127,6 +127,15 @@ public static partial class GameHost
 		return go;
 	}
 
+	/// <summary>A button under parent whose click calls the scene's method, as the inspector wires it (no call if none is given).</summary>
+	public static Button MakeButton(string name, Transform parent, UnityEngine.Events.UnityAction call)
+	{
+		var button = Make(name, parent).AddComponent<Button>();
+		if (call != null)
+			UnityEventTools.AddVoidPersistentListener(button.onClick, call);
+		return button;
+	}
+
 	/// <summary>Adds T and, when data is named, overwrites its fields from Resources/Scenes/[data].json.</summary>
 	public static T Add<T>(GameObject go, string data = null) where T : Component
 	{
