@@ -28,8 +28,7 @@ namespace UnityEngine
 		}
 	}
 
-	// A POST of a form; a coroutine that yields it waits until the answer (or the failure) is in, seen no earlier than the
-	// next frame, as the engine takes in downloads between frames.
+	// A POST of a form; a coroutine that yields it waits until the answer (or the failure) is in.
 	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -37,8 +36,7 @@ namespace UnityEngine
 		public string url { get; }
 		public string text { get; private set; } = "";
 		public string error { get; private set; }
-		readonly int frame = Time.frameCount;
-		public bool isDone => task.IsCompleted && Time.frameCount > frame;
+		public bool isDone => task.IsCompleted;
 		public override bool keepWaiting => !isDone;
 
 		public WWW(string url, WWWForm form)
