@@ -117,12 +117,13 @@ public class OptionsJobTests
 		Launch.ToMainMenu();
 		int coins = DataMaster.I.CurrentPlayer.Coins;
 		Delegator.I.SetCoins(25, true);
-		// The reset button asks first; no keeps the progress.
+		// The reset button asks first; the back key closes the question on top as no, which keeps the progress and the options.
 		var options = OpenOptions();
 		Press(options, "ResetButton");
 		Launch.Frames(10);
-		Press(GameHost.OnlineParts.ConfirmNo);
+		PressBack();
 		Assert.False(GameHost.OnlineParts.Confirm.gameObject.activeSelf);
+		Assert.True(options);
 		Assert.Equal(coins + 25, DataMaster.I.CurrentPlayer.Coins);
 
 		Press(options, "ResetButton");

@@ -105,8 +105,12 @@ public class BackController : MonoBehaviour
 		get
 		{
 			var valid = overriders.FindAll(o => o && (o.gameObject.activeInHierarchy || o is IBackOverriderDisabled) && o.Allowed() && o.IsValid());
-			valid.Sort();
-			return valid.Count > 0 ? valid[0] : null;
+			// Among equal ones the last registered, the one opened last and so on top, takes it.
+			BackOverrider top = null;
+			foreach (BackOverrider v in valid)
+				if (!top || v.CompareTo(top) <= 0)
+					top = v;
+			return top;
 		}
 		set
 		{
