@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The options: the map's options button with the options panel prefab (volume sliders, language flag,
-// notification checkboxes, the language, reset and close buttons), the language popup, the pause menu's volumes
+// notification checkboxes, the language, reset, link, contact and close buttons), the language popup, the pause menu's volumes
 // and language button and the back key's pause menu, the notice popup that the first start shows after the
 // language choice, the info and warning popups, and the confirm popup the reset asks through.
 public static partial class GameHost
@@ -40,6 +40,9 @@ public static partial class GameHost
 			o.PushNotifictionCheckboxPrefab = Resources.Load<GameObject>("Options/PushNotificationCheckbox");
 			MakeButton("LanguageButton", o.transform, o.OpenLanguageSelection);
 			MakeButton("ResetButton", o.transform, UnityEngine.Object.FindObjectOfType<DataMaster>().PlayerProgressResetConfirm);
+			// The link opens its address in the player's language (Translations.json), the contact button a mail; placeholder addresses.
+			UnityEventTools.AddStringPersistentListener(Make("PrivacyButton", o.transform).AddComponent<Button>().onClick, o.OpenLocalizedUrl, "ID_OPTIONS_PRIVACY_URL");
+			UnityEventTools.AddStringPersistentListener(Make("ContactButton", o.transform).AddComponent<Button>().onClick, o.SendMail, "mailto:support@example.com?subject=Feedback");
 			// Closing hides the panel, which saves the settings and destroys it; the back key does the same.
 			var close = Make("CloseButton", o.transform).AddComponent<Button>();
 			UnityEventTools.AddBoolPersistentListener(close.onClick, o.gameObject.SetActive, false);

@@ -159,7 +159,7 @@ public static partial class GameHost
 		var hub = Make("Delegator");
 		Add<Delegator>(hub);
 
-		var connection = Add<Connection>(Make("Connection"));
+		var connection = Add<Connection>(Make("Connection"), "Connection");
 		if (ServerUrl != null)
 			connection.ServerUrl = ServerUrl;
 

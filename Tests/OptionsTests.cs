@@ -84,6 +84,9 @@ public class OptionsJobTests
 		Assert.Equal("Tank voll", label.text);
 		Assert.Same(Parts.Language.LanguageFlagSprites[1], options.CurrentLanguageImage.sprite);
 		Assert.False(Parts.Language.gameObject.activeSelf);
+		// The link opens its address in the chosen language.
+		Press(options, "PrivacyButton");
+		Assert.Equal("https://example.com/de/privacy", EngineLoop.OpenedUrls[EngineLoop.OpenedUrls.Count - 1]);
 	}
 
 	[Fact]
