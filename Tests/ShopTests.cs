@@ -146,6 +146,22 @@ public class ShopTests
 		ShowAd.NetworkFillsAd = false;
 	}
 
+	[Fact]
+	public void FullTankButtonOfTheOutOfFuelPopupFillsTheTankToTheTop()
+	{
+		PreScreenRace pre = RaceJobTests.OpenLevel(1);
+		PlayerData p = DataMaster.I.CurrentPlayer;
+		Delegator.I.SetFuel(1 - p.Fuel);
+		int coins = p.Coins;
+		// Too little fuel for the race: the pre-screen's start opens the out-of-fuel popup.
+		RaceJobTests.Press(pre, "StartButton");
+		GameObject panel = ShopManager.I.FuelShopPanel;
+		Assert.True(panel.activeInHierarchy);
+		RaceJobTests.Press(panel.GetComponent<GameUIOutOfFuelPanel>(), "BuyTankButton");
+		Assert.Equal((int)p.MaxFuel, p.Fuel);
+		Assert.Equal(coins - DataMaster.I.TankFillCostInCoins, p.Coins);
+	}
+
 	/// <summary>Taps the map's shop button (the shop opens on its coin tab).</summary>
 	static UIShop OpenShop()
 	{

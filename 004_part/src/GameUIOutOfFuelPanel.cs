@@ -45,7 +45,7 @@ public partial class GameUIOutOfFuelPanel : MonoBehaviour
         // otherwise plays the negative sound and leaves fuel and coins unchanged.
         if (Delegator.I.GetCoins() >= DataMaster.I.TankFillCostInCoins)
         {
-            Delegator.I.SetFuel(((int)DataMaster.I.CurrentPlayer.MaxFuel), true);
+            Delegator.I.SetFuel(((int)DataMaster.I.CurrentPlayer.MaxFuel) - DataMaster.I.CurrentPlayer.Fuel, true);
             Delegator.I.SetCoins(-DataMaster.I.TankFillCostInCoins, true);
             Delegator.I.PlayMasterAudioSoundGroup(this.BuyFuelWithCoinsSoundGroupName);
         }
