@@ -84,6 +84,9 @@ public class OptionsJobTests
 		Assert.Equal("Tank voll", label.text);
 		Assert.Same(Parts.Language.LanguageFlagSprites[1], options.CurrentLanguageImage.sprite);
 		Assert.False(Parts.Language.gameObject.activeSelf);
+		// The link opens its address in the chosen language.
+		Press(options, "PrivacyButton");
+		Assert.Equal("https://example.com/de/privacy", EngineLoop.OpenedUrls[EngineLoop.OpenedUrls.Count - 1]);
 	}
 
 	[Fact]
@@ -117,12 +120,13 @@ public class OptionsJobTests
 		Launch.ToMainMenu();
 		int coins = DataMaster.I.CurrentPlayer.Coins;
 		Delegator.I.SetCoins(25, true);
-		// The reset button asks first; no keeps the progress.
+		// The reset button asks first; the back key closes the question on top as no, which keeps the progress and the options.
 		var options = OpenOptions();
 		Press(options, "ResetButton");
 		Launch.Frames(10);
-		Press(GameHost.OnlineParts.ConfirmNo);
+		PressBack();
 		Assert.False(GameHost.OnlineParts.Confirm.gameObject.activeSelf);
+		Assert.True(options);
 		Assert.Equal(coins + 25, DataMaster.I.CurrentPlayer.Coins);
 
 		Press(options, "ResetButton");
