@@ -224,7 +224,7 @@ public static partial class GameHost
 		{
 			var go = new GameObject("DunsfoldHUD");
 			ChallengeFill(go.AddComponent<UIDistance>());
-			ChallengeFill(go.AddComponent<UITimer>());
+			ChallengeFill(Add<UITimer>(go, "UITimer"));
 			ChallengeFill(go.AddComponent<UIVelocity>());
 			return go;
 		});
@@ -363,6 +363,7 @@ public static partial class GameHost
 	static void BuildBoatLevel()
 	{
 		var scene = ChallengeScene<BoatScene>("BoatScene", 3, "Boat");
+		Fill(scene, "BoatScene");
 		var boat = Make("Toybota", scene.transform);
 		boat.transform.localPosition = new Vector3(0f, Below, 0f);
 		boat.AddComponent<Rigidbody>().useGravity = false;
@@ -382,6 +383,7 @@ public static partial class GameHost
 	static void BuildRobinLevel()
 	{
 		var scene = ChallengeScene<RobinScene>("RobinScene", 3, "Robin");
+		Fill(scene, "RobinScene");
 		// The rocket stands on its launch pad behind the cube field, so that the pointer's picks reach the orbs.
 		var rocket = Make("Rocket");
 		rocket.transform.position = new Vector3(0f, 0f, 30f);

@@ -21,6 +21,7 @@ public class ChallengeModeTests
 			Launch.Frames(100);
 			PickUntilOver("Red", 7);
 			Assert.NotEqual("0.0km/h", UnityEngine.Object.FindObjectOfType<UIVelocity>().VelocityText.text);
+			Assert.Matches(@"^\d+:\d\d\.\d\d$", UnityEngine.Object.FindObjectOfType<UITimer>().Timer.text);
 		}, score => Assert.InRange(score, 30f, 60f));
 	}
 
@@ -46,7 +47,7 @@ public class ChallengeModeTests
 
 	[Theory]
 	[InlineData(4, typeof(PreScreenDunsfoldAction), typeof(ResultHandlerDunsfold), "Red")]
-	[InlineData(5, typeof(PreScreenBoat), typeof(ResultHandlerBoat), "")]
+	[InlineData(5, typeof(PreScreenBoat), typeof(ResultHandlerBoat), "Green")]
 	[InlineData(6, typeof(PreScreenRobin), typeof(ResultHandlerRobin), null)]
 	[InlineData(7, typeof(PreScreenTrackTor), typeof(ResultHandlerTrackTor), null)]
 	public void ACampaignStageOpensItsOwnPreScreenAndEndsInItsOwnResult(int level, Type preScreenType, Type resultType, string picks)
@@ -65,11 +66,24 @@ public class ChallengeModeTests
 		Press((Component)UnityEngine.Object.FindObjectOfType(preScreenType), "StartButton");
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 300));
 		Assert.Equal(fuel - DataMaster.I.GetDifficulty(level).FuelCost, DataMaster.I.CurrentPlayer.Fuel);
-		if (picks != "")
+		if (level == 5)
+		{
+			// The boat sets off after its countdown and bails three times, three of its bail orbs (the third type) each.
+			Assert.True(GameHost.RunUntil(() => Game.I.playerCanPick, 600));
+			for (int bail = 0; bail < 3; bail++)
+				PickChain(picks, 3);
+		}
+		else
 			PickUntilOver(picks, 10);
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && UnityEngine.Object.FindObjectOfType(resultType), 3000));
 		// The panel takes the stage's own result; a stage without tutorial steps runs on the tutorial's ignored dummy step.
 		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong") || l.StartsWith("Exception"));
+		// The boat's result counts the nine orbs bailed and pays the level's reward for each.
+		if (UnityEngine.Object.FindObjectOfType(resultType) is ResultHandlerBoat boat)
+		{
+			Assert.Equal("9", boat.BailCount.text);
+			Assert.True(GameHost.RunUntil(() => boat.BailingReward.text == (9 * DataMaster.I.GetDifficulty(level).CubePickReward).ToString(), 600));
+		}
 
 		// Its return button leads back to the map.
 		Press((Component)UnityEngine.Object.FindObjectOfType(resultType), "ReturnButton");
