@@ -179,20 +179,21 @@ public class RewardMissionTests
 		Assert.Equal(gears + 5, p.Gears);
 	}
 
-	// Each window waits for its button; the car's confirm takes the player to the garage.
+	// Each window waits for its button, and shows once; the car's confirm takes the player to the garage.
 	[Fact]
 	public void FinishedLevelOneShowsTheCarTrickAndChallengeItUnlocksEachUntilClosed()
 	{
 		TutorialTests.PlayToResult(RaceJobTests.OpenLevel(1));
-		var seen = new System.Collections.Generic.List<Type>();
-		while (seen.Count < 3 && GameHost.RunUntil(() => UnlockManager.I.GetCurrent() is UnlockWindow w && w.IsActive, 300))
+		var seen = new System.Collections.Generic.List<string>();
+		while (GameHost.RunUntil(() => UnlockManager.I.GetCurrent() is UnlockWindow w && w.IsActive, 300))
 		{
 			UnlockBase window = UnlockManager.I.GetCurrent();
-			seen.Add(window.GetType());
+			seen.Add(window.ObjectData is ChallengeUnlock c ? c.Challenge._id : window.GetType().Name);
 			window.GetComponentsInChildren<Button>().Single().onClick.Invoke();
 			Assert.False(window.gameObject.activeSelf);
 		}
-		Assert.Equal(new[] { "UnlockCar", "UnlockChallenge", "UnlockTrick" }, seen.Select(t => t.Name).OrderBy(n => n));
+		Assert.Superset(new System.Collections.Generic.HashSet<string> { "UnlockCar", "UnlockTrick", "SP_BOAT_1", "SP_BURNOUT_1" }, new System.Collections.Generic.HashSet<string>(seen));
+		Assert.Equal(seen.Distinct(), seen);
 		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevelType == LevelScenes.Garage, 300));
 		// The map's spinner armed itself when level 2 opened.
 		Assert.True(DataMaster.I.CurrentPlayer.spinnerLevel.enabled);

@@ -54,8 +54,8 @@ public class LevelNode : MonoBehaviour {
     public void Start() {
 
         // Unlock is written to the saved data first so the lookup below returns true for the start
-        // node.
-        if(StartNode && !DataMaster.I.IsLevelUnlocked(Data.LevelNumber)) {
+        // node. Data still loading is replaced by the loaded data, in which RefreshNodes unlocks it.
+        if(StartNode && DataMaster.I.PlayerDataFinalized && !DataMaster.I.IsLevelUnlocked(Data.LevelNumber)) {
             DataMaster.I.UnlockLevel(Data.LevelNumber);
         }
 
