@@ -170,7 +170,14 @@ public class RewardMissionTests
 			p = DataMaster.I.CurrentPlayer;
 			LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
 			Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<PreScreenRace>(), 2000));
-			TutorialTests.PlayToResult(Object.FindObjectOfType<PreScreenRace>());
+			RaceJobTests.StartRace(Object.FindObjectOfType<PreScreenRace>());
+			// The quest that a pick completes is paid after the race, not over the board.
+			while (Game.I.state == GameStates.GameLevel)
+			{
+				Assert.False(MissionRewardHelper.I.popup.activeSelf);
+				ChallengeModeTests.PickChain(null, 7);
+			}
+			Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 3000));
 		}
 		Assert.Empty(p.openQuests);
 		int gears = p.Gears;

@@ -23,7 +23,7 @@ public class MissionRewardHelper : MonoBehaviour
 		}
 	}
 
-	// Quests completed during a race are paid out when the map is back.
+	// Quests completed before the launch are paid out once the game is up; those of a race at its end.
 	private void Start()
 	{
 		TryShowCompletedQuests();

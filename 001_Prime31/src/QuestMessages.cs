@@ -10,12 +10,15 @@ public class QuestMessages
 	public static readonly QuestMessages I = new QuestMessages();
 
 	/// <summary>
-	/// Counts only finished levels, those with at least one medal; Param is the level.
+	/// Counts only finished levels, those with at least one medal; Param is the level. The race is over, so the
+	/// quests completed in it are paid now.
 	/// </summary>
 	public void CompletedLevel(int level, int medal)
 	{
 		if (medal > 0)
 			Advance("CompletedLevel", level.ToString(), 1);
+		if (MissionRewardHelper.I != null)
+			MissionRewardHelper.I.TryShowCompletedQuests();
 	}
 
 	public void CarUpgraded() { Advance("CarUpgraded", string.Empty, 1); }
@@ -70,7 +73,8 @@ public class QuestMessages
 			completed |= q.Progress >= q.Target;
 		}
 
-		if (completed && MissionRewardHelper.I != null)
+		// A quest completed during a race waits for its end (CompletedLevel).
+		if (completed && MissionRewardHelper.I != null && Game.I.state != GameStates.GameLevel)
 			MissionRewardHelper.I.TryShowCompletedQuests();
 	}
 }
