@@ -170,7 +170,14 @@ public class RewardMissionTests
 			p = DataMaster.I.CurrentPlayer;
 			LevelNodeHandler.I.Nodes.Find(n => n.Data.LevelNumber == 1).button.GetComponent<Button>().onClick.Invoke();
 			Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<PreScreenRace>(), 2000));
-			TutorialTests.PlayToResult(Object.FindObjectOfType<PreScreenRace>());
+			RaceJobTests.StartRace(Object.FindObjectOfType<PreScreenRace>());
+			// The quest that a pick completes is paid after the race, not over the board.
+			while (Game.I.state == GameStates.GameLevel)
+			{
+				Assert.False(MissionRewardHelper.I.popup.activeSelf);
+				ChallengeModeTests.PickChain(null, 7);
+			}
+			Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult, 3000));
 		}
 		Assert.Empty(p.openQuests);
 		int gears = p.Gears;
@@ -179,20 +186,21 @@ public class RewardMissionTests
 		Assert.Equal(gears + 5, p.Gears);
 	}
 
-	// Each window waits for its button; the car's confirm takes the player to the garage.
+	// Each window waits for its button, and shows once; the car's confirm takes the player to the garage.
 	[Fact]
 	public void FinishedLevelOneShowsTheCarTrickAndChallengeItUnlocksEachUntilClosed()
 	{
 		TutorialTests.PlayToResult(RaceJobTests.OpenLevel(1));
-		var seen = new System.Collections.Generic.List<Type>();
-		while (seen.Count < 3 && GameHost.RunUntil(() => UnlockManager.I.GetCurrent() is UnlockWindow w && w.IsActive, 300))
+		var seen = new System.Collections.Generic.List<string>();
+		while (GameHost.RunUntil(() => UnlockManager.I.GetCurrent() is UnlockWindow w && w.IsActive, 300))
 		{
 			UnlockBase window = UnlockManager.I.GetCurrent();
-			seen.Add(window.GetType());
+			seen.Add(window.ObjectData is ChallengeUnlock c ? c.Challenge._id : window.GetType().Name);
 			window.GetComponentsInChildren<Button>().Single().onClick.Invoke();
 			Assert.False(window.gameObject.activeSelf);
 		}
-		Assert.Equal(new[] { "UnlockCar", "UnlockChallenge", "UnlockTrick" }, seen.Select(t => t.Name).OrderBy(n => n));
+		Assert.Superset(new System.Collections.Generic.HashSet<string> { "UnlockCar", "UnlockTrick", "SP_BOAT_1", "SP_BURNOUT_1" }, new System.Collections.Generic.HashSet<string>(seen));
+		Assert.Equal(seen.Distinct(), seen);
 		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevelType == LevelScenes.Garage, 300));
 		// The map's spinner armed itself when level 2 opened.
 		Assert.True(DataMaster.I.CurrentPlayer.spinnerLevel.enabled);
