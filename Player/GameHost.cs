@@ -213,6 +213,8 @@ public static partial class GameHost
 		gameUI.WideCanvas = Make("WideCanvas", ui.transform).AddComponent<Canvas>();
 		gameUI.LevelLoadingPanels = new[] { Panel("TitlePanel", go), Panel("LevelLoadingPanel", go) };
 		StartButton = Make("StartButton", gameUI.LevelLoadingPanels[0].transform).AddComponent<Button>();
+		// The unlock windows wait while the title shows.
+		UnityEngine.Object.FindObjectOfType<DataMaster>().TitleScreen = gameUI.LevelLoadingPanels[0];
 		UnityEventTools.AddVoidPersistentListener(StartButton.onClick, gameUI.StartButtonPressed);
 		gameUI.MapScreenPanel = Panel("MapScreenPanel", go);
 		gameUI.RacePanel = Panel("RacePanel", go);

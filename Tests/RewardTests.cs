@@ -199,7 +199,7 @@ public class RewardMissionTests
 			window.GetComponentsInChildren<Button>().Single().onClick.Invoke();
 			Assert.False(window.gameObject.activeSelf);
 		}
-		Assert.Superset(new System.Collections.Generic.HashSet<string> { "UnlockCar", "UnlockTrick", "SP_BOAT_1", "SP_BURNOUT_1" }, new System.Collections.Generic.HashSet<string>(seen));
+		Assert.Superset(new System.Collections.Generic.HashSet<string> { "UnlockCar", "UnlockTrick", "SP_BOAT_1", "SP_BURNOUT_1", "SP_ROBIN_1" }, new System.Collections.Generic.HashSet<string>(seen));
 		Assert.Equal(seen.Distinct(), seen);
 		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevelType == LevelScenes.Garage, 300));
 		// The map's spinner armed itself when level 2 opened.
