@@ -346,7 +346,7 @@ public static partial class GameHost
 		race.BonusCubePrefabs = System.Array.ConvertAll(OrbColours, c => Resources.Load<GameObject>("Race/Bonus" + c));
 		race.OvertakeCubePrefabs = new[] { Resources.Load<GameObject>("Race/Overtake") };
 
-		// The tricks' effects: the first throws, the second drops.
+		// The tricks' effects: the first throws, the second drops; then the rival is set back.
 		List<TrickVisual> tricks = Delegator.I.TryGetTrickVisuals().Tricks;
 		for (int i = 0; i < tricks.Count; i++)
 			if (tricks[i].Steps.Count == 0)
@@ -354,6 +354,7 @@ public static partial class GameHost
 				var step = ScriptableObject.CreateInstance<SO_TrickEffect>();
 				step.Effect = Resources.Load<GameObject>(i == 0 ? "Race/TrickThrown" : "Race/TrickDropped");
 				tricks[i].Steps.Add(step);
+				tricks[i].Steps.Add(ScriptableObject.CreateInstance<SO_TrickSetBack>());
 			}
 
 		// The car container's fallback cars, for the race's player and rivals.

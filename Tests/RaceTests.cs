@@ -196,9 +196,16 @@ public class RaceJobTests
 
 		CheapTrickButton trick = Object.FindObjectOfType<TrickButtonHandler>().TrickButtons[0];
 		Assert.Equal("2", trick.Amount.text);
+		// The rivals start 2, 4 and 6 ahead: the potato goes to the nearest, which drops behind the player.
+		List<Vector2> rivals = ((RaceScene)Delegator.I.CurrentScene).rivalPosition;
+		float nearest = rivals[0].x;
+		Assert.Equal("4/4", MetersHandler.I.PositionText.text);
 		trick.GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(1, p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount);
 		Assert.Equal("1", trick.Amount.text);
+		Assert.Equal(nearest - Delegator.I.TryGetTrickDataContainer().FindTrick("TRICK_POTATO").Potency, rivals[0].x);
+		Assert.Equal("3/4", MetersHandler.I.PositionText.text);
+		Assert.True(GameHost.RunUntil(() => MessageSystem.I.MessageText.text == "Hot potato", 300));
 		// What it throws lands on a rival's car and splashes there.
 		Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "TrickSplash(Clone)" && t.parent.GetComponent<RivalCarVisualsCarrier>()), 100));
 		Assert.Empty(Object.FindObjectsOfType<CheapTrickColliderDetector>());

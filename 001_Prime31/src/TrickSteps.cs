@@ -38,3 +38,14 @@ public class SO_TrickEffect : SO_TrickBase, IAction
 		scene.CarRaceVisualsObject.SendMessage("ShowDirtyTrickEffect", new DirtyTrickData(opponent, Effect));
 	}
 }
+
+/// <summary>
+/// A trick step that sets the targeted rival back by the trick's potency.
+/// </summary>
+public class SO_TrickSetBack : SO_TrickBase, IAction
+{
+	public void Action(RaceScene scene, int opponent, CheapTrick trick)
+	{
+		scene.rivalPosition[opponent] = new Vector2(scene.rivalPosition[opponent].x - trick.Potency, scene.rivalPosition[opponent].y);
+	}
+}
