@@ -74,11 +74,12 @@ public class RaceJobTests
 		return MetersHandler.I.DistanceText.text;
 	}
 
-	/// <summary>The longest chain of one colour (up to max orbs, coins going with any colour), one with a coin
-	/// first; from the orb the tutorial points at, if it does.</summary>
-	internal static List<GameObject> FindChain(int max)
+	/// <summary>The longest chain of one colour (up to max orbs, coins and overtake orbs going with any colour) of
+	/// the orbs the player will use, one with a coin or an overtake orb first; from the orb the tutorial points at,
+	/// if it does.</summary>
+	internal static List<GameObject> FindChain(int max, System.Func<GameObject, bool> use = null)
 	{
-		List<GameObject> board = Board();
+		List<GameObject> board = Board().Where(use ?? (o => true)).ToList();
 		var best = new List<GameObject>();
 		foreach (GameObject start in board.Where(o => !TutorialManager.I.AllowedObject || o == TutorialManager.I.AllowedObject))
 			Extend(new List<GameObject> { start }, board, max, ref best);
@@ -87,9 +88,14 @@ public class RaceJobTests
 
 	static int Score(List<GameObject> chain)
 	{
-		if (chain.Count < 3 || chain.All(o => o.tag == "Coin"))
+		if (chain.Count < 3 || chain.All(AnyColour))
 			return 0;
-		return chain.Count + (chain.Any(o => o.tag == "Coin") ? 100 : 0);
+		return chain.Count + (chain.Any(AnyColour) ? 100 : 0);
+	}
+
+	static bool AnyColour(GameObject o)
+	{
+		return o.tag == "Coin" || o.tag == "stig";
 	}
 
 	static void Extend(List<GameObject> chain, List<GameObject> board, int max, ref List<GameObject> best)
@@ -98,10 +104,10 @@ public class RaceJobTests
 			best = new List<GameObject>(chain);
 		if (chain.Count == max)
 			return;
-		string colour = chain.Select(o => o.tag).FirstOrDefault(t => t != "Coin");
+		string colour = chain.Where(o => !AnyColour(o)).Select(o => o.tag).FirstOrDefault();
 		foreach (GameObject o in board)
 		{
-			if (chain.Contains(o) || !Near(o, chain[chain.Count - 1]) || (o.tag != "Coin" && colour != null && o.tag != colour))
+			if (chain.Contains(o) || !Near(o, chain[chain.Count - 1]) || (!AnyColour(o) && colour != null && o.tag != colour))
 				continue;
 			chain.Add(o);
 			Extend(chain, board, max, ref best);
@@ -214,6 +220,32 @@ public class RaceJobTests
 		Assert.False(trick.GetComponent<Button>().interactable);
 		Drag(FindChain(3));
 		Assert.True(trick.GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void OnLevelThreeARivalBlocksAndAChainThroughTheOvertakeOrbPassesIt()
+	{
+		StartRace(OpenLevel(3));
+		RaceScene race = (RaceScene)Delegator.I.CurrentScene;
+		// A chain without the bonus keeps the player close enough for the rival ahead to pull in front.
+		Drag(FindChain(3, o => o.tag != "stig" && !o.GetComponent<CubeDestroyer>().IsSpecial));
+		RivalCarVisualsCarrier blocker = Object.FindObjectsOfType<RivalCarVisualsCarrier>().Single(c => c.BlockerIndicatorObject.activeSelf);
+		Assert.Equal(1, race.rivalPosition.Count(r => r.y == 0f));
+
+		// Through an overtake orb (the level starts with one) the player passes the blocker; until one has a
+		// chain, the player picks another.
+		Assert.True(GameHost.RunUntil(() => Board().Count == 35, 1000));
+		List<GameObject> chain = FindChain(3, o => o.tag != "Coin");
+		while (!chain.Any(o => o.tag == "stig"))
+		{
+			Drag(chain);
+			Assert.True(blocker.BlockerIndicatorObject.activeSelf);
+			Assert.True(GameHost.RunUntil(() => Board().Count == 35, 1000));
+			chain = FindChain(3, o => o.tag != "Coin");
+		}
+		Drag(chain);
+		Assert.False(blocker.BlockerIndicatorObject.activeSelf);
+		Assert.Equal(0, race.rivalPosition.Count(r => r.y == 0f));
 	}
 }
 
