@@ -95,6 +95,8 @@ public static partial class GameHost
 			{
 				var dial = Make("Dial" + i, go.transform).AddComponent<MeterAnalogue>();
 				dial.meterNumber = i;
+				dial.meterValuesAngleStart = -120f;
+				dial.meterValuesAngleEnd = 120f;
 				dial.meterNeedle = Make("Needle", dial.transform).AddComponent<RectTransform>();
 				dial.meterFill = MeterImage("Fill", dial.transform);
 				dial.meterFillPreview = MeterImage("Preview", dial.transform);

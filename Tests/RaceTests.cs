@@ -123,13 +123,19 @@ public class RaceJobTests
 	/// <summary>The finger goes down on the first orb, drags over the others and lifts.</summary>
 	internal static void Drag(List<GameObject> orbs)
 	{
+		Hold(orbs);
+		Input.SetPointer(Input.mousePosition, false);
+		Launch.Frames(1);
+	}
+
+	/// <summary>The finger goes down on the first orb and drags over the others.</summary>
+	internal static void Hold(List<GameObject> orbs)
+	{
 		foreach (GameObject o in orbs)
 		{
 			Input.SetPointer(Camera.main.WorldToScreenPoint(o.transform.position), true);
 			Launch.Frames(1);
 		}
-		Input.SetPointer(Input.mousePosition, false);
-		Launch.Frames(1);
 	}
 
 	[Fact]
@@ -180,9 +186,17 @@ public class RaceJobTests
 		// The level's first row: two reds, a red gear and a bomb, then three more orbs that the bomb clears.
 		GameObject bomb = Board().Single(o => o.tag == "Bomb");
 		List<GameObject> row = Board().Where(o => Mathf.Abs(o.transform.position.y - bomb.transform.position.y) < 0.1f).OrderBy(o => o.transform.position.x).ToList();
-		Drag(row.Take(4).ToList());
+		// The red dial shows what the chain will fill as it is dragged; the gear's needle turns with the shift.
+		MeterAnalogue[] dials = MetersHandler.I.GetComponentsInChildren<MeterAnalogue>();
+		Quaternion gearNeedle = dials[0].meterNeedle.localRotation;
+		Hold(row.Take(4).ToList());
+		Launch.Frames(30);
+		float preview = dials[1].meterFillPreview.GetComponent<Image>().fillAmount;
+		Drag(new List<GameObject>());
+		Assert.True(preview > 0f);
 		Assert.True(GameHost.RunUntil(() => row.All(o => !o), 1000));
 		Assert.Equal("ID_PRE_FORMAT1/1", objective.text);
+		Assert.True(GameHost.RunUntil(() => Quaternion.Angle(gearNeedle, dials[0].meterNeedle.localRotation) > 10f, 100));
 		Assert.True(AdditionalObjectives.IsCompleted);
 		Assert.True(GameHost.RunUntil(() => enemy.transform.position.x < enemyX, 1000));
 	}
