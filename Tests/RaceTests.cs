@@ -248,13 +248,13 @@ public class RaceJobTests
 
 		// Through an overtake orb (the level starts with one) the player passes the blocker; until one has a
 		// chain, the player picks another.
-		Assert.True(GameHost.RunUntil(() => Board().Count == 35, 1000));
+		Assert.True(GameHost.RunUntil(() => Game.I.playerCanPick && Settled(), 1000));
 		List<GameObject> chain = FindChain(3, o => o.tag != "Coin");
 		while (!chain.Any(o => o.tag == "stig"))
 		{
 			Drag(chain);
 			Assert.True(blocker.BlockerIndicatorObject.activeSelf);
-			Assert.True(GameHost.RunUntil(() => Board().Count == 35, 1000));
+			Assert.True(GameHost.RunUntil(() => Game.I.playerCanPick && Settled(), 1000));
 			chain = FindChain(3, o => o.tag != "Coin");
 		}
 		Drag(chain);
