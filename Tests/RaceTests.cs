@@ -74,11 +74,12 @@ public class RaceJobTests
 		return MetersHandler.I.DistanceText.text;
 	}
 
-	/// <summary>The longest chain of one colour (up to max orbs, coins going with any colour), one with a coin
-	/// first; from the orb the tutorial points at, if it does.</summary>
-	internal static List<GameObject> FindChain(int max)
+	/// <summary>The longest chain of one colour (up to max orbs, coins and overtake orbs going with any colour) of
+	/// the orbs the player will use, one with a coin or an overtake orb first; from the orb the tutorial points at,
+	/// if it does.</summary>
+	internal static List<GameObject> FindChain(int max, System.Func<GameObject, bool> use = null)
 	{
-		List<GameObject> board = Board();
+		List<GameObject> board = Board().Where(use ?? (o => true)).ToList();
 		var best = new List<GameObject>();
 		foreach (GameObject start in board.Where(o => !TutorialManager.I.AllowedObject || o == TutorialManager.I.AllowedObject))
 			Extend(new List<GameObject> { start }, board, max, ref best);
@@ -87,9 +88,14 @@ public class RaceJobTests
 
 	static int Score(List<GameObject> chain)
 	{
-		if (chain.Count < 3 || chain.All(o => o.tag == "Coin"))
+		if (chain.Count < 3 || chain.All(AnyColour))
 			return 0;
-		return chain.Count + (chain.Any(o => o.tag == "Coin") ? 100 : 0);
+		return chain.Count + (chain.Any(AnyColour) ? 100 : 0);
+	}
+
+	static bool AnyColour(GameObject o)
+	{
+		return o.tag == "Coin" || o.tag == "stig";
 	}
 
 	static void Extend(List<GameObject> chain, List<GameObject> board, int max, ref List<GameObject> best)
@@ -98,10 +104,10 @@ public class RaceJobTests
 			best = new List<GameObject>(chain);
 		if (chain.Count == max)
 			return;
-		string colour = chain.Select(o => o.tag).FirstOrDefault(t => t != "Coin");
+		string colour = chain.Where(o => !AnyColour(o)).Select(o => o.tag).FirstOrDefault();
 		foreach (GameObject o in board)
 		{
-			if (chain.Contains(o) || !Near(o, chain[chain.Count - 1]) || (o.tag != "Coin" && colour != null && o.tag != colour))
+			if (chain.Contains(o) || !Near(o, chain[chain.Count - 1]) || (!AnyColour(o) && colour != null && o.tag != colour))
 				continue;
 			chain.Add(o);
 			Extend(chain, board, max, ref best);
@@ -117,13 +123,19 @@ public class RaceJobTests
 	/// <summary>The finger goes down on the first orb, drags over the others and lifts.</summary>
 	internal static void Drag(List<GameObject> orbs)
 	{
+		Hold(orbs);
+		Input.SetPointer(Input.mousePosition, false);
+		Launch.Frames(1);
+	}
+
+	/// <summary>The finger goes down on the first orb and drags over the others.</summary>
+	internal static void Hold(List<GameObject> orbs)
+	{
 		foreach (GameObject o in orbs)
 		{
 			Input.SetPointer(Camera.main.WorldToScreenPoint(o.transform.position), true);
 			Launch.Frames(1);
 		}
-		Input.SetPointer(Input.mousePosition, false);
-		Launch.Frames(1);
 	}
 
 	[Fact]
@@ -174,9 +186,17 @@ public class RaceJobTests
 		// The level's first row: two reds, a red gear and a bomb, then three more orbs that the bomb clears.
 		GameObject bomb = Board().Single(o => o.tag == "Bomb");
 		List<GameObject> row = Board().Where(o => Mathf.Abs(o.transform.position.y - bomb.transform.position.y) < 0.1f).OrderBy(o => o.transform.position.x).ToList();
-		Drag(row.Take(4).ToList());
+		// The red dial shows what the chain will fill as it is dragged; the gear's needle turns with the shift.
+		MeterAnalogue[] dials = MetersHandler.I.GetComponentsInChildren<MeterAnalogue>();
+		Quaternion gearNeedle = dials[0].meterNeedle.localRotation;
+		Hold(row.Take(4).ToList());
+		Launch.Frames(30);
+		float preview = dials[1].meterFillPreview.GetComponent<Image>().fillAmount;
+		Drag(new List<GameObject>());
+		Assert.True(preview > 0f);
 		Assert.True(GameHost.RunUntil(() => row.All(o => !o), 1000));
 		Assert.Equal("ID_PRE_FORMAT1/1", objective.text);
+		Assert.True(GameHost.RunUntil(() => Quaternion.Angle(gearNeedle, dials[0].meterNeedle.localRotation) > 10f, 100));
 		Assert.True(AdditionalObjectives.IsCompleted);
 		Assert.True(GameHost.RunUntil(() => enemy.transform.position.x < enemyX, 1000));
 	}
@@ -196,9 +216,16 @@ public class RaceJobTests
 
 		CheapTrickButton trick = Object.FindObjectOfType<TrickButtonHandler>().TrickButtons[0];
 		Assert.Equal("2", trick.Amount.text);
+		// The rivals start 2, 4 and 6 ahead: the potato goes to the nearest, which drops behind the player.
+		List<Vector2> rivals = ((RaceScene)Delegator.I.CurrentScene).rivalPosition;
+		float nearest = rivals[0].x;
+		Assert.Equal("4/4", MetersHandler.I.PositionText.text);
 		trick.GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(1, p.OwnedTricks.Find(t => t.ObjectID == "TRICK_POTATO").Amount);
 		Assert.Equal("1", trick.Amount.text);
+		Assert.Equal(nearest - Delegator.I.TryGetTrickDataContainer().FindTrick("TRICK_POTATO").Potency, rivals[0].x);
+		Assert.Equal("3/4", MetersHandler.I.PositionText.text);
+		Assert.True(GameHost.RunUntil(() => MessageSystem.I.MessageText.text == "Hot potato", 300));
 		// What it throws lands on a rival's car and splashes there.
 		Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "TrickSplash(Clone)" && t.parent.GetComponent<RivalCarVisualsCarrier>()), 100));
 		Assert.Empty(Object.FindObjectsOfType<CheapTrickColliderDetector>());
@@ -207,6 +234,32 @@ public class RaceJobTests
 		Assert.False(trick.GetComponent<Button>().interactable);
 		Drag(FindChain(3));
 		Assert.True(trick.GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void OnLevelThreeARivalBlocksAndAChainThroughTheOvertakeOrbPassesIt()
+	{
+		StartRace(OpenLevel(3));
+		RaceScene race = (RaceScene)Delegator.I.CurrentScene;
+		// A chain without the bonus keeps the player close enough for the rival ahead to pull in front.
+		Drag(FindChain(3, o => o.tag != "stig" && !o.GetComponent<CubeDestroyer>().IsSpecial));
+		RivalCarVisualsCarrier blocker = Object.FindObjectsOfType<RivalCarVisualsCarrier>().Single(c => c.BlockerIndicatorObject.activeSelf);
+		Assert.Equal(1, race.rivalPosition.Count(r => r.y == 0f));
+
+		// Through an overtake orb (the level starts with one) the player passes the blocker; until one has a
+		// chain, the player picks another.
+		Assert.True(GameHost.RunUntil(() => Game.I.playerCanPick && Settled(), 1000));
+		List<GameObject> chain = FindChain(3, o => o.tag != "Coin");
+		while (!chain.Any(o => o.tag == "stig"))
+		{
+			Drag(chain);
+			Assert.True(blocker.BlockerIndicatorObject.activeSelf);
+			Assert.True(GameHost.RunUntil(() => Game.I.playerCanPick && Settled(), 1000));
+			chain = FindChain(3, o => o.tag != "Coin");
+		}
+		Drag(chain);
+		Assert.False(blocker.BlockerIndicatorObject.activeSelf);
+		Assert.Equal(0, race.rivalPosition.Count(r => r.y == 0f));
 	}
 }
 
