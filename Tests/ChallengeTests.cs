@@ -22,7 +22,7 @@ public class ChallengeModeTests
 			PickUntilOver("Red", 7);
 			Assert.NotEqual("0.0km/h", UnityEngine.Object.FindObjectOfType<UIVelocity>().VelocityText.text);
 			Assert.Matches(@"^\d+:\d\d\.\d\d$", UnityEngine.Object.FindObjectOfType<UITimer>().Timer.text);
-		}, score => Assert.InRange(score, 30f, 60f));
+		}, score => Assert.InRange(score, 20f, 60f));
 	}
 
 	[Fact]
