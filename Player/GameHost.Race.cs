@@ -121,14 +121,17 @@ public static partial class GameHost
 		SceneManager.RegisterScene(LevelScenes.RaceLevel.ToString(), BuildRaceScene);
 	}
 
-	/// <summary>An orb: its colour tag, a box to pick it by, a renderer and its CubeDestroyer, with what makes
-	/// it a special piece set.</summary>
+	/// <summary>An orb: its colour tag, a box to pick it by (in a child of its colour, which its CubeDestroyer
+	/// removes as it pops), a renderer and its CubeDestroyer, with what makes it a special piece set.</summary>
 	static GameObject Orb(string tag, int colourIndex, System.Action<CubeDestroyer> special = null)
 	{
 		var go = new GameObject("Orb" + tag) { tag = tag };
-		go.AddComponent<BoxCollider>();
+		var box = Make("Collider", go.transform);
+		box.tag = tag;
+		box.AddComponent<BoxCollider>();
 		go.AddComponent<MeshRenderer>();
 		var cd = go.AddComponent<CubeDestroyer>();
+		cd.myColliders = new[] { box };
 		cd.ColorIndex = colourIndex;
 		cd.IsCoin = tag == "Coin";
 		cd.CanBeReplacedWithCoin = colourIndex > 0;

@@ -15,14 +15,15 @@ public class ChallengeModeTests
 	[Fact]
 	public void BurnoutDrivesToItsFinishAndScoresItsTimeLeft()
 	{
-		// After the countdown the picks of the first colour accelerate the car, which drives to its finish line.
+		// After the countdown the picks of the first colour accelerate the car, which drives to its finish line; the
+		// picks that refill a board without a chain of that colour steer it (time out gives 0).
 		PlayWeekAndClaim<ChalDunsBurnout>(() =>
 		{
 			Launch.Frames(100);
 			PickUntilOver("Red", 7);
 			Assert.NotEqual("0.0km/h", UnityEngine.Object.FindObjectOfType<UIVelocity>().VelocityText.text);
 			Assert.Matches(@"^\d+:\d\d\.\d\d$", UnityEngine.Object.FindObjectOfType<UITimer>().Timer.text);
-		}, score => Assert.InRange(score, 20f, 60f));
+		}, score => Assert.InRange(score, 10f, 60f));
 	}
 
 	[Fact]
@@ -66,23 +67,27 @@ public class ChallengeModeTests
 		Press((Component)UnityEngine.Object.FindObjectOfType(preScreenType), "StartButton");
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameLevel, 300));
 		Assert.Equal(fuel - DataMaster.I.GetDifficulty(level).FuelCost, DataMaster.I.CurrentPlayer.Fuel);
+		int bailed = 0;
 		if (level == 5)
 		{
-			// The boat sets off after its countdown and bails three times, three of its bail orbs (the third type) each.
-			Assert.True(GameHost.RunUntil(() => Game.I.playerCanPick, 600));
+			// The boat counts from its launch after the countdown; it bails three times, three of its bail orbs (the
+			// third type) each, unless the water sinks it first.
+			Assert.True(GameHost.RunUntil(() => Game.I.gogo && Game.I.playerCanPick, 600));
 			for (int bail = 0; bail < 3; bail++)
-				PickChain(picks, 3);
+				if (PickChain(picks, 3))
+					bailed += 3;
+			Assert.True(bailed > 0);
 		}
 		else
 			PickUntilOver(picks, 10);
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && UnityEngine.Object.FindObjectOfType(resultType), 3000));
 		// The panel takes the stage's own result; a stage without tutorial steps runs on the tutorial's ignored dummy step.
 		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong") || l.StartsWith("Exception"));
-		// The boat's result counts the nine orbs bailed and pays the level's reward for each.
+		// The boat's result counts the orbs bailed and pays the level's reward for each.
 		if (UnityEngine.Object.FindObjectOfType(resultType) is ResultHandlerBoat boat)
 		{
-			Assert.Equal("9", boat.BailCount.text);
-			Assert.True(GameHost.RunUntil(() => boat.BailingReward.text == (9 * DataMaster.I.GetDifficulty(level).CubePickReward).ToString(), 600));
+			Assert.Equal(bailed.ToString(), boat.BailCount.text);
+			Assert.True(GameHost.RunUntil(() => boat.BailingReward.text == (bailed * DataMaster.I.GetDifficulty(level).CubePickReward).ToString(), 600));
 		}
 
 		// Its return button leads back to the map.
@@ -105,13 +110,22 @@ public class ChallengeModeTests
 
 	/// <summary>
 	/// Once the board rests, drags the finger over the longest chain (up to max) of the colour, or of any colour
-	/// when none is named.
+	/// when none is named, and waits until its orbs have popped; true once they have. A resting board changes only
+	/// on a pick: where it holds no chain of the colour, a chain of three of another colour refills it first.
 	/// </summary>
-	internal static void PickChain(string colour, int max)
+	internal static bool PickChain(string colour, int max)
 	{
-		List<GameObject> chain = null;
-		if (GameHost.RunUntil(() => Game.I.state >= GameStates.GameOver || Settled() && (chain = Chain(colour, max)).Count >= 3, 600) && chain != null)
-			RaceJobTests.Drag(chain);
+		List<GameObject> refill = null;
+		for (int i = 0; i < 40 && GameHost.RunUntil(() => Game.I.state >= GameStates.GameOver || Settled() && (refill = Chain(null, 3)).Count >= 3, 600); i++)
+		{
+			if (Game.I.state >= GameStates.GameOver)
+				break;
+			List<GameObject> own = Chain(colour, max), picked = own.Count >= 3 ? own : refill;
+			RaceJobTests.Drag(picked);
+			if (GameHost.RunUntil(() => !RaceJobTests.Board().Intersect(picked).Any(), 30) && picked == own)
+				return true;
+		}
+		return false;
 	}
 
 	static bool Settled()

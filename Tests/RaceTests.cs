@@ -275,6 +275,9 @@ public class RaceRuleTests
 
 		RaceJobTests.Drag(chain);
 		Assert.Equal("19", RaceJobTests.MovesLeft());
+		// Its orbs, popping, can't be picked again.
+		RaceJobTests.Drag(chain);
+		Assert.Equal("19", RaceJobTests.MovesLeft());
 		Assert.True(GameHost.RunUntil(() => RaceJobTests.Board().Count == 35 && !RaceJobTests.Board().Intersect(chain).Any(), 1000));
 	}
 
