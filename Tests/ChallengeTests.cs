@@ -116,10 +116,8 @@ public class ChallengeModeTests
 	internal static bool PickChain(string colour, int max)
 	{
 		List<GameObject> refill = null;
-		for (int i = 0; i < 40 && GameHost.RunUntil(() => Game.I.state >= GameStates.GameOver || Settled() && (refill = Chain(null, 3)).Count >= 3, 600); i++)
+		for (int i = 0; i < 40 && GameHost.RunUntil(() => Game.I.state >= GameStates.GameOver || Settled() && (refill = Chain(null, 3)).Count >= 3, 600) && Game.I.state < GameStates.GameOver; i++)
 		{
-			if (Game.I.state >= GameStates.GameOver)
-				break;
 			List<GameObject> own = Chain(colour, max), picked = own.Count >= 3 ? own : refill;
 			RaceJobTests.Drag(picked);
 			if (GameHost.RunUntil(() => !RaceJobTests.Board().Intersect(picked).Any(), 30) && picked == own)
