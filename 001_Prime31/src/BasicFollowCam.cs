@@ -116,10 +116,10 @@ public class BasicFollowCam : MonoBehaviour
             else
             {
                 if (FollowSmooth == 0)
-                    transform.position = PositionTarget.position + (!FixedPosition ? PositionTarget.TransformDirection(FollowOffset) : FollowOffset);
+                    transform.position = PositionTarget.position + (!FixedPosition ? PositionTarget.TransformDirection(tmpFollowOffset) : tmpFollowOffset);
                 else
                     transform.position = Vector3.Lerp(transform.position,
-                                                           PositionTarget.position + (!FixedPosition ? PositionTarget.TransformDirection(FollowOffset) : FollowOffset),
+                                                           PositionTarget.position + (!FixedPosition ? PositionTarget.TransformDirection(tmpFollowOffset) : tmpFollowOffset),
                                                            (FollowSmooth - (stretch * 20)) * delta);
             }
 
