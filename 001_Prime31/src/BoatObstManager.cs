@@ -214,7 +214,7 @@ public class BoatObstManager : MonoBehaviour
 
                 int setI = 0;
 
-                for (int r = 0; r < rindex; r++)
+                for (int r = 0; r <= rindex; r++)
                 {
 
                     while (objects[r + counter] != null)
