@@ -277,14 +277,14 @@ public class BoatScene : SceneTimedBase {
             if (Data != null) {
                 for (int i = 0; i < Data.MedalHeights.Length; i++) {
                     // Once the boat passes the last medal, medal fractions are measured against
-                    // the highest point reached instead of the cap, e.g. medal 300 at a highest
-                    // point of 400 gives 0.75.
-                    distanceList[i] = Data.MedalHeights[i] / aHighestPoint;
+                    // the larger of the record and the highest point reached, e.g. medal 300 at
+                    // a highest point of 400 above the record gives 0.75.
+                    distanceList[i] = Data.MedalHeights[i] / trueRecord;
                 }
             }
             // The record slot exists only when the list has five entries, i.e. when a personal
             // best was kept.
-            if (distanceList.Count > 4) { distanceList[3] = record / aHighestPoint; }
+            if (distanceList.Count > 4) { distanceList[3] = record / trueRecord; }
         }
     }
 
