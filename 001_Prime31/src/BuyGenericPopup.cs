@@ -88,8 +88,8 @@ public class BuyGenericPopup : PopupCurrencyBase
 
         PopupSound();
 
-        IIconText iT = (IIconText)igu;
-        ISprite iS = (ISprite)igu;
+        IIconText iT = igu as IIconText;
+        ISprite iS = igu as ISprite;
 
         // Setup cost and shiz
         cost = Obj.GetPrice();
