@@ -70,7 +70,12 @@ public class CarData : BaseData, IDataFolder, IVersioning
     {
         if (-1 < upgradeProgress && upgradeProgress < Upgrades.Count)
         {
-            return Upgrades[upgradeProgress].Performance;
+            int performance = BasePerformance;
+            for (int i = 0; i <= upgradeProgress; i++)
+            {
+                performance += Upgrades[i].Performance;
+            }
+            return performance;
         }
         else
         {
