@@ -142,7 +142,7 @@ public class ChallengeBrowser : MonoBehaviour {
 
 			//find the index of the content element
 			//this will tell us where to go
-			var index = Mathf.Round((scrollRect.content.childCount - 1) * lastPos);
+			var index = Mathf.Round((childCount - 1) * lastPos);
 			//calculate the next preset position
 
 			landPos = childCount <= 1 ? 0 : Mathf.Clamp01((1f / (childCount - 1)) * index);
