@@ -86,8 +86,11 @@ public abstract class ChallengePreScreenBase : ChallengeUIPanelBase
         PreRacePanel.SetActive(true);
         SecondStartButton.SetActive(true);
 
-        RaceStartAnimator.playbackTime = 0;
-        RaceStartAnimator.gameObject.SetActive(true);
+        if (RaceStartAnimator != null)
+        {
+            RaceStartAnimator.playbackTime = 0;
+            RaceStartAnimator.gameObject.SetActive(true);
+        }
     }
 
     protected override void OnSetChallenge()
