@@ -175,6 +175,7 @@ public partial class ChallengesHighscoreCreator : ScriptableObject
         if (idxrCopy.LastAIUpdate < chal.StartTime) {
             idxrCopy.LastAIUpdate = chal.StartTime;
         }
+        curTime = idxrCopy.LastAIUpdate;
 
         // Earlier notifications for this challenge are cleared first, so only the new prediction
         // stays scheduled.
