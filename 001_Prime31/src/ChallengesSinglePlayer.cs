@@ -390,6 +390,9 @@ public class ChallengesSinglePlayer : ChallengeManager
     {
         if (!idxr.GetChallenge) {
             fixNullChallenge(idxr);
+            if (!idxr.GetChallenge) {
+                return;
+            }
         }
 
         // Saved names are read back as the score types they were saved as (their OBJECT_TYPE),
@@ -480,7 +483,11 @@ public class ChallengesSinglePlayer : ChallengeManager
     void fixNullChallenge(ChallengeManager.ActiveChallengeIndexer indexer)
     {
         // Makes a copy of the asset so runtime changes do not alter the shared ScriptableObject.
-        Challenge chal = Instantiate(ChallengeBlocks[indexer.BlockIDX].FindChallengeByID(indexer.ChallengeID));
+        Challenge asset = ChallengeBlocks[indexer.BlockIDX].FindChallengeByID(indexer.ChallengeID);
+        if (asset == null) {
+            return;
+        }
+        Challenge chal = Instantiate(asset);
         chal.UnlockedAtLevel = chal.UnlocksAfterLevel;
 
         indexer.GetChallenge = chal;
