@@ -713,6 +713,7 @@ public class DataMaster : MonoBehaviour
 			{
 				serverPlayer.ServerOverride = false;
 				overridePlayerDataFromServer();
+				return true;
 			}
 			// Compares against the server stamp plus one minute, so local data counts as newer
 			// only by a clear margin. A local save with no stamp (0) also takes this branch.
