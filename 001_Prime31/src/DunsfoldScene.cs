@@ -231,7 +231,7 @@ public class DunsfoldScene : SceneBase, IVelocity, IDistance, ITimer, IGameOverT
 		MessageSystem.I.ShowRaceFinish();
 		if (Game.I.GameMode == GAMEMODE.DAILIES )
 		{
-			for (int i = 0; i < Data.LinearGhosts.Count; i++)
+			for (int i = 0; Data.LinearGhosts != null && i < Data.LinearGhosts.Count; i++)
 			{
 				Debug.Log(Data.LinearGhosts[i].DriveTime + " " + duration + " " + starsGained);
 				DunsfoldLevelData.LinearGhost ghost = Data.LinearGhosts[i];
