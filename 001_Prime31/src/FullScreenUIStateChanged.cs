@@ -27,6 +27,7 @@ public class FullScreenUIStateChanged : MonoBehaviour
     void OnDisable()
     {
         UIHelper.OnFullScreenUIChanged -= fullScreenUIStateChanged;
+        cam.cullingMask = defaultLayer;
     }
 
     void fullScreenUIStateChanged(bool value)
