@@ -17,7 +17,7 @@ public class GameOverTrigger : MonoBehaviour {
 	/// the first player hit.
 	/// </summary>
 	void OnTriggerEnter(Collider col){
-		if ( col.tag == PlayerTag && ig != null){
+		if ( enabled && col.tag == PlayerTag && ig != null){
 			ig.OnGameOver();
 			enabled = false;
 		}
