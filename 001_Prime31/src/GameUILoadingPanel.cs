@@ -107,12 +107,12 @@ public class GameUILoadingPanel : MonoBehaviour
     {
         // Hidden for a frame while the loading screen comes up, then shown again under it.
         PreRacePanel.SetActive(false);
-        RaceStartAnimator.gameObject.SetActive(false);
+        if (RaceStartAnimator != null) RaceStartAnimator.gameObject.SetActive(false);
         yield return null;
         DataMaster.I.LoadingCanvas.EnableLoadingScreen();
         yield return null;
         PreRacePanel.SetActive(true);
-        RaceStartAnimator.gameObject.SetActive(true);
+        if (RaceStartAnimator != null) RaceStartAnimator.gameObject.SetActive(true);
         
         if (RaceStartAnimator != null)
             RaceStartAnimator.SetBool("IsShown", false);
