@@ -81,7 +81,7 @@ public class GarageInfoBase : MonoBehaviour {
             // upgrade segment.
             float statusSize = 0f;
             for(int i = Object.UpgradeStep; i < Object.MaxUpgrades();++i)
-                statusSize += upgrade.GetBarStepValue( Object.UpgradeStep );
+                statusSize += upgrade.GetBarStepValue( i );
 
             upgradeSize= (adjustedCurr + statusSize) / adjustedMax;
         } else {
