@@ -45,7 +45,7 @@ public class GaragePreviewer : MonoBehaviour {
         if (lastTouch + AutoRotateWait < Time.time)
             myRot.y = (AutoRotateSpeed) * Time.deltaTime;
         else  
-            myRot = myRot * RotationDamp;
+            myRot = Vector2.Lerp(myRot, Vector2.zero, RotationDamp * Time.deltaTime);
         
         SpawnPoint.transform.Rotate(myRot);
     }
