@@ -85,6 +85,7 @@ public class GhostCar : MonoBehaviour {
         }
 
         started = true;
+        index = 1;
 
         lastSample = Samples[0];
         nextSample = Samples[1];
