@@ -539,9 +539,9 @@ public class LevelSpawner : MonoBehaviour
 		{
 			BlockRef = blockRef;
 			RootObject = rootObj;
-			// The sign lets turns to either side around z give different rotation directions,
+			// The sign lets turns to either side around y give different rotation directions,
 			// since Vector3.Angle is always unsigned.
-			int sign = (Vector3.Cross(Vector3.forward, ForwardVector).z >= 0 ? 1 : -1);
+			int sign = (Vector3.Cross(Vector3.forward, ForwardVector).y >= 0 ? 1 : -1);
 			{
 				float degrees = sign * Vector3.Angle(Vector3.forward, ForwardVector);
 				RootObject.transform.localRotation = Quaternion.LookRotation(BlockRef.BlockForward, BlockRef.BlockUp) * Quaternion.AngleAxis(degrees, BlockRef.BlockUp);
