@@ -126,18 +126,20 @@ public class ParticleController : MonoBehaviour
         {
             SetTargetLocalPosition(WorldToLocal(target.position));
         };
+        isMoveTowards = true;
     }
 
     /// <summary>
-    /// This stores the origin's converted position as the target, not the origin, because the
-    /// lambda calls SetTargetLocalPosition; it also never sets isMoveTowards.
+    /// The lambda stores the origin's converted position as the origin and runs once immediately;
+    /// it never sets isMoveTowards.
     /// </summary>
     public void SetOriginWorldPosition(Transform origin)
     {
         setOriginTransform = () =>
         {
-            SetTargetLocalPosition(WorldToLocal(origin.position));
+            SetOriginLocalPosition(WorldToLocal(origin.position));
         };
+        setOriginTransform();
     }
 
     public void SetTargetWorldPosition(Vector3 aPosition)
@@ -267,7 +269,10 @@ public class ParticleController : MonoBehaviour
                             // Stopping happens only when every live particle is within range in
                             // the same frame, counted across this loop.
                             if (reachedCount >= liveParticles)
+                            {
+                                isControlling = false;
                                 StopEmiter();
+                            }
                         }
 
                         particleEmiter.SetParticles(particles, liveParticles);
