@@ -14,8 +14,9 @@ public class PersonalRecordDisplay : MonoBehaviour
             {
                 // Find returns null for a reference type when no score exists for this campaign
                 // and level.
-                var highscore = DataMaster.I.CurrentPlayer.Scores.Find(o => o.CampaignID == DataMaster.I.CurrentPlayer.CurrentCampaignID &&
-                                                                                o.LevelNumber == DataMaster.I.CurrentLevel).HighScore;
+                var score = DataMaster.I.CurrentPlayer.Scores.Find(o => o.CampaignID == DataMaster.I.CurrentPlayer.CurrentCampaignID &&
+                                                                                o.LevelNumber == DataMaster.I.CurrentLevel);
+                var highscore = score != null ? score.HighScore : 0;
 
                 // A record of 0 or less shows nothing. For example, 1250 shows as "1250m".
                 txt.text = highscore > 0 ? highscore + "m" : string.Empty;
