@@ -46,7 +46,7 @@ public abstract class PopupCurrencyBase : PopupBaseUI
             // original colour.
             if (value < cost)
             {
-                Cost.color = Garage.I.OutOfMoneyColor;
+                Cost.color = Garage.I != null ? Garage.I.OutOfMoneyColor : OutOfMoneyColor;
             }
             else
             {
@@ -61,7 +61,7 @@ public abstract class PopupCurrencyBase : PopupBaseUI
         {
             if (value < cost)
             {
-                Cost.color = Garage.I.OutOfMoneyColor;
+                Cost.color = Garage.I != null ? Garage.I.OutOfMoneyColor : OutOfMoneyColor;
             }
             else
             {
