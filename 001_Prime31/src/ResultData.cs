@@ -16,8 +16,8 @@ public class ResultData
 		form.AddField("ChallengeID", ChallengeID);
 		form.AddField("CarID", CarID);
 		form.AddField("Performance", Performance);
-		// Score is sent as text formatted with the current culture.
-		form.AddField("Score", Score.ToString());
+		// Score is sent as text formatted with the invariant culture.
+		form.AddField("Score", Score.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		return form;
 	}
 }
