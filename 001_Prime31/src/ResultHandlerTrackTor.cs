@@ -55,7 +55,7 @@ public class ResultHandlerTrackTor : ResultHandler
 
         // Third field is hundredths, for example 83.456 seconds gives minutes 1, seconds 23 and
         // 45.
-        if(Time) Time.text = string.Format(TimeFormat, span.Minutes, span.Seconds, (span.Milliseconds / 10));
+        if(Time) Time.text = string.Format(TimeFormat, span.Minutes, span.Seconds.ToString("00"), (span.Milliseconds / 10).ToString("00"));
 
         if(LongestChainCount) LongestChainCount.text = trd.LongestChain.ToString();
         
