@@ -69,8 +69,9 @@ public class RushCostChecker : MonoBehaviour
 
         if ( id == target.GetObjectID() )
         {
-            // Reactivates the object when an upgrade starts on its target, which restarts the
-            // checking.
+            // Reactivates the component and object when an upgrade starts on its target, which
+            // restarts the checking.
+            enabled = true;
             gameObject.SetActive(true);
         }
     }
