@@ -66,6 +66,7 @@ public class ScaleWithLayoutGroup : UIBehaviour
 
         foreach (Transform t in transform)
         {
+            if (!t.gameObject.activeSelf) continue;
             LayoutElement l = t.GetComponent<LayoutElement>();
             myHeight += l.preferredHeight;
 
@@ -94,6 +95,7 @@ public class ScaleWithLayoutGroup : UIBehaviour
 
         foreach (Transform t in transform)
         {
+            if (!t.gameObject.activeSelf) continue;
             LayoutElement l = t.GetComponent<LayoutElement>();
             myWidth += l.preferredWidth;
 
