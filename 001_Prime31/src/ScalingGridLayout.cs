@@ -55,9 +55,9 @@ public class ScalingGridLayout : MonoBehaviour {
 		}
 
 		// Example: width 1000, 4 per row, Spacing 0.01, Padding 0.05 gives spacing 10, padding 50,
-		// cell 225 by 247.5 at ratio 1.1.
+		// cell 215 by 236.5 at ratio 1.1.
 		float totalSpacing = (ElementsInARow * Spacing) * w;
-		float totalPad = Padding * w;
+		float totalPad = 2f * Padding * w;
 		float totalSize = w - (totalSpacing + totalPad);
 		spacing = totalSpacing / ElementsInARow;
 		group.constraintCount = ElementsInARow;
