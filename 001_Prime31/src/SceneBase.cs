@@ -568,6 +568,8 @@ public abstract class SceneTimedBase : SceneBase {
 
     private int seconds = 0;
 
+    private bool timedOut = false;
+
     public TimedLevelData tData { get; set; }
 
     private float curDistance = 0;
@@ -631,10 +633,13 @@ public abstract class SceneTimedBase : SceneBase {
         if (startTime != 0) {
             seconds = Mathf.FloorToInt(startTime + (LevelData as TimedLevelData).MissionTime - Time.time);
             // Once time runs out, GameOver and the time-out message are triggered from this string
-            // getter. Each call after the deadline triggers them again.
+            // getter. Only the first call after the deadline triggers them.
             if (Time.time > startTime + (LevelData as TimedLevelData).MissionTime) {
-                GameOver();
-                ShowTimedOutMessage();
+                if (!timedOut) {
+                    timedOut = true;
+                    GameOver();
+                    ShowTimedOutMessage();
+                }
                 return "0:00";
             }
             return string.Format("{0:0}:{1:00}", seconds / 60, Mathf.FloorToInt(startTime + (LevelData as TimedLevelData).MissionTime - Time.time) % 60);
