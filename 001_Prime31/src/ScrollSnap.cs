@@ -80,7 +80,7 @@ public class ScrollSnap : MonoBehaviour {
 
 		while (Mathf.Abs(scrollRect.velocity.y) > 0.0f) {
 			lastPos = scrollRect.verticalNormalizedPosition - (trimPos * direction);
-			var index = Mathf.Round((scrollRect.content.childCount - 1) * lastPos);
+			var index = Mathf.Round((childCount - 1) * lastPos);
 			// Slots are spaced 1/(n-1) apart; a single entry always lands at 0.
 			landPos = childCount <= 1 ? 0.0f : Mathf.Clamp01((1.0f / (childCount - 1)) * index);
 			if (direction > 0 && lastPos <= landPos) {
