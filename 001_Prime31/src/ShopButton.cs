@@ -24,6 +24,23 @@ public class ShopButton : MonoBehaviour
     bool canBeClicked = true;
 
     /// <summary>
+    /// Resubscribes a set-up button when it is shown again and applies the current balance and availability.
+    /// </summary>
+    void OnEnable() {
+        if (button == null) {
+            return;
+        }
+        Delegator.ShowCoinsText -= UpdatePrice;
+        Delegator.ShowCoinsText += UpdatePrice;
+        if (isIAPButton) {
+            ShopManager.OnIAPAvailabilityChange -= setAvailability;
+            ShopManager.OnIAPAvailabilityChange += setAvailability;
+        }
+        UpdatePrice(Delegator.I.GetCoins());
+        setAvailability();
+    }
+
+    /// <summary>
     /// Unsubscribes from the static events so destroyed or hidden buttons are not called back.
     /// </summary>
     void OnDisable() {
@@ -81,13 +98,14 @@ public class ShopButton : MonoBehaviour
                 }
             }
         }
-        // Subscribes on every Setup while unsubscribing only in OnDisable; re-enabling does not
-        // resubscribe.
+        // Subscribes on every Setup while unsubscribing only in OnDisable; re-enabling
+        // resubscribes once set up.
         Delegator.ShowCoinsText += UpdatePrice;
 
         if (!showCurrencyIcon) {
             ShopManager.OnIAPAvailabilityChange += setAvailability;
             isIAPButton = true;
+            setAvailability();
         }
     }
 
