@@ -200,6 +200,7 @@ public class ShopManager : MonoBehaviour {
                     {
                         currentSpecial = j;
                     SpecialOffers[currentSpecial].timeLeft = (float)TimeSpan.FromTicks(EndDT.Ticks - DateTime.UtcNow.Ticks).TotalSeconds;
+                    StartCoroutine(closeSpecial(SpecialOffers[currentSpecial].timeLeft));
                 }
             }
            }
