@@ -74,7 +74,7 @@ public class TutorialLevelData : MonoBehaviour
         hasSomeNextStep = false;
         if (TutorialSteps != null)
         {
-            for (int j = i; j < TutorialSteps.Length; j++)
+            for (int j = i + 1; j < TutorialSteps.Length; j++)
             {
                 if (!TutorialSteps[j].IsIgnored)
                 {
