@@ -436,7 +436,8 @@ public class TutorialManager : MonoBehaviour
     public void ResetSituation()
     {
         CloseTutorialBubble(false, true);
-        data.Clear();
+        restoreSituation();
+        if (data != null) data.Clear();
     }
 
     public void SendCaravanTutorialEvent()
@@ -714,7 +715,7 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     public void MovingToGarage()
     {
-        if (!dontResetOnGarage)
+        if (!dontResetOnGarage && data != null)
             data.Clear();
         dontResetOnGarage = false;
     }
