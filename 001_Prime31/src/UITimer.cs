@@ -13,7 +13,7 @@ public class UITimer : MonoBehaviour {
 	ITimer iTimer;
 
 	[Header("Requires the scene to implement ITimer")]
-	public string TimeFormat = "{2}:{1}:{0}";
+	public string TimeFormat = "{0}:{1}.{2}";
 	public float UpdateInterval = 0.05f;
 
 
