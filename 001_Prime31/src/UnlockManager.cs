@@ -359,16 +359,12 @@ public class UnlockManager : MonoBehaviour
 
 		int ii = 0;
 
-		// Scans past entries with higher priority, e.g. with all DataPriority 0, type priorities
-		// [10, 5] and a new 7 insert at index 1. A tie stops the scan, so the newcomer goes ahead
-		// of equal entries.
-		while(ii < queue.Count && popup.TypePriority < queue[ii].TypePriority)
+		// Scans past entries with higher priority, type first and data on a type tie, e.g. with all
+		// DataPriority 0, type priorities [10, 5] and a new 7 insert at index 1. A tie on both stops
+		// the scan, so the newcomer goes ahead of equal entries.
+		while(ii < queue.Count && (popup.TypePriority < queue[ii].TypePriority ||
+			(popup.TypePriority == queue[ii].TypePriority && popup.DataPriority < queue[ii].DataPriority)))
 		{
-			while(ii < queue.Count && popup.DataPriority < queue[ii].DataPriority)
-			{
-				ii++;
-			}
-
 			ii++;
 		}
 
@@ -376,8 +372,6 @@ public class UnlockManager : MonoBehaviour
 		// above.
 		popup.SetupBase(data, unlock);
 
-		// The inner loop can bring ii to Count and the outer increment push it one past the end,
-		// which Insert would reject.
 		if(queue.Count < ii )
 		{
 			queue.Add(popup);
