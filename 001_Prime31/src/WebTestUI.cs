@@ -19,14 +19,18 @@ public class WebTestUI : MonoBehaviour {
 			}
 		}
 		Connection.I.GAuthed += ShowGAuth;
+		#if !UNITY_WEBGL
 		GPGManager.authenticationSucceededEvent += ProcessAndroidSignIn;
 		GPGManager.authenticationFailedEvent += FailedToSignIn;
+		#endif
 	}
 
 	void OnDisable(){
 		Connection.I.GAuthed -= ShowGAuth;
+		#if !UNITY_WEBGL
 		GPGManager.authenticationSucceededEvent -= ProcessAndroidSignIn;
 		GPGManager.authenticationFailedEvent -= FailedToSignIn;
+		#endif
 	}
 
 	public void ClosePanel() {
@@ -103,9 +107,13 @@ public class WebTestUI : MonoBehaviour {
 	{
 	}
 	
+	#endif
+
 	public void ShowGAuth(string s) {
 		ResponseText.text=s;
 	}
+
+	#if !UNITY_WEBGL
 
 	public void FailedToSignIn(string s) {
 		ResponseText.text="Failed to sign in: " +s;
