@@ -109,7 +109,8 @@ public class MeterDistanceToGo : MonoBehaviour
                 meterCarPositionsTarget[i] = temp2;
                 // Moves the icon from the bar's centre: with width 200, progress 0 sits at -100
                 // and progress 1 at 100.
-                meterCarPositionImages[i].transform.localPosition = new Vector3(barWidth* meterCarPositionsTarget[i] - (barWidth - (barWidth / 2)), meterCarPositionImages[i].transform.localPosition.y, meterCarPositionImages[i].transform.localPosition.z);
+                if (meterCarPositionImages[i] != null)
+                    meterCarPositionImages[i].transform.localPosition = new Vector3(barWidth* meterCarPositionsTarget[i] - (barWidth - (barWidth / 2)), meterCarPositionImages[i].transform.localPosition.y, meterCarPositionImages[i].transform.localPosition.z);
             }
 
         }
@@ -157,6 +158,10 @@ public class MeterDistanceToGo : MonoBehaviour
                 addImageToList(PlayerCarPositionImage.gameObject);
                 PlayerCarPositionImage.gameObject.SetActive(false);
             }
+            else
+            {
+                meterCarPositionImages.Add(null);
+            }
             for (int i = 0; i < carPositionsWanted.Count - 1; i++)
             {
                 if (RivalCarPostionImages.Length > 0)
@@ -180,11 +185,13 @@ public class MeterDistanceToGo : MonoBehaviour
                 }
             }
 
-            RivalCarPostionImages[RivalCarPostionImages.Length - 1].gameObject.SetActive(false);
+            if (RivalCarPostionImages.Length > 0)
+                RivalCarPostionImages[RivalCarPostionImages.Length - 1].gameObject.SetActive(false);
 
             for (int i = meterCarPositionImages.Count - 1; i >= 0; i--)
             {
-                meterCarPositionImages[i].transform.SetAsLastSibling();
+                if (meterCarPositionImages[i] != null)
+                    meterCarPositionImages[i].transform.SetAsLastSibling();
             }
 
             meterNumberOfCars = carPositionsWanted.Count;
