@@ -129,6 +129,7 @@ public class MeterRocketHeight : MonoBehaviour
 					meterCarPositionsTarget[i] = TargetX;
 					// Maps a fraction from 0 to 1 onto a local y from -height/2 to +height/2; with
 					// height 400, 0.25 gives 100 - 200 = -100.
+					if(meterCarPositionImages[i] != null)
 					meterCarPositionImages[i].transform.localPosition = new Vector3(
 					meterCarPositionImages[i].transform.localPosition.x,
 					(barHeight * meterCarPositionsTarget[i]) - (barHeight - barHeight / 2),
@@ -167,6 +168,13 @@ public class MeterRocketHeight : MonoBehaviour
 			{
 				carPositionMovementSpeeds.Add(0f);
 			}
+			foreach(GameObject oldImage in meterCarPositionImages)
+			{
+				if(oldImage != null)
+				{
+					Destroy(oldImage);
+				}
+			}
 			meterCarPositionImages.Clear();
 			
 			if (PlayerCarPositionImage != null)
@@ -174,6 +182,10 @@ public class MeterRocketHeight : MonoBehaviour
 				PlayerCarPositionImage.gameObject.SetActive(true);
 				addImageToList(PlayerCarPositionImage.gameObject);
 				PlayerCarPositionImage.gameObject.SetActive(false);
+			}
+			else
+			{
+				meterCarPositionImages.Add(null);
 			}
 			
 			for(int i = 0; i < carPositionsWanted.Count - 1; i++)
@@ -201,12 +213,18 @@ public class MeterRocketHeight : MonoBehaviour
 			}
 			
 			
-			RivalCarPostionImages[RivalCarPostionImages.Length - 1].gameObject.SetActive(false);
+			if(RivalCarPostionImages.Length > 0)
+			{
+				RivalCarPostionImages[RivalCarPostionImages.Length - 1].gameObject.SetActive(false);
+			}
 			// Walking backwards with SetAsLastSibling leaves index 0, the player icon, last and so
 			// drawn on top.
 			for(int i = meterCarPositionImages.Count-1; i >= 0; i--)
 			{
-				meterCarPositionImages[i].transform.SetAsLastSibling();
+				if(meterCarPositionImages[i] != null)
+				{
+					meterCarPositionImages[i].transform.SetAsLastSibling();
+				}
 			}
 			meterNumberOfCars = carPositionsWanted.Count;
 		}
