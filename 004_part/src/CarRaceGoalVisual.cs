@@ -61,6 +61,7 @@ public class CarRaceGoalVisual : MonoBehaviour {
 					
 					//store a new start point as the goals current position
 					startPoint = transform.position;
+					startTime = Time.time;
 					//save the goal as having had its go!
 					passed = true;
 				}
@@ -84,8 +85,7 @@ public class CarRaceGoalVisual : MonoBehaviour {
 			// distance.
 			m_speed = Vector3.Distance(hang, startPoint);
 			startSpeed = CarRaceVisuals.I.currentSpeed;
-			// Reset here and again implicitly used by phase two, which measures from this time,
-			// not from arrival.
+			// Reset here and again on arrival, so phase two measures from arrival.
 			startTime = Time.time;
 			inited = true;
 		}
