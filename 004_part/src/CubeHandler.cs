@@ -292,7 +292,8 @@ public class CubeHandler : MonoBehaviour
                                         if (sel.Count == 0 && go.tag == "Bomb")
                                             return;
 
-                                        if (Vector3.Distance(hit.collider.transform.position, sel[sel.Count - 1].transform.position) < 1.5f)
+                                        if ((sel.Count == 0 && TutorialManager.I.IsTouchAllowed(go)) ||
+                                            (sel.Count > 0 && Vector3.Distance(hit.collider.transform.position, sel[sel.Count - 1].transform.position) < 1.5f))
                                         {
                                             selectionChange(true, go);
                                             updateLine(true);
@@ -802,6 +803,7 @@ public class CubeHandler : MonoBehaviour
                     if (deadlockList[i])
                         deadlockList[i].SendMessage("RemoveSelfSilent", SendMessageOptions.RequireReceiver);
                 }
+                deadlockList.Clear();
 
                 SetGrey(false);
             }
@@ -842,6 +844,7 @@ public class CubeHandler : MonoBehaviour
                 
                 if (cubePos == -1 || transit[i] == null)
                 {
+                    transit.RemoveAt(i);
                     continue;
                 }
 
@@ -1516,7 +1519,7 @@ public class CubeHandler : MonoBehaviour
         // reshuffled copies, and the originals are removed once the movement ends.
         for (i = 0; i < cl.Count; i++)
         {
-            if (cl[i].tag == "Wall" || cl[i].tag == "Blocker")
+            if (cl[i] == null || cl[i].tag == "Wall" || cl[i].tag == "Blocker")
                 continue;
 
             if(cl[i] != null) qBag.AddOneTimeItem(cl[i]);
