@@ -60,7 +60,7 @@ public class Enemy : MonoBehaviour {
 	public void Update () {
 		Enemy hm = this;
 		if (g.state >= GameStates.RACING && mt) {
-			if (!(MyHP>0)) return;
+			if (!(MyHP>0)) { if (MyAnimator) hm.showAnimations(); return; }
 			// Target ahead on x means the enemy is already past it and keeps moving until it has
 			// fallen far enough behind to vanish.
 			if (myDestinationTarget.x>mt.position.x) {
