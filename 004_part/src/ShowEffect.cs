@@ -50,11 +50,11 @@ public class ShowEffect : MonoBehaviour
 			}
 		}
 		
-		// A positive DestroyTimer ends the coroutine here, so the emitters are only stopped when
-		// DestroyTimer is zero or less.
+		// A positive DestroyTimer schedules destruction of this object; the emitters are then
+		// stopped after ShowTime.
 		if (DestroyTimer > 0)
 		{
-			yield break;
+			Destroy(gameObject, DestroyTimer);
 		}
 			
 			yield return new WaitForSeconds (ShowTime);
