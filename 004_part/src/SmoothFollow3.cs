@@ -39,7 +39,7 @@ public class SmoothFollow3 : MonoBehaviour  {
 		if(target)
 		{
 		var wantedPosition = target.TransformPoint(FollowPosition);
-		transform.position = wantedPosition;
+		transform.position = Vector3.Lerp(transform.position, wantedPosition, Time.deltaTime * damping);
 		
 			if(lockX)
 			{
