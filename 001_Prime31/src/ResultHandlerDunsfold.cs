@@ -42,12 +42,11 @@ public class ResultHandlerDunsfold:ResultHandler {
             return;
         }
 
-        // Milliseconds / 10 shows hundredths: 83.456 s gives 1:23.45 with the default format,
-        // which applies no zero padding.
+        // Milliseconds / 10 shows hundredths: 83.456 s gives 1:23.45 with the default format.
         span = TimeSpan.FromSeconds(drd.Time);
 
         if (Time)
-            Time.text = string.Format(TimeFormat, span.Minutes, span.Seconds, span.Milliseconds / 10);
+            Time.text = string.Format(TimeFormat, span.Minutes, span.Seconds.ToString("00"), (span.Milliseconds / 10).ToString("00"));
         if (LongestChainCount)
             LongestChainCount.text = drd.LongestChain.ToString();
         if (LongestChainReward)
