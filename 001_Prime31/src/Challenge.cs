@@ -313,7 +313,7 @@ public abstract class Challenge : ScriptableObject, IComparable<Challenge>
 		WWWForm postData = new WWWForm();
 
 		postData.AddField("ChallengeID", _id);
-		postData.AddField("Score", resData.Score.ToString());
+		postData.AddField("Score", resData.Score.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		postData.AddField("CarID", DataMaster.I.CurrentPlayer.SelectedCarID);
 		postData.AddField("Performance", DataMaster.I.GetCarPerformance());
 
