@@ -36,6 +36,17 @@ public class ShopTests
 		Assert.Equal(p.Coins.ToString(), GameUIInformationDisplay.I.CoinsText.text);
 		shop.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
 		Assert.False(ShopManager.I.IsShopPanelOpen());
+
+		// Shown again, a coin-priced item's price turns red while the coins fall short and back once they suffice.
+		shop = OpenShop();
+		PressTab(shop, UIShop.FuelTab);
+		ShopButton fuel = Item(shop, UIShop.FuelTab, 0).GetComponent<ShopButton>();
+		Color paid = fuel.PriceText.color;
+		Assert.NotEqual(fuel.OutOfCashColour, paid);
+		Delegator.I.SetCoins((int)s.fuels[0].price - 1 - p.Coins);
+		Assert.Equal(fuel.OutOfCashColour, fuel.PriceText.color);
+		Delegator.I.SetCoins(1);
+		Assert.Equal(paid, fuel.PriceText.color);
 	}
 
 	[Fact]
