@@ -209,6 +209,14 @@ public class OnlineTests : IDisposable
 		GameHost.OnlineParts.ConfirmYes.onClick.Invoke();
 		Launch.TapStart();
 		Assert.Equal(levels, DataMaster.I.CurrentPlayer.UnlockedLevels.Count);
+
+		// A server copy flagged Override is taken at the next launch without asking.
+		string flagged = Regex.Replace(ServerSave.Replace("\"Override\":false", "\"Override\":true"), "\"Coins\":\\d+", "\"Coins\":777");
+		using (var http = new System.Net.Http.HttpClient())
+			http.Send(new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, Launch.Server.Url + "/data/save") { Content = new System.Net.Http.StringContent(
+				"UserID=" + ServerUser + "&ID=PLAYERDATA&Data=" + WebUtility.UrlEncode(flagged), System.Text.Encoding.UTF8, "application/x-www-form-urlencoded") }).EnsureSuccessStatusCode();
+		Launch.ToMainMenu();
+		Assert.Equal(777, DataMaster.I.CurrentPlayer.Coins);
 	}
 
 	// TryShowServerDataLoaded offers the server copy when it has more unlocked levels; declined, the local save
