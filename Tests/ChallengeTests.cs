@@ -294,6 +294,14 @@ public class ChallengeRuleTests
 		Assert.True(((ChallengesSinglePlayer)ChallengeManager.I).HighscoreNames.SimulateChallengeAI(challenge.OwnerChallengeIndexer));
 		Assert.All(opponents, o => Assert.True(o.Key.Score >= o.Value));
 		Assert.Contains(opponents, o => o.Key.Score > o.Value);
+
+		// No opponent has played yet, their last update lies before the week's start: the notice's look-ahead runs from
+		// the start, where any opponent's first try passes the player's 5 and takes the top place one update later.
+		challenge.OwnerChallengeIndexer.LastAIUpdate = challenge.StartTime - TimeSpan.FromDays(1).Ticks;
+		challenge.Names.ForEach(h => h.Score = -1f);
+		DataMaster.I.TrySetChallengeResult(challenge, new ChallengeResultData(5f), c => { });
+		Assert.Equal($"Log: Player lost reward bracket in the future @ {new DateTime(challenge.StartTime + TimeSpan.FromMinutes(challenge.AIUpdateInterval).Ticks)} {challenge.GetType()}",
+			Launch.Log.Last(l => l.Contains(" in the future @ ")));
 	}
 
 	[Fact]
