@@ -83,6 +83,11 @@ public class ChallengeModeTests
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && UnityEngine.Object.FindObjectOfType(resultType), 3000));
 		// The panel takes the stage's own result; a stage without tutorial steps runs on the tutorial's ignored dummy step.
 		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong") || l.StartsWith("Exception"));
+		// The time reads minutes, then seconds and hundredths of two digits each (TrackTor's turnips take under ten seconds).
+		object result = UnityEngine.Object.FindObjectOfType(resultType);
+		Text time = result is ResultHandlerDunsfold dunsfold ? dunsfold.Time : (result as ResultHandlerTrackTor)?.Time;
+		if (time)
+			Assert.Matches(@"^\d+:\d\d\.\d\d$", time.text);
 		// The boat's result counts the orbs bailed and pays the level's reward for each.
 		if (UnityEngine.Object.FindObjectOfType(resultType) is ResultHandlerBoat boat)
 		{
