@@ -377,14 +377,14 @@ public class RaceRuleTests
 /// <summary>A race that runs out of moves while behind offers more moves for coins.</summary>
 public class RaceMovesTests
 {
-	/// <summary>Level 2, whose rivals are fast, played with the shortest chains: the last move leaves the car
-	/// last and the dialog comes up.</summary>
+	/// <summary>Level 2, whose rivals are fast, played with the shortest chains and no gear orb (the shift up
+	/// it asks for is never made): the last move leaves the car last and the dialog comes up.</summary>
 	static RaceScene LastMoveBehind()
 	{
 		RaceJobTests.StartRace(RaceJobTests.OpenLevel(2));
 		while (RaceJobTests.MovesLeft() != "0")
 		{
-			RaceJobTests.Drag(RaceJobTests.FindChain(3));
+			RaceJobTests.Drag(RaceJobTests.FindChain(3, o => o.GetComponent<CubeDestroyer>().GearShift <= 0));
 			GameHost.RunUntil(() => UIHelper.I.BuyMoreMovesDialog.gameObject.activeSelf || RaceJobTests.Board().Count == 35, 1000);
 		}
 		Assert.Equal("4/4", MetersHandler.I.PositionText.text);
@@ -409,6 +409,8 @@ public class RaceMovesTests
 		// A player with three levels open continues from the result to the map.
 		RaceJobTests.Press(result, "ReturnButton");
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.MainMenu && !DataMaster.I.IsLoading && LevelNodeHandler.I, 2000));
+		// The first play, its objective unmet, left no score for the level: the result's personal record showed none.
+		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Exception"));
 	}
 
 	[Fact]
