@@ -306,12 +306,12 @@ public class RaceRuleTests
 		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
 		var shown = new List<string>();
 		MessageSystem.OnMessageStop += shown.Add;
-		// In 2 x 2 tiles of the four colours no two neighbours share one: no chain is left.
+		// In 2 x 2 tiles of the four colours (of the orb and the box it is picked by) no two neighbours share one: no chain is left.
 		List<GameObject> board = RaceJobTests.Board();
 		foreach (GameObject o in board)
 		{
 			Vector3 cell = o.transform.position + new Vector3(3f, 1.5f);
-			o.tag = GameHost.OrbColours[Mathf.RoundToInt(cell.x) % 2 + 2 * (Mathf.RoundToInt(cell.y) % 2)];
+			o.tag = o.GetComponentInChildren<BoxCollider>().tag = GameHost.OrbColours[Mathf.RoundToInt(cell.x) % 2 + 2 * (Mathf.RoundToInt(cell.y) % 2)];
 		}
 		Assert.Empty(RaceJobTests.FindChain(3));
 
@@ -321,6 +321,21 @@ public class RaceRuleTests
 		Assert.Contains("MSG_DEADLOCK", shown);
 		Assert.NotEmpty(RaceJobTests.FindChain(3));
 		Assert.Equal("20", RaceJobTests.MovesLeft());
+
+		// A chain's colour holds while the board refills after a pick: two orbs and one of another colour, held
+		// in columns that don't move until the refill ends, are no chain.
+		List<GameObject> first = RaceJobTests.FindChain(3);
+		List<GameObject> still = RaceJobTests.Board().Where(o => GameHost.OrbColours.Contains(o.tag) && first.All(f => Mathf.Abs(f.transform.position.x - o.transform.position.x) > 0.5f)).ToList();
+		GameObject other = null;
+		List<GameObject> held = still.SelectMany(a => still.Where(b => b != a && b.tag == a.tag && RaceJobTests.Near(a, b)), (a, b) => new List<GameObject> { a, b })
+			.First(two => (other = still.FirstOrDefault(o => o.tag != two[0].tag && RaceJobTests.Near(o, two[1]))) != null);
+		RaceJobTests.Drag(first);
+		Launch.Frames(1);
+		RaceJobTests.CloseTutorialBubbles();
+		RaceJobTests.Hold(new List<GameObject> { held[0], held[1], other });
+		Launch.Frames(120);
+		RaceJobTests.Drag(new List<GameObject>());
+		Assert.Equal("19", RaceJobTests.MovesLeft());
 	}
 
 	[Fact]
