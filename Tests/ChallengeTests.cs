@@ -83,6 +83,11 @@ public class ChallengeModeTests
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && UnityEngine.Object.FindObjectOfType(resultType), 3000));
 		// The panel takes the stage's own result; a stage without tutorial steps runs on the tutorial's ignored dummy step.
 		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong") || l.StartsWith("Exception"));
+		// The time reads minutes, then seconds and hundredths of two digits each (TrackTor's turnips take under ten seconds).
+		object result = UnityEngine.Object.FindObjectOfType(resultType);
+		Text time = result is ResultHandlerDunsfold dunsfold ? dunsfold.Time : (result as ResultHandlerTrackTor)?.Time;
+		if (time)
+			Assert.Matches(@"^\d+:\d\d\.\d\d$", time.text);
 		// The boat's result counts the orbs bailed and pays the level's reward for each.
 		if (UnityEngine.Object.FindObjectOfType(resultType) is ResultHandlerBoat boat)
 		{
@@ -294,6 +299,14 @@ public class ChallengeRuleTests
 		Assert.True(((ChallengesSinglePlayer)ChallengeManager.I).HighscoreNames.SimulateChallengeAI(challenge.OwnerChallengeIndexer));
 		Assert.All(opponents, o => Assert.True(o.Key.Score >= o.Value));
 		Assert.Contains(opponents, o => o.Key.Score > o.Value);
+
+		// No opponent has played yet, their last update lies before the week's start: the notice's look-ahead runs from
+		// the start, where any opponent's first try passes the player's 5 and takes the top place one update later.
+		challenge.OwnerChallengeIndexer.LastAIUpdate = challenge.StartTime - TimeSpan.FromDays(1).Ticks;
+		challenge.Names.ForEach(h => h.Score = -1f);
+		DataMaster.I.TrySetChallengeResult(challenge, new ChallengeResultData(5f), c => { });
+		Assert.Equal($"Log: Player lost reward bracket in the future @ {new DateTime(challenge.StartTime + TimeSpan.FromMinutes(challenge.AIUpdateInterval).Ticks)} {challenge.GetType()}",
+			Launch.Log.Last(l => l.Contains(" in the future @ ")));
 	}
 
 	[Fact]

@@ -306,12 +306,12 @@ public class RaceRuleTests
 		RaceJobTests.StartRace(RaceJobTests.OpenLevel(1));
 		var shown = new List<string>();
 		MessageSystem.OnMessageStop += shown.Add;
-		// In 2 x 2 tiles of the four colours no two neighbours share one: no chain is left.
+		// In 2 x 2 tiles of the four colours (of the orb and the box it is picked by) no two neighbours share one: no chain is left.
 		List<GameObject> board = RaceJobTests.Board();
 		foreach (GameObject o in board)
 		{
 			Vector3 cell = o.transform.position + new Vector3(3f, 1.5f);
-			o.tag = GameHost.OrbColours[Mathf.RoundToInt(cell.x) % 2 + 2 * (Mathf.RoundToInt(cell.y) % 2)];
+			o.tag = o.GetComponentInChildren<BoxCollider>().tag = GameHost.OrbColours[Mathf.RoundToInt(cell.x) % 2 + 2 * (Mathf.RoundToInt(cell.y) % 2)];
 		}
 		Assert.Empty(RaceJobTests.FindChain(3));
 
@@ -321,6 +321,21 @@ public class RaceRuleTests
 		Assert.Contains("MSG_DEADLOCK", shown);
 		Assert.NotEmpty(RaceJobTests.FindChain(3));
 		Assert.Equal("20", RaceJobTests.MovesLeft());
+
+		// A chain's colour holds while the board refills after a pick: two orbs and one of another colour, held
+		// in columns that don't move until the refill ends, are no chain.
+		List<GameObject> first = RaceJobTests.FindChain(3);
+		List<GameObject> still = RaceJobTests.Board().Where(o => GameHost.OrbColours.Contains(o.tag) && first.All(f => Mathf.Abs(f.transform.position.x - o.transform.position.x) > 0.5f)).ToList();
+		GameObject other = null;
+		List<GameObject> held = still.SelectMany(a => still.Where(b => b != a && b.tag == a.tag && RaceJobTests.Near(a, b)), (a, b) => new List<GameObject> { a, b })
+			.First(two => (other = still.FirstOrDefault(o => o.tag != two[0].tag && RaceJobTests.Near(o, two[1]))) != null);
+		RaceJobTests.Drag(first);
+		Launch.Frames(1);
+		RaceJobTests.CloseTutorialBubbles();
+		RaceJobTests.Hold(new List<GameObject> { held[0], held[1], other });
+		Launch.Frames(120);
+		RaceJobTests.Drag(new List<GameObject>());
+		Assert.Equal("19", RaceJobTests.MovesLeft());
 	}
 
 	[Fact]
@@ -377,14 +392,14 @@ public class RaceRuleTests
 /// <summary>A race that runs out of moves while behind offers more moves for coins.</summary>
 public class RaceMovesTests
 {
-	/// <summary>Level 2, whose rivals are fast, played with the shortest chains: the last move leaves the car
-	/// last and the dialog comes up.</summary>
+	/// <summary>Level 2, whose rivals are fast, played with the shortest chains and no gear orb (the shift up
+	/// it asks for is never made): the last move leaves the car last and the dialog comes up.</summary>
 	static RaceScene LastMoveBehind()
 	{
 		RaceJobTests.StartRace(RaceJobTests.OpenLevel(2));
 		while (RaceJobTests.MovesLeft() != "0")
 		{
-			RaceJobTests.Drag(RaceJobTests.FindChain(3));
+			RaceJobTests.Drag(RaceJobTests.FindChain(3, o => o.GetComponent<CubeDestroyer>().GearShift <= 0));
 			GameHost.RunUntil(() => UIHelper.I.BuyMoreMovesDialog.gameObject.activeSelf || RaceJobTests.Board().Count == 35, 1000);
 		}
 		Assert.Equal("4/4", MetersHandler.I.PositionText.text);
@@ -409,6 +424,8 @@ public class RaceMovesTests
 		// A player with three levels open continues from the result to the map.
 		RaceJobTests.Press(result, "ReturnButton");
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.MainMenu && !DataMaster.I.IsLoading && LevelNodeHandler.I, 2000));
+		// The first play, its objective unmet, left no score for the level: the result's personal record showed none.
+		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Exception"));
 	}
 
 	[Fact]
