@@ -159,7 +159,6 @@ public partial class ChallengesHighscoreCreator : ScriptableObject
         // at the end.
         var oldRandomState = Random.state;
         Random.state = idxrCopy.lastState;
-        long curTime = idxrCopy.LastAIUpdate;
 
         Challenge chal = idxrCopy.GetChallenge;
         int playerRewardIndex = chal.GetRewardIndexByPlayerIndex(chal.GetPlayerIndexByID(Highscore.LocalPlayerID));
@@ -175,7 +174,7 @@ public partial class ChallengesHighscoreCreator : ScriptableObject
         if (idxrCopy.LastAIUpdate < chal.StartTime) {
             idxrCopy.LastAIUpdate = chal.StartTime;
         }
-        curTime = idxrCopy.LastAIUpdate;
+        long curTime = idxrCopy.LastAIUpdate;
 
         // Earlier notifications for this challenge are cleared first, so only the new prediction
         // stays scheduled.

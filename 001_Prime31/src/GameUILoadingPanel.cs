@@ -112,10 +112,12 @@ public class GameUILoadingPanel : MonoBehaviour
         DataMaster.I.LoadingCanvas.EnableLoadingScreen();
         yield return null;
         PreRacePanel.SetActive(true);
-        if (RaceStartAnimator != null) RaceStartAnimator.gameObject.SetActive(true);
         
         if (RaceStartAnimator != null)
+        {
+            RaceStartAnimator.gameObject.SetActive(true);
             RaceStartAnimator.SetBool("IsShown", false);
+        }
 
         // The loading screen stays for 0.7 seconds before being removed and the race started.
         yield return new WaitForSeconds(0.7f);

@@ -1522,7 +1522,7 @@ public class CubeHandler : MonoBehaviour
             if (cl[i] == null || cl[i].tag == "Wall" || cl[i].tag == "Blocker")
                 continue;
 
-            if(cl[i] != null) qBag.AddOneTimeItem(cl[i]);
+            qBag.AddOneTimeItem(cl[i]);
 
 
             deadlockList.Add(cl[i]);
