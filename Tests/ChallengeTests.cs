@@ -84,19 +84,19 @@ public class ChallengeModeTests
 		// The panel takes the stage's own result; a stage without tutorial steps runs on the tutorial's ignored dummy step.
 		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong") || l.StartsWith("Exception"));
 		// The time reads minutes, then seconds and hundredths of two digits each (TrackTor's turnips take under ten seconds).
-		object result = UnityEngine.Object.FindObjectOfType(resultType);
+		UnityEngine.Object result = UnityEngine.Object.FindObjectOfType(resultType);
 		Text time = result is ResultHandlerDunsfold dunsfold ? dunsfold.Time : (result as ResultHandlerTrackTor)?.Time;
 		if (time)
 			Assert.Matches(@"^\d+:\d\d\.\d\d$", time.text);
 		// The boat's result counts the orbs bailed and pays the level's reward for each.
-		if (UnityEngine.Object.FindObjectOfType(resultType) is ResultHandlerBoat boat)
+		if (result is ResultHandlerBoat boat)
 		{
 			Assert.Equal(bailed.ToString(), boat.BailCount.text);
 			Assert.True(GameHost.RunUntil(() => boat.BailingReward.text == (bailed * DataMaster.I.GetDifficulty(level).CubePickReward).ToString(), 600));
 		}
 
 		// Its return button leads back to the map.
-		Press((Component)UnityEngine.Object.FindObjectOfType(resultType), "ReturnButton");
+		Press((Component)result, "ReturnButton");
 		Assert.True(GameHost.RunUntil(() => DataMaster.I.CurrentLevelType == LevelScenes.MapScene && !DataMaster.I.IsLoading, 600));
 	}
 
