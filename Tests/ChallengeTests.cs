@@ -21,8 +21,16 @@ public class ChallengeModeTests
 		{
 			Launch.Frames(100);
 			PickUntilOver("Red", 7);
+			// A challenge run counts three stars and offers its time for sharing.
+			Assert.Matches(@" with [1-9]", ShareMessages.Pending);
 			Assert.NotEqual("0.0km/h", UnityEngine.Object.FindObjectOfType<UIVelocity>().VelocityText.text);
 			Assert.Matches(@"^\d+:\d\d\.\d\d$", UnityEngine.Object.FindObjectOfType<UITimer>().Timer.text);
+			// Once stopped, the car pushed against a side bumper keeps a finite speed.
+			Rigidbody car = UnityEngine.Object.FindObjectOfType<DunsfoldScene>().PlayerCar.GetComponent<Rigidbody>();
+			Assert.True(GameHost.RunUntil(() => car.velocity == Vector3.zero, 600));
+			car.transform.localPosition += new Vector3(9f - car.transform.localPosition.x, 0f, 0f);
+			Launch.Frames(2);
+			Assert.False(float.IsNaN(car.velocity.z));
 		}, score => Assert.InRange(score, 10f, 60f));
 	}
 
@@ -79,7 +87,11 @@ public class ChallengeModeTests
 			Assert.True(bailed > 0);
 		}
 		else
+		{
 			PickUntilOver(picks, 10);
+			// A stage won with three stars offers its own score for sharing.
+			Assert.DoesNotContain(" with 0!", ShareMessages.Pending ?? "");
+		}
 		Assert.True(GameHost.RunUntil(() => Game.I.state == GameStates.GameOverResult && UnityEngine.Object.FindObjectOfType(resultType), 3000));
 		// The panel takes the stage's own result; a stage without tutorial steps runs on the tutorial's ignored dummy step.
 		Assert.DoesNotContain(Launch.Log, l => l.StartsWith("Error: Wrong") || l.StartsWith("Exception"));

@@ -42,9 +42,9 @@ public class DunsBumper : MonoBehaviour
         Rigidbody rb = collision.gameObject.GetComponent<Rigidbody>();
         if(rb)
         {
-            // Ratio (vz - impulse) / vz, so vz 10 with impulse 4 scales z by 0.6. A zero vz
-            // divides by zero, and an impulse larger than vz reverses the z direction.
-            rb.velocity = Vector3.Scale(rb.velocity, new Vector3(1f, 1f, (rb.velocity.z - collision.impulse.magnitude) / rb.velocity.z));
+            // The impulse magnitude comes off vz, so vz 10 with impulse 4 leaves 6; an impulse
+            // larger than vz reverses the z direction.
+            rb.velocity -= new Vector3(0f, 0f, collision.impulse.magnitude);
         }
 
         MasterAudio.PlaySound(CollisionSound);
@@ -62,7 +62,7 @@ public class DunsBumper : MonoBehaviour
         Rigidbody rb = collision.gameObject.GetComponent<Rigidbody>();
         if (rb)
         {
-            rb.velocity = Vector3.Scale(rb.velocity, new Vector3(1f, 1f, (rb.velocity.z - collision.impulse.magnitude) / rb.velocity.z));
+            rb.velocity -= new Vector3(0f, 0f, collision.impulse.magnitude);
         }
 
         MasterAudio.PlaySound(CollisionSound);

@@ -269,7 +269,7 @@ public class DunsfoldScene : SceneBase, IVelocity, IDistance, ITimer, IGameOverT
 		}
 
 
-		resultData = new ResultData();
+		resultData = new ResultData { Score = duration };
 
 		PlayerCar.Stop();
 
@@ -283,7 +283,6 @@ public class DunsfoldScene : SceneBase, IVelocity, IDistance, ITimer, IGameOverT
 	{
 		if (aValue)
 		{
-			// resultData is created just before this call, so Score is its initial value.
 			ShareMessages.ShareSpecialStage(DataMaster.I.CurrentLevelType, starsGained, resultData.Score);
 		}
 	}

@@ -286,7 +286,7 @@ public class TrackTorScene : SceneBase, ITimer {
             Delegator.I.TrySetProgress(Game.I.loadState, starsGained, Mathf.FloorToInt(Mathf.Min(duration,record)));
         }
 
-        resultData = new ResultData();
+        resultData = new ResultData { Score = duration };
         QuestMessages.I.TrakTorDriven(pickedCount);
         if (starsGained >= 3) ShareMessages.ShareSpecialStage(DataMaster.I.CurrentLevelType,starsGained,resultData.Score);
         base.GameOver(starsGained);
