@@ -135,14 +135,14 @@ public class OnlineTests : IDisposable
 		Assert.False(GameHost.ChallengeParts.Browser.gameObject.activeSelf);
 	}
 
-	/// <summary>Publishes a challenge of a shipped kind (Resources/Challenges/[file]) under a new id, unlocked after level 1 and
-	/// running for the next hour.</summary>
-	static string Publish(string file)
+	/// <summary>Publishes a challenge of a shipped kind (Resources/Challenges/[file]) under a new id, unlocked after the level
+	/// (1 by default) and running for the next hour.</summary>
+	static string Publish(string file, int unlocksAfterLevel = 1)
 	{
 		string id = "MP_" + Guid.NewGuid().ToString("N");
 		long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 		string json = Resources.Load<TextAsset>("Challenges/" + file).text.Replace("\"m_Script\"", "\"OBJECT_TYPE\"");
-		json = Regex.Replace(Regex.Replace(json, "\"_id\": \"\\w+\"", "\"_id\": \"" + id + "\""), "\"UnlocksAfterLevel\": \\d+", "\"UnlocksAfterLevel\": 1");
+		json = Regex.Replace(Regex.Replace(json, "\"_id\": \"\\w+\"", "\"_id\": \"" + id + "\""), "\"UnlocksAfterLevel\": \\d+", "\"UnlocksAfterLevel\": " + unlocksAfterLevel);
 		Launch.Server.AddChallenge("{\"StartTime\":" + (now - 60000) + ",\"EndTime\":" + (now + 3600000) + "," + json.Trim().Substring(1));
 		return id;
 	}
@@ -164,6 +164,8 @@ public class OnlineTests : IDisposable
 	public void MultiplayerStartListsServerChallengesAndAPlayedOnesResultJoinsTheServersHighscores()
 	{
 		string tracktor = Publish("TrackTor/Timed1"), boat = Publish("Boat/Distance1");
+		// Its next tier needs level 3, which a new player lacks (levels 1 and 2 are open): the card offers the first.
+		Publish("TrackTor/Timed2", 2);
 		string rival = PostAsAnotherPlayer(tracktor, 12f);
 		GameHost.Multiplayer = true;
 		Launch.NewSaveFolder();

@@ -670,7 +670,7 @@ public class ChallengeManager : ScriptableObject
 			{
 				if ((bool)challenge2 && challenge2.GetType() == item2)
 				{
-					challenge2.IsUnlocked = DataMaster.I.IsLevelUnlocked(challenge2.UnlocksAfterLevel);
+					challenge2.IsUnlocked = challenge2.UnlocksAfterLevel == 0 || DataMaster.I.IsLevelUnlocked(challenge2.UnlocksAfterLevel + 1);
 					challengeBlock.Challenges.Add(challenge2);
 				}
 			}
