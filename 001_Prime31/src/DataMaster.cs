@@ -605,7 +605,7 @@ public class DataMaster : MonoBehaviour
 
 	void InitUpgradesClear()
 	{
-		for (int i = 0; i < InitUpgrades.Count; i++)
+		for (int i = InitUpgrades.Count - 1; i >= 0; i--)
 		{
 			InitUpgrades[i].Dispose();
 		}
@@ -614,7 +614,7 @@ public class DataMaster : MonoBehaviour
 
 	void GeneralUpgradesClear()
 	{
-		for(int i = 0; i < GeneralUpgrades.Count; i++)
+		for(int i = GeneralUpgrades.Count - 1; i >= 0; i--)
 		{
 			(GeneralUpgrades[i] as PlayerData.Upgradable).Dispose();
 		}

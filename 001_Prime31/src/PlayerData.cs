@@ -338,15 +338,14 @@ public partial class PlayerData : BaseData, IChecksum, ISaveTimeStamp, IUploadab
 
         public void Dispose()
         {
-            discard = true;
             dispose();
+            discard = true;
         }
 
         private void dispose()
         {
             // After an explicit Dispose, discard is true and this returns at once, so the
-            // finalizer cannot unregister a second time. Dispose itself therefore unregisters
-            // nothing, because it sets discard before calling here.
+            // finalizer cannot unregister a second time.
             if (discard)
                 return;
             if (DataMaster.I)
